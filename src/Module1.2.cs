@@ -1,0 +1,904 @@
+using System;
+using System.Runtime.InteropServices;
+
+unsafe internal partial class Module1 {
+    /// <summary>
+    /// Orders by the byte at 2 doubled plus one when the byte at 3 matches the mode held in h,
+    /// unless the mode is 3, where only the byte at 2 counts.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool crh(qj* h, pj* n, pj* w) {
+      int x;
+      int y = *(int*)h;
+      int @as, by;
+      ll @do;
+      ll @if = (ll)y;
+      uint @in;
+      if ((ll)3 == @if) {
+        @in = *(byte*)((nint)n + 2);
+      } else {
+        by = *(byte*)((nint)n + 3) == (int)@if ? 1 : 0;
+        @in = *(byte*)((nint)n + 2) * 2u + (uint)by;
+      }
+      @do = (ll)y;
+      if ((ll)3 == @do) {
+        x = *(byte*)((nint)w + 2);
+      } else {
+        @as = *(byte*)((nint)w + 3) == (int)@do ? 1 : 0;
+        x = *(byte*)((nint)w + 2) * 2 + @as;
+      }
+      return (byte)((int)@in < x ? 1 : 0) != 0;
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool crj(pj* h, pj* n) {
+      return (byte)((uint)(*(byte*)((nint)h + 2)) < (uint)(*(byte*)((nint)n + 2)) ? 1 : 0) != 0;
+    }
+    /// <summary>
+    /// Returns the value at 8, the value at 12, or the smaller of both, chosen by the kind byte at
+    /// 3; any other kind asserts and gives 0.
+    /// </summary>
+    internal static unsafe int crh(pj* h) {
+      int n = *(byte*)((nint)h + 3);
+      switch (n) {
+        case 1: {
+          return *(int*)((nint)h + 8);
+        }
+        case 2: {
+          return *(int*)((nint)h + 12);
+        }
+        case 3: {
+          int* w;
+          int* x = (int*)((nint)h + 12);
+          w = (int*)((nint)h + 8);
+          int* y;
+          if (*x < *w) {
+            y = x;
+          } else {
+            y = w;
+          }
+          return *y;
+        }
+      }
+      melvimex.Debug.Assert(false);
+      return 0;
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool dba(pj* h, pj* n) {
+      int w;
+      if (*(ushort*)h == *(ushort*)n && *(byte*)((nint)h + 3) == *(byte*)((nint)n + 3)) {
+        w = 1;
+      } else {
+        w = 0;
+      }
+      return (byte)w != 0;
+    }
+    internal static unsafe py* crh(pl* h, py* n) {
+      pj* w = (pj*)(*(int*)((nint)h + 16));
+      *(int*)n = 0;
+      if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe pj* dbc(pl* h, uint n) {
+      // Index check: the list holds elements of 16 bytes each between its start at 12 and its end
+      // at 16.
+      if (n >= (uint)(*(int*)((nint)h + 16) - *(int*)((nint)h + 12) >> 4)) {
+        cri();
+      }
+      return (pj*)((int)((n * 16u)) + *(int*)((nint)h + 12));
+    }
+    internal static unsafe pb* crj(pi* h, pb* n) {
+      uint w;
+      uint x = (uint)(*(int*)((nint)h + 24));
+      w = x;
+      *(int*)n = 0;
+      if (w > (uint)(*(int*)((nint)h + 28) + (int)x)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe pb* crh(pi* h, pb* n) {
+      uint w;
+      uint x = (uint)(*(int*)((nint)h + 24));
+      w = (uint)(*(int*)((nint)h + 28)) + x;
+      *(int*)n = 0;
+      if (x > w) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool crh(pg* h, pg* n) {
+      uint w = (uint)(*(int*)h);
+      int x;
+      if (w == 0u) {
+        x = 0;
+      } else {
+        x = 1;
+      }
+      if ((byte)x == 0 || (byte)((int)w == *(int*)n ? 1 : 0) == 0) {
+        cri();
+      }
+      return (byte)((byte)(*(int*)((nint)h + 4) == *(int*)((nint)n + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
+    }
+    internal static unsafe qr* crj(mp* h, qr* n) {
+      mq* w = (mq*)(*(int*)((nint)h + 16));
+      *(int*)n = 0;
+      if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qr* crh(mp* h, qr* n) {
+      mq* w = (mq*)(*(int*)((nint)h + 12));
+      *(int*)n = 0;
+      if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qb* crj(nt* h, qb* n) {
+      mq.mr* w = (mq.mr*)(*(int*)((nint)h + 12));
+      *(int*)n = 0;
+      if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qb* crh(nt* h, qb* n) {
+      mq.mr* w = (mq.mr*)(*(int*)((nint)h + 16));
+      *(int*)n = 0;
+      if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    /// <summary>
+    /// Assigns one list of 8-byte elements to another. It reuses the current storage when the new
+    /// contents fit within the used part or the capacity, and otherwise frees the storage and
+    /// allocates anew. Self-assignment does nothing.
+    /// </summary>
+    internal static unsafe nt* crh(nt* h, nt* n) {
+      if ((nint)h != (nint)n) {
+        int w, x;
+        mq.mr* y;
+        int @as, by, @do, @if;
+        int @in = *(int*)((nint)n + 16);
+        @if = *(int*)((nint)n + 12);
+        x = @in - @if >> 3;
+        if (x == 0) {
+          crh(h);
+        } else {
+          w = *(int*)((nint)h + 12);
+          @do = *(int*)((nint)h + 16) - w >> 3;
+          if ((uint)x <= (uint)@do) {
+            crh(@if, @in, w);
+            *(int*)((nint)h + 16) = ((*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3) * 8) + *(int*)((nint)h + 12);
+          } else {
+            if (w == 0) {
+              by = 0;
+            } else {
+              by = *(int*)((nint)h + 20) - w >> 3;
+            }
+            if ((uint)x <= (uint)by) {
+              @as = *(int*)((nint)n + 12);
+              y = (mq.mr*)((@do * 8) + @as);
+              crh(@as, y, w);
+              *(int*)((nint)h + 16) = crh(h, y, *(int*)((nint)n + 16), *(int*)((nint)h + 16));
+            } else {
+              if (w != 0) {
+                crz(w);
+              }
+              uint @is = (uint)(*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3);
+              if (crh(h, @is)) {
+                *(int*)((nint)h + 16) = crh(h, *(int*)((nint)n + 12), *(int*)((nint)n + 16), *(int*)((nint)h + 12));
+              }
+            }
+          }
+        }
+      }
+      return h;
+    }
+    internal static unsafe void crh(pl* h, pg n, pb w, pb x) {
+      me y;
+      crh(h, n, w, x, y);
+    }
+    internal static unsafe void crj(pj* h, pj* n, pj* w, qh x) {
+      int y;
+      pj* @as;
+      int by;
+      uint @do;
+      // Beyond 40 elements the pivot is a median of nine: three medians of three, spaced one
+      // eighth of the range apart, then their median.
+      int @if = (int)(((nint)w - (nint)h >> 4));
+      if (40 < @if) {
+        @do = (uint)((@if + 1) / 8);
+        by = (int)(@do * 32);
+        y = (int)(@do * 16);
+        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
+        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
+        @as = (pj*)((nint)w - y);
+        crh((pj*)((nint)w - by), @as, w, x);
+        crh((pj*)((nint)h + y), n, @as, x);
+      } else {
+        crh(h, n, w, x);
+      }
+    }
+    internal static unsafe void crj(pj* h, pj* n, pj* w, qi x) {
+      int y;
+      pj* @as;
+      int by;
+      uint @do;
+      int @if = (int)(((nint)w - (nint)h >> 4));
+      if (40 < @if) {
+        @do = (uint)((@if + 1) / 8);
+        by = (int)(@do * 32);
+        y = (int)(@do * 16);
+        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
+        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
+        @as = (pj*)((nint)w - y);
+        crh((pj*)((nint)w - by), @as, w, x);
+        crh((pj*)((nint)h + y), n, @as, x);
+      } else {
+        crh(h, n, w, x);
+      }
+    }
+    internal static unsafe void crj(pj* h, pj* n, pj* w, qj x) {
+      int y;
+      pj* @as;
+      int by;
+      uint @do;
+      int @if = (int)(((nint)w - (nint)h >> 4));
+      if (40 < @if) {
+        @do = (uint)((@if + 1) / 8);
+        by = (int)(@do * 32);
+        y = (int)(@do * 16);
+        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
+        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
+        @as = (pj*)((nint)w - y);
+        crh((pj*)((nint)w - by), @as, w, x);
+        crh((pj*)((nint)h + y), n, @as, x);
+      } else {
+        crh(h, n, w, x);
+      }
+    }
+    internal static unsafe void crj(pj* h, pj* n, pj* w, ql x) {
+      int y;
+      pj* @as;
+      int by;
+      uint @do;
+      int @if = (int)(((nint)w - (nint)h >> 4));
+      if (40 < @if) {
+        @do = (uint)((@if + 1) / 8);
+        by = (int)(@do * 32);
+        y = (int)(@do * 16);
+        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
+        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
+        @as = (pj*)((nint)w - y);
+        crh((pj*)((nint)w - by), @as, w, x);
+        crh((pj*)((nint)h + y), n, @as, x);
+      } else {
+        crh(h, n, w, x);
+      }
+    }
+    internal static unsafe void crj(pj* h, pj* n, pj* w, qm x) {
+      int y;
+      pj* @as;
+      int by;
+      uint @do;
+      int @if = (int)(((nint)w - (nint)h >> 4));
+      if (40 < @if) {
+        @do = (uint)((@if + 1) / 8);
+        by = (int)(@do * 32);
+        y = (int)(@do * 16);
+        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
+        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
+        @as = (pj*)((nint)w - y);
+        crh((pj*)((nint)w - by), @as, w, x);
+        crh((pj*)((nint)h + y), n, @as, x);
+      } else {
+        crh(h, n, w, x);
+      }
+    }
+    /// <summary>
+    /// Moves elements of 36 bytes each backward from the end so that overlapping ranges copy
+    /// correctly, and returns the new start of the destination.
+    /// </summary>
+    internal static unsafe mq* crh(mq* h, mq* n, mq* w, me x, md y, bk @as) {
+      if ((nint)h != (nint)n) {
+        do {
+          n = (mq*)((nint)n - 36);
+          w = (mq*)((nint)w - 36);
+          crh((nt*)w, (nt*)n);
+          *(int*)((nint)w + 24) = *(int*)((nint)n + 24);
+          *(int*)((nint)w + 28) = *(int*)((nint)n + 28);
+          *(int*)((nint)w + 32) = *(int*)((nint)n + 32);
+        } while ((nint)n != (nint)h);
+      }
+      return w;
+    }
+    internal static unsafe pj* crh(pl* h, pb n, pb w, pj* x) {
+      return crh(n, w, x, (pm*)((nint)h + 8));
+    }
+    internal static unsafe void crh(lr.lu* h, oa* n) {
+      lw* w;
+      mj* x;
+      int y = *(int*)((nint)h + 8);
+      x = (mj*)y;
+      if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 48 == 0 ? 1 : 0) == 0) {
+        w = crj(y);
+        *(byte*)((nint)n + 3) = *(byte*)((nint)w + 20);
+        *(byte*)((nint)n + 4) = *(byte*)((nint)w + 21);
+        *(int*)((nint)n + 8) = *(int*)((nint)w + 24);
+        *(int*)((nint)n + 12) = *(int*)((nint)w + 4);
+        *(int*)((nint)n + 16) = *(int*)((nint)w + 16);
+        *(int*)((nint)n + 24) = *(int*)((nint)w + 8);
+      }
+    }
+    internal static unsafe void crh(lr.lv* h, oa* n) {
+      mo* w;
+      mn* x;
+      int y = *(int*)((nint)h + 12);
+      x = (mn*)y;
+      if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 2660 == 0 ? 1 : 0) == 0) {
+        w = crj(y);
+        *(byte*)((nint)n + 3) = *(byte*)((nint)w + 17);
+        *(byte*)((nint)n + 4) = *(byte*)((nint)w + 18);
+        *(int*)((nint)n + 8) = *(int*)((nint)w + 20);
+        *(int*)((nint)n + 12) = *(int*)((nint)w + 4);
+        *(int*)((nint)n + 16) = *(int*)((nint)w + 12);
+        *(int*)((nint)n + 24) = *(int*)((nint)w + 8);
+        if (*(byte*)((nint)w + 2624) != 0) {
+          *(sbyte*)((nint)n + 1) = 1;
+          *(int*)((nint)n + 20) = *(int*)((nint)w + 2628);
+        }
+      }
+    }
+    /// <summary>
+    /// Advances to the next stream unit and stores its start at 266748 and its length at 266752.
+    /// Returns false when no further unit exists or the length is not positive. When the flag at
+    /// 266764 is zero, units are found by start code; otherwise each unit carries a big-endian
+    /// length prefix whose width is held at 266768.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool crj(lr* h) {
+      lr* n;
+      int w;
+      uint x;
+      int y;
+      uint @as;
+      int by;
+      lr* @do;
+      uint @if;
+      byte* @in, @is;
+      int on;
+      uint @or;
+      byte* rt;
+      if (*(byte*)((nint)h + 266764) == 0) {
+        @do = (lr*)((nint)h + 266756);
+        // On the first call neither the current unit nor the next start code is known, so the
+        // first start code is searched from the buffer start at 266736.
+        if (*(int*)((nint)h + 266748) == 0 && *(int*)@do == 0) {
+          rt = crh(h, (byte*)(*(int*)((nint)h + 266736)));
+          *(int*)((nint)h + 266748) = (int)rt;
+          if (rt == null) {
+            return false;
+          }
+        } else {
+          // After the first call, the next start code found in the previous step becomes the
+          // current unit.
+          @or = (uint)(*(int*)@do);
+          if (@or == 0u) {
+            return false;
+          }
+          *(int*)((nint)h + 266748) = (int)@or;
+        }
+        x = (uint)(*(int*)((nint)h + 266748));
+        @is = crh(h, (byte*)x);
+        *(int*)@do = (int)@is;
+        // With no following start code, the unit runs to the buffer end. Otherwise its length
+        // stops three bytes before the next unit's payload, which excludes the next start code but
+        // leaves any zero byte before it in the length.
+        if (@is == null) {
+          n = (lr*)((nint)h + 266752);
+          *(int*)n = *(int*)((nint)h + 266740) - (int)x;
+        } else {
+          n = (lr*)((nint)h + 266752);
+          *(int*)n = (int)((nint)@is - (int)x - 3);
+        }
+        if (*(int*)n <= 0) {
+          *(int*)n = 0;
+          return false;
+        }
+        return true;
+      }
+      // A zero current unit means this is the first length-prefixed unit, so its prefix is read at
+      // the buffer start.
+      x = (uint)(*(int*)((nint)h + 266748));
+      if (x == 0u) {
+        on = *(int*)((nint)h + 266736);
+        @in = (byte*)on;
+        @as = 0u;
+        w = *(int*)((nint)h + 266768);
+        if (0 < w) {
+          @if = (uint)(*(int*)((nint)h + 266768));
+          do {
+            // Big-endian read: with a width of 4 and bytes 00 00 01 2C the length is 300.
+            @as = (@as * 256u) + *@in;
+            @in = ((byte*)((nint)@in + 1));
+            @if = (uint)((@if - 1u));
+          } while (@if > 0u);
+        }
+        n = (lr*)((nint)h + 266752);
+        *(int*)n = (int)@as;
+        if ((int)@as <= 0) {
+          return false;
+        }
+        by = *(int*)((nint)h + 266744);
+        // Rejects a first unit whose prefix plus length would exceed the buffer size held at
+        // 266744.
+        if (w + (int)@as > by) {
+          return false;
+        }
+        *(int*)((nint)h + 266748) = w + on;
+      } else {
+        w = *(int*)((nint)h + 266768);
+        n = (lr*)((nint)h + 266752);
+        y = *(int*)n;
+        *(int*)((nint)h + 266760) = *(int*)((nint)h + 266760) + (w + y);
+        uint @add;
+        uint @and = (uint)(*(int*)((nint)h + 266760));
+        by = *(int*)((nint)h + 266744);
+        // The next prefix must fit within the buffer before it is read; the extra one needs at
+        // least one payload byte after it.
+        if ((uint)((w + (int)@and + 1)) > (uint)by) {
+          return false;
+        }
+        @add = crh(h, (byte*)(y + (int)x), w);
+        *(int*)((nint)h + 266748) = w + y + (int)x;
+        *(int*)n = (int)@add;
+      }
+      y = *(int*)n;
+      // Only a unit that ends inside the buffer and has a positive length is accepted.
+      if ((uint)((*(int*)((nint)h + 266760) + w + y)) <= (uint)by && y > 0) {
+        return true;
+      }
+      return false;
+    }
+    /// <summary>
+    /// Scans for a three-byte start code 00 00 01, reading four bytes at a time and masking to the
+    /// low three; the result points just past the start code. The scan stops three bytes before the
+    /// end pointer at offset 266740, so a start code in the last three bytes is never reported.
+    /// Returns null when nothing is found or when the start is already past that limit.
+    /// </summary>
+    internal static unsafe byte* crh(lr* h, byte* n) {
+      byte* w = n;
+      uint x = (uint)(*(int*)((nint)h + 266740) - 3);
+      if (!((nuint)(nint)n > x)) {
+        do {
+          // The mask keeps the first three bytes of a little-endian read; 65536 is 0x010000, the
+          // bytes 00 00 01 in memory order.
+          if ((*(int*)w & 16777215) == 65536) {
+            return ((byte*)((nint)w + 3));
+          }
+          w = ((byte*)((nint)w + 1));
+        } while ((nuint)(nint)w <= x);
+      }
+      return null;
+    }
+    /// <summary>
+    /// Reads a big-endian unsigned value from w bytes; a width of zero or less gives 0. A width
+    /// above 4 drops the high bytes, because the multiply by 256 wraps in uint.
+    /// </summary>
+    internal static unsafe uint crh(lr* h, byte* n, int w) {
+      int x;
+      uint y;
+      byte* @as = n;
+      y = 0u;
+      if (0 < w) {
+        x = w;
+        do {
+          y = (y * 256u) + *@as;
+          @as = ((byte*)((nint)@as + 1));
+          x = (x - 1);
+        } while ((uint)x > 0u);
+      }
+      return y;
+    }
+    /// <summary>
+    /// Reads the optional video timing and display data of a sequence header, but only when its
+    /// present flag at 1668 is set. Each group is read only when its own one-bit flag is set. The
+    /// reads must follow the bitstream order exactly, because every read advances the bit reader w.
+    /// </summary>
+    internal static unsafe void crh(lr* h, ly* n, qd* w) {
+      if (*(byte*)((nint)n + 1668) != 0) {
+        byte x, y, @as, by, @do, @if, @in, @is;
+        uint on;
+        byte @or = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1672) = @or;
+        if (@or != 0) {
+          on = crh((lh*)w, 8);
+          *(int*)((nint)n + 1676) = (int)on;
+          // An aspect ratio code of 255 means an explicit width and height follow as two 16-bit
+          // values.
+          if (255u == on) {
+            *(int*)((nint)n + 1680) = (int)crh((lh*)w, 16);
+            *(int*)((nint)n + 1684) = (int)crh((lh*)w, 16);
+          }
+        }
+        @is = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1688) = @is;
+        if (@is != 0) {
+          *(bool*)((nint)n + 1689) = crh((lh*)w);
+        }
+        @in = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1690) = @in;
+        if (@in != 0) {
+          *(int*)((nint)n + 1692) = (int)crh((lh*)w, 3);
+          *(bool*)((nint)n + 1696) = crh((lh*)w);
+          @if = (byte)(crh((lh*)w) ? 1 : 0);
+          *(byte*)((nint)n + 1697) = @if;
+          if (@if != 0) {
+            *(int*)((nint)n + 1700) = (int)crh((lh*)w, 8);
+            *(int*)((nint)n + 1704) = (int)crh((lh*)w, 8);
+            *(int*)((nint)n + 1708) = (int)crh((lh*)w, 8);
+          }
+        }
+        @do = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1712) = @do;
+        if (@do != 0) {
+          *(int*)((nint)n + 1716) = (int)crc(w);
+          *(int*)((nint)n + 1720) = (int)crc(w);
+        }
+        by = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1724) = by;
+        if (by != 0) {
+          *(int*)((nint)n + 1728) = (int)crh((lh*)w, 32);
+          *(int*)((nint)n + 1732) = (int)crh((lh*)w, 32);
+          *(bool*)((nint)n + 1736) = crh((lh*)w);
+        }
+        @as = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 1737) = @as;
+        if (@as != 0) {
+          crh(h, (qz*)((nint)n + 1740), w);
+        }
+        y = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 2152) = y;
+        if (y != 0) {
+          crh(h, (qz*)((nint)n + 2156), w);
+        }
+        // The low delay flag exists only when either set of hypothetical reference decoder
+        // parameters was present.
+        if (*(byte*)((nint)n + 1737) != 0 || *(byte*)((nint)n + 2152) != 0) {
+          *(bool*)((nint)n + 2568) = crh((lh*)w);
+        }
+        *(bool*)((nint)n + 2569) = crh((lh*)w);
+        x = (byte)(crh((lh*)w) ? 1 : 0);
+        *(byte*)((nint)n + 2570) = x;
+        if (x != 0) {
+          *(bool*)((nint)n + 2571) = crh((lh*)w);
+          *(int*)((nint)n + 2572) = (int)crc(w);
+          *(int*)((nint)n + 2576) = (int)crc(w);
+          *(int*)((nint)n + 2584) = (int)crc(w);
+          *(int*)((nint)n + 2580) = (int)crc(w);
+          *(int*)((nint)n + 2588) = (int)crc(w);
+          *(int*)((nint)n + 2592) = (int)crc(w);
+        }
+      }
+    }
+    /// <summary>
+    /// Returns how many decoded frames must be buffered for the active sequence header: the level's
+    /// buffer size limit divided by the bytes in one frame, capped at 16. Any missing or invalid
+    /// input falls back to 16.
+    /// </summary>
+    internal static unsafe int crh(lr* h) {
+      byte on;
+      if (*(int*)((nint)h + 266776) >= 0) {
+        on = 1;
+      } else {
+        on = 0;
+      }
+      int n;
+      ly* w;
+      int x, y, @as;
+      uint by;
+      int @do, @if, @in;
+      byte @is = on;
+      melvimex.Debug.DebugAssert(@is != 0);
+      @do = *(int*)((nint)h + 266776);
+      if (@do < 0 || @do >= 32) {
+        return 16;
+      }
+      w = (ly*)((@do * 2600) + (nint)h);
+      if (*(byte*)w == 0) {
+        melvimex.Debug.Print("cannot calc DPB size, no sps recived.");
+        return 16;
+      }
+      int @or;
+      if (*(byte*)((nint)w + 1648) == 0) {
+        @or = 2;
+      } else {
+        @or = 1;
+      }
+      @in = @or;
+      // The frame size is in macroblocks, each taking 384 bytes in 4:2:0. The height doubles when
+      // the flag at 1648 is clear. For 1920x1088 progressive (width 119, height 67 in the header):
+      // 120*68*384 = 3133440 bytes. The calculation uses long so that a large size cannot overflow
+      // before the range check.
+      long frameBytes = ((long)(*(int*)((nint)w + 1644)) + 1L) * ((long)(*(int*)((nint)w + 1640)) + 1L) * @in * 384L;
+      if (frameBytes <= 0L || frameBytes > int.MaxValue) {
+        melvimex.Debug.Print("invalid picture size, cannot calc DPB size");
+        return 16;
+      }
+      @if = (int)frameBytes;
+      // Cases are level times ten minus 9, so case 0 is level 0.9 and case 2 is level 1.1. The
+      // values are the maximum buffer sizes in bytes for each level. For example, level 4.0 gives
+      // case 31: 12582912 / 3133440 = 4 frames.
+      switch (*(int*)((nint)w + 12) - 9) {
+        case 0: {
+          n = 152064;
+          break;
+        }
+        case 1: {
+          n = 152064;
+          break;
+        }
+        case 2: {
+          by = (uint)(*(int*)((nint)w + 4));
+          // Under level 1.1, a profile below 100 other than 44 with the flag at offset 11 set gets
+          // the level 1b limit.
+          if (by < 100u && by != 44u && *(byte*)((nint)w + 11) == 1) {
+            n = 152064;
+          } else {
+            n = 345600;
+          }
+          break;
+        }
+        case 3: {
+          n = 912384;
+          break;
+        }
+        case 4: {
+          n = 912384;
+          break;
+        }
+        case 11: {
+          n = 912384;
+          break;
+        }
+        case 12: {
+          n = 1824768;
+          break;
+        }
+        case 13: {
+          n = 3110400;
+          break;
+        }
+        case 21: {
+          n = 3110400;
+          break;
+        }
+        case 22: {
+          n = 6912000;
+          break;
+        }
+        case 23: {
+          n = 7864320;
+          break;
+        }
+        case 31: {
+          n = 12582912;
+          break;
+        }
+        case 32: {
+          n = 12582912;
+          break;
+        }
+        case 33: {
+          n = 13369344;
+          break;
+        }
+        case 41: {
+          n = 42393600;
+          break;
+        }
+        case 42: {
+          n = 70778880;
+          break;
+        }
+        default: {
+          melvimex.Debug.Print("undefined level, cannot calc DPB size");
+          return 16;
+        }
+      }
+      n = n / @if;
+      if (n > 16) {
+        y = 16;
+      } else {
+        y = n;
+      }
+      @as = y;
+      // A stated maximum decoded frame buffering in the timing data takes precedence over the
+      // level result, but never below 1. A value larger than the level allows is treated as
+      // invalid and gives 16.
+      if (*(byte*)((nint)w + 1668) != 0 && *(byte*)((nint)w + 2570) != 0) {
+        x = *(int*)((nint)w + 2592);
+        if (x > y) {
+          melvimex.Debug.Print("vui.max_dec_frame_buffering larger than max DPB size");
+          return 16;
+        }
+        int rt;
+        if (1u > (uint)x) {
+          rt = 1;
+        } else {
+          rt = x;
+        }
+        @as = rt;
+      }
+      return @as;
+    }
+    /// <summary>
+    /// Computes the crop rectangle, as left, top, width and height, of the picture set n through
+    /// its sequence header. Nothing is written when an index is out of range or a header was never
+    /// received.
+    /// </summary>
+    internal static unsafe void crh(lr* h, uint n, j* w, [MarshalAs(UnmanagedType.U1)] bool x) {
+      if (256u > n) {
+        ly* y;
+        int @as, by;
+        uint @do;
+        int @if;
+        uint @in;
+        lx* @is = (lx*)((nint)h + ((int)((n * 712u)) + 83200));
+        if (*(byte*)@is != 0) {
+          @in = (uint)(*(int*)((nint)@is + 8));
+          if (32u > @in) {
+            y = (ly*)((int)((@in * 2600u)) + (nint)h);
+            if (*(byte*)y != 0) {
+              *(int*)((nint)w + 4) = 0;
+              *(int*)w = 0;
+              *(int*)((nint)w + 8) = (*(int*)((nint)y + 1640) + 1) * 16;
+              *(int*)((nint)w + 12) = (*(int*)((nint)y + 1644) + 1) * (2 - *(byte*)((nint)y + 1648)) * 16;
+              int on, @or;
+              @do = 0u;
+              // A chroma format of 0 means monochrome: the crop units are single luma samples
+              // horizontally and a frame-field factor vertically. Otherwise both units scale with
+              // chroma subsampling. For 4:2:0 progressive, horizontal is 2 and vertical is 2. The
+              // flag at 2596 forces the monochrome rule.
+              if (*(byte*)((nint)y + 2596) == 0) {
+                @do = (uint)(*(int*)((nint)y + 20));
+              }
+              if (0u == @do) {
+                by = 1;
+                @as = 2 - *(byte*)((nint)y + 1648);
+              } else {
+                int @add;
+                if (3u != @do) {
+                  @add = 2;
+                } else {
+                  @add = 1;
+                }
+                by = @add;
+                int @and;
+                if (1u != @do) {
+                  @and = 1;
+                } else {
+                  @and = 2;
+                }
+                @or = @and;
+                @as = (2 - *(byte*)((nint)y + 1648)) * @or;
+              }
+              *(int*)w = *(int*)((nint)y + 1652) * by;
+              *(int*)((nint)w + 8) = *(int*)((nint)w + 8) - (*(int*)((nint)y + 1656) * by);
+              *(int*)((nint)w + 4) = *(int*)((nint)y + 1660) * @as;
+              *(int*)((nint)w + 12) = *(int*)((nint)w + 12) - (*(int*)((nint)y + 1664) * @as);
+              on = *(int*)((nint)w + 12);
+              @if = *(int*)((nint)w + 4);
+              // A 1088-line coded height cropped to 1088 is shown as 1080 lines.
+              if (1088 == on - @if) {
+                *(int*)((nint)w + 12) = @if + 1080;
+              }
+            }
+          }
+        }
+      }
+    }
+    internal static unsafe qv* crj(ml* h, qv* n) {
+      mm* w = (mm*)(*(int*)((nint)h + 12));
+      *(int*)n = 0;
+      if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qv* crh(ml* h, qv* n) {
+      mm* w = (mm*)(*(int*)((nint)h + 16));
+      *(int*)n = 0;
+      if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qx* crj(mn* h, qx* n) {
+      mo* w = (mo*)(*(int*)((nint)h + 12));
+      *(int*)n = 0;
+      if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe qx* crh(mn* h, qx* n) {
+      mo* w = (mo*)(*(int*)((nint)h + 16));
+      *(int*)n = 0;
+      if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
+        cri();
+      }
+      *(int*)n = *(int*)h;
+      *(int*)((nint)n + 4) = (int)w;
+      return n;
+    }
+    internal static unsafe az* crh(of* h) {
+      return ((az*)((nint)h + 16));
+    }
+    /// <summary>
+    /// Derives picture order counts from the low bits in w, within a range of 2 to the power of
+    /// (y+4), by detecting wraparound against the previous low bits. With y=0 the range is 16:
+    /// going from previous 14 to 1 gives a step of 14-1=13, which is at least half, so the high
+    /// part rises by 16 and the result is 17. A reset picture clears both previous values first.
+    /// </summary>
+    internal static unsafe void crh(of* h, of.og* n, int w, int x, uint y) {
+      if (*(byte*)n != 0) {
+        *(int*)h = 0;
+        *(int*)((nint)h + 4) = 0;
+      }
+      int @as, by;
+      uint @do = 1u << (int)(y + 4);
+      by = *(int*)((nint)h + 4);
+      if (w < by && by - w >= (int)((@do >> 1))) {
+        @as = *(int*)h + (int)@do;
+      } else if (w > by && w - by > (int)((@do >> 1))) {
+        @as = *(int*)h - (int)@do;
+      } else {
+        @as = *(int*)h;
+      }
+      // A frame sets both field counts, with x added for the bottom field. A single field sets
+      // only its own count and zeroes the other.
+      if (*(byte*)((nint)n + 2) == 0) {
+        int @if = w + @as;
+        *(int*)((nint)h + 16) = @if;
+        *(int*)((nint)h + 20) = @if + x;
+      } else if (*(byte*)((nint)n + 3) != 0) {
+        *(int*)((nint)h + 16) = 0;
+        *(int*)((nint)h + 20) = @as + w;
+      } else {
+        *(int*)((nint)h + 16) = @as + w;
+        *(int*)((nint)h + 20) = 0;
+      }
+      // Only reference pictures update the stored previous values.
+      if (*(byte*)((nint)n + 1) != 0) {
+        *(int*)h = @as;
+        *(int*)((nint)h + 4) = w;
+      }
+    }
+}
