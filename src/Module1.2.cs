@@ -187,7 +187,7 @@ unsafe internal partial class Module1 {
           w = *(int*)((nint)h + 12);
           @do = *(int*)((nint)h + 16) - w >> 3;
           if ((uint)x <= (uint)@do) {
-            crh(@if, @in, w);
+            crh(@if, (mq.mr*)@in, w);
             *(int*)((nint)h + 16) = ((*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3) * 8) + *(int*)((nint)h + 12);
           } else {
             if (w == 0) {
@@ -341,7 +341,7 @@ unsafe internal partial class Module1 {
       int y = *(int*)((nint)h + 8);
       x = (mj*)y;
       if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 48 == 0 ? 1 : 0) == 0) {
-        w = crj(y);
+        w = crj(x);
         *(byte*)((nint)n + 3) = *(byte*)((nint)w + 20);
         *(byte*)((nint)n + 4) = *(byte*)((nint)w + 21);
         *(int*)((nint)n + 8) = *(int*)((nint)w + 24);
@@ -356,7 +356,7 @@ unsafe internal partial class Module1 {
       int y = *(int*)((nint)h + 12);
       x = (mn*)y;
       if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 2660 == 0 ? 1 : 0) == 0) {
-        w = crj(y);
+        w = crj(x);
         *(byte*)((nint)n + 3) = *(byte*)((nint)w + 17);
         *(byte*)((nint)n + 4) = *(byte*)((nint)w + 18);
         *(int*)((nint)n + 8) = *(int*)((nint)w + 20);

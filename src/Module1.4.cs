@@ -25,8 +25,8 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool dbr(yn* h, uint n)
 	{
-		// True only when the value at offset 324 and n share no factor other than one, that is
-		// when their greatest common divisor is 1.
+		// True only when the handle at offset 324 is signalled within n milliseconds
+		// (WaitForSingleObject gives 0).
 		return (byte)(0u == crj(*(int*)((IntPtr)h + 324), n) ? 1 : 0) != 0;
 	}
 
@@ -116,7 +116,7 @@ internal partial class Module1
 		if (result != 0)
 		{
 			*(sbyte*)((IntPtr)h + 548) = 1;
-			crj(result, uint.MaxValue);
+			crj((int)result, uint.MaxValue);
 			crd(*(int*)((IntPtr)h + 544));
 			*(sbyte*)((IntPtr)h + 548) = 0;
 			*(int*)((IntPtr)h + 544) = 0;
@@ -756,7 +756,7 @@ internal partial class Module1
 
 	internal static unsafe void crh(sk* h)
 	{
-		crh(*(int*)h);
+		crz(*(int*)h);
 	}
 
 	internal static unsafe void cri(st* h)

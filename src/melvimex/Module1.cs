@@ -1,5 +1,4 @@
-namespace melvimex
-{
+using melvimex;
     using System;
     using System.Runtime.InteropServices;
 
@@ -99,7 +98,7 @@ namespace melvimex
             var hHandle = (uint) (*((int*) h));
             if (hHandle != 0)
             {
-                crh(hHandle);
+                crh((dz.ea*) hHandle);
                 *((int*) h) = 0;
             }
         }
@@ -1300,4 +1299,3 @@ namespace melvimex
             return ((*((byte*) h + 2) * 2) + num);
         }
     }
-}

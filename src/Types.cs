@@ -1,0 +1,248 @@
+global using bo = melvimex.AudioDeque;
+
+// The native structs of the mixed-mode library, seen from C# only through pointers or as
+// by-value tags. A struct read by offset needs no fields; where the code passes it by value or
+// takes its size, StructLayout gives the native size.
+using System.Runtime.InteropServices;
+
+internal struct AllocatorHolder { }
+internal struct AudioCapture { }
+internal struct BufferFlags { }
+internal struct ByteAllocator { }
+internal struct ByteArrayHandle { }
+internal struct ByteVector { }
+internal struct ByteVectorIterator { }
+internal struct CallbackHandle { }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct CriticalSection { }
+internal struct DataBuffer { }
+internal struct EncoderDevice { }
+internal struct EncoderSession { }
+internal struct EncoderSessionBase { }
+internal struct FieldPattern { }
+internal struct FileSink { }
+internal struct FilterBase { }
+internal struct HandleSlot { }
+internal struct HeapBlockList { }
+internal struct InputPin { }
+internal struct MediaType { }
+internal struct MediaTypeInfo { }
+[StructLayout(LayoutKind.Sequential, Size = 112)] internal struct MuxFileWriter { }
+[StructLayout(LayoutKind.Sequential, Size = 168)] internal struct MuxMemoryWriter { }
+internal struct NodeAllocator { }
+internal struct NodeTree { internal struct Iterator { } }
+internal struct NodeValue { }
+internal struct ObjectHandle { }
+internal struct OutputPin { internal struct Allocator { } }
+internal struct OutputStream { }
+internal struct Packet { }
+internal struct PacketAllocator { }
+internal struct PacketBuffer { }
+internal struct PacketMap { internal struct Node { } }
+internal struct PatParser { }
+internal struct PinBase { }
+internal struct PinConnection { }
+internal struct PinEventArgs { }
+internal struct PinState { }
+internal struct PmtParser { }
+internal struct ProgramFilter { }
+internal struct ProgramTable { }
+internal struct PropertySet { }
+internal struct RandomAccessTag { }
+internal struct RenderFilter { }
+internal struct SampleQueue { }
+internal struct SampleQueueBase { }
+internal struct ShortAllocator { }
+internal struct ShortBuffer { }
+internal struct ShortVector { }
+internal struct ShortVectorIterator { }
+internal struct SinkClock { }
+internal struct StreamCore { }
+internal struct StreamFactory { }
+internal struct StreamInfo { }
+internal struct StreamInterface { }
+internal struct StreamSink { }
+internal struct StreamSinkBase { }
+internal struct StreamTable { }
+internal struct TimeBase { }
+internal struct TimeStampState { internal struct Options { } }
+internal struct TransportFilter { }
+internal struct TransportFilterBase { }
+internal struct UnknownBase { }
+internal struct UnknownInterface { }
+internal struct VideoCapture { }
+internal struct WideBuffer { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct aa { }
+internal struct aae { }
+internal struct aaf { }
+internal struct aag { }
+internal struct aah { }
+internal struct aam { }
+internal struct aan { }
+internal struct aas { }
+internal struct aat { }
+internal struct aaw { }
+internal struct aax { }
+internal struct aba { }
+internal struct abb { internal struct abc { } }
+internal struct abd { internal struct abe { } }
+internal struct abf { }
+internal struct abg { }
+internal struct abj { }
+[StructLayout(LayoutKind.Sequential, Size = 68)] internal struct abl { }
+internal struct abz { }
+internal struct acc { }
+internal struct acd { }
+[StructLayout(LayoutKind.Sequential, Size = 40)] internal struct aci { }
+internal struct az { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct b { }
+internal struct bk { }
+internal struct dc { }
+[StructLayout(LayoutKind.Sequential, Size = 72)] internal struct dj { }
+internal struct dl { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dm { }
+internal struct dp { }
+internal struct dt { }
+internal struct du { }
+internal struct dw { }
+internal struct dx { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dz { internal struct ea { } }
+internal struct ej { }
+internal struct el { }
+internal struct em { }
+internal struct en { }
+internal struct er { }
+internal struct ez { }
+internal struct fa { }
+internal struct fb { }
+internal struct fc { }
+internal struct fg { }
+internal struct fh { }
+internal struct fj { }
+internal struct fl { }
+internal struct fn { }
+internal struct fo { }
+internal struct fp { }
+internal struct fq { }
+internal struct fr { }
+internal struct hj { }
+internal struct ho { }
+[StructLayout(LayoutKind.Sequential, Size = 112)] internal struct hw { }
+[StructLayout(LayoutKind.Sequential, Size = 88)] internal struct hx { }
+internal struct ic { }
+internal struct il { }
+internal struct io { }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct ip { }
+internal struct ir { }
+internal struct iz { }
+internal struct j { }
+internal struct ja { }
+internal struct jb { }
+internal struct jc { }
+internal struct jd { }
+internal struct jl { }
+internal struct ju { }
+internal struct jv { }
+internal struct km { }
+internal struct kn { }
+internal struct ku { }
+internal struct kv { }
+internal struct lc { }
+internal struct lh { }
+[StructLayout(LayoutKind.Sequential, Size = 296)] internal struct lm { }
+internal struct lr { internal struct lu { } internal struct lv { } }
+[StructLayout(LayoutKind.Sequential, Size = 48)] internal struct lw { }
+[StructLayout(LayoutKind.Sequential, Size = 712)] internal struct lx { }
+[StructLayout(LayoutKind.Sequential, Size = 2600)] internal struct ly { }
+[StructLayout(LayoutKind.Sequential, Size = 10)] internal struct lz { }
+internal struct md { }
+internal struct me { }
+internal struct mh { }
+internal struct mi { }
+internal struct mj { }
+internal struct mk { }
+internal struct ml { }
+[StructLayout(LayoutKind.Sequential, Size = 864)] internal struct mm { }
+internal struct mn { }
+[StructLayout(LayoutKind.Sequential, Size = 2660)] internal struct mo { }
+internal struct mp { }
+[StructLayout(LayoutKind.Sequential, Size = 36)] internal struct mq { internal struct mr { } }
+internal struct ms { }
+internal struct mv { }
+internal struct mw { }
+internal struct mz { }
+internal struct na { }
+internal struct nd { }
+internal struct ne { }
+internal struct nh { }
+internal struct ni { }
+internal struct nl { }
+internal struct nm { }
+internal struct np { }
+internal struct nq { }
+internal struct nr { }
+internal struct nt { }
+internal struct nu { }
+internal struct nv { }
+internal struct oa { }
+internal struct of { internal struct og { } }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pa { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pb { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pg { }
+[StructLayout(LayoutKind.Sequential, Size = 32)] internal struct ph { }
+internal struct pi { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct pj { }
+internal struct pk { }
+internal struct pl { }
+internal struct pm { }
+internal struct pq { }
+internal struct pr { }
+internal struct pu { }
+internal struct pv { }
+internal struct px { }
+internal struct py { }
+internal struct pz { }
+internal struct qb { }
+internal struct qd { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct qh { }
+[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct qi { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct qj { }
+internal struct ql { }
+internal struct qm { }
+internal struct qr { }
+internal struct qv { }
+internal struct qx { }
+[StructLayout(LayoutKind.Sequential, Size = 412)] internal struct qz { }
+internal struct sg { }
+internal struct si { }
+internal struct sk { }
+internal struct sp { }
+internal struct sq { internal struct abn { } }
+internal struct st { }
+internal struct tc { }
+internal struct te { }
+internal struct tg { }
+internal struct ti { }
+internal struct tl { }
+internal struct tm { }
+internal struct tq { }
+[StructLayout(LayoutKind.Sequential, Size = 92)] internal struct tu { }
+internal struct uc { internal struct ud { } }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct uz { }
+internal struct yn { internal struct yo { } }
+internal struct zj { }
+internal struct zo { }
+internal struct zp { internal struct zq { } }
+internal struct zr { }
+
+[StructLayout(LayoutKind.Sequential, Size = 8)] public struct ad { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] public struct cy { }
+
+internal enum PinEvent { }
+internal enum PropertyQuery { }
+internal enum cx { }
+internal enum iw { None, TwoField, Alternately }
+internal enum ix { }
+internal enum iy { INTERLACED = 1 }
+internal enum lf { }
+internal enum ll { }
+internal enum sc { }

@@ -1,0 +1,11 @@
+using System;
+
+namespace melvimex
+{
+	public class DShowTimeoutException : Exception
+	{
+		public DShowTimeoutException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,121 @@
+// Stand-in for the DirectShow base classes (CBaseFilter, CBaseRenderer, CBasePin, the sample
+// queue and allocator bases) and for the filter-graph setup that the host program builds on
+// them. No DirectShow runs on these machines: the base destructors release nothing the code
+// shows them owning, the base calls succeed, and graph setup is a plain stand-in: the DXVA setup
+// fails (there is no DXVA device), the CPU setup succeeds for a known source kind.
+internal partial class Module1
+{
+	internal static unsafe void crh(dw* renderer)
+	{
+	}
+
+	internal static unsafe int crb(dw* renderer)
+	{
+		return 0;
+	}
+
+	internal static unsafe int csw(dw* renderer)
+	{
+		return 0;
+	}
+
+	internal static unsafe int csv(dw* renderer)
+	{
+		return 0;
+	}
+
+	internal static unsafe int crh(dw* renderer, long time)
+	{
+		return 0;
+	}
+
+	internal static unsafe void DestroyTransportFilterBase(TransportFilterBase* filter)
+	{
+	}
+
+	internal static unsafe void DestroyFilterBase(FilterBase* filter)
+	{
+	}
+
+	internal static unsafe int StopFilterBase(FilterBase* filter)
+	{
+		return 0;
+	}
+
+	internal static unsafe void DestroyStreamSinkBase(StreamSinkBase* sink)
+	{
+	}
+
+	internal static unsafe int DestroyPinBase(PinBase* pin)
+	{
+		return 0;
+	}
+
+	/// <summary>Keeps the connection at the pin's 152; E_POINTER for none.</summary>
+	internal static unsafe int ConnectPinBase(PinBase* pin, PinConnection* connection)
+	{
+		if (connection == null)
+		{
+			return -2147467261;
+		}
+		*(int*)((byte*)pin + 152) = (int)connection;
+		return 0;
+	}
+
+	internal static unsafe void DestroySampleQueueBase(SampleQueueBase* queue)
+	{
+	}
+
+	/// <summary>GetInterface: hands out the interface; E_POINTER for no result slot.</summary>
+	internal static unsafe int QueryBaseInterface(UnknownBase* unknown, UnknownInterface** result)
+	{
+		if (result == null)
+		{
+			return -2147467261;
+		}
+		*result = (UnknownInterface*)unknown;
+		return 0;
+	}
+
+	internal static unsafe void DestroyAllocator(OutputPin.Allocator* allocator)
+	{
+	}
+
+	internal static unsafe void crh(kv* h)
+	{
+	}
+
+	internal static unsafe void crh(io* h)
+	{
+	}
+
+	internal static unsafe void crh(du* h)
+	{
+	}
+
+	internal static unsafe void crd(il* h)
+	{
+	}
+
+	/// <summary>Connects two pins in the host's graph; there is no graph here.</summary>
+	internal static unsafe bool crh(hj* graph, ej* output, b* outputType, ej* input, b* inputType, bool direct)
+	{
+		return false;
+	}
+
+	/// <summary>DXVA graph setup: there is no DXVA device here.</summary>
+	internal static unsafe bool crh(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	{
+		videoType = default(melvimex.VideoStreamType);
+		audioType = default(melvimex.AudioStreamType);
+		return false;
+	}
+
+	/// <summary>CPU graph setup: succeeds for a known source kind with the default stream types.</summary>
+	internal static unsafe bool crh(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, bool c, bool e, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	{
+		videoType = default(melvimex.VideoStreamType);
+		audioType = default(melvimex.AudioStreamType);
+		return kind != 0;
+	}
+}

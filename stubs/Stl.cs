@@ -1,0 +1,328 @@
+// Stand-in for the MSVC standard library code the native library was built with: the
+// out_of_range and length_error throwers, std::string and std::wstring (the address of a
+// NUL-terminated copy on the program's heap at 0, its length at 4), std::_Med3, and the
+// vector insert, copy, destroy and buy helpers of the containers in the Module1 files.
+using System;
+
+internal partial class Module1
+{
+	private unsafe delegate bool PjOrder(pj* left, pj* right);
+
+	private unsafe delegate pj* PjRangeCopy(pj* destination);
+
+	/// <summary>std::out_of_range: a checked subscript or iterator failed. Never returns.</summary>
+	internal static void cri()
+	{
+		throw new ArgumentOutOfRangeException(null, "invalid vector subscript or iterator");
+	}
+
+	internal static void ThrowOutOfRange()
+	{
+		cri();
+	}
+
+	/// <summary>std::length_error: a vector would grow too long. Never returns.</summary>
+	internal static void ThrowLengthError()
+	{
+		throw new ArgumentException("vector too long");
+	}
+
+	internal static void csp()
+	{
+		ThrowLengthError();
+	}
+
+	internal static void csq()
+	{
+		ThrowLengthError();
+	}
+
+	/// <summary>Replaces the string's copy with count characters of charSize bytes from source.</summary>
+	private static unsafe void AssignString(void* text, void* source, int count, int charSize)
+	{
+		byte* copy = (byte*)AllocateOrThrow((ulong)(count + 1) * (ulong)charSize);
+		Buffer.MemoryCopy(source, copy, count * charSize, count * charSize);
+		for (int index = 0; index < charSize; index++)
+		{
+			copy[count * charSize + index] = 0;
+		}
+		crz(*(int*)text);
+		*(int*)text = (int)copy;
+		*((int*)text + 1) = count;
+	}
+
+	/// <summary>std::string::clear with its storage freed.</summary>
+	internal static unsafe void dbw(ad* text)
+	{
+		crz(*(int*)text);
+		*(int*)text = 0;
+		*((int*)text + 1) = 0;
+	}
+
+	/// <summary>std::string::assign(const char*).</summary>
+	internal static unsafe void crj(ad* text, sbyte* source)
+	{
+		int count = 0;
+		while (source[count] != 0)
+		{
+			count++;
+		}
+		AssignString(text, source, count, 1);
+	}
+
+	internal static unsafe void dar(cy* text)
+	{
+		dbw((ad*)text);
+	}
+
+	/// <summary>std::wstring::~wstring.</summary>
+	internal static unsafe void daq(cy* text)
+	{
+		dar(text);
+	}
+
+	/// <summary>std::wstring::assign(const wchar_t*).</summary>
+	internal static unsafe void cri(cy* text, char* source)
+	{
+		AssignString(text, source, (int)GetStringLength(source), 2);
+	}
+
+	private static readonly unsafe char* emptyText = (char*)AllocateOrThrow(2);
+
+	/// <summary>std::wstring::c_str: never null.</summary>
+	internal static unsafe char* dat(cy* text)
+	{
+		return *(int*)text == 0 ? emptyText : (char*)*(int*)text;
+	}
+
+	private static unsafe void Swap(pj* left, pj* right)
+	{
+		pj value = *left;
+		*left = *right;
+		*right = value;
+	}
+
+	/// <summary>std::_Med3: orders first, mid and last in place by pred.</summary>
+	private static unsafe void Med3(pj* first, pj* mid, pj* last, PjOrder pred)
+	{
+		if (pred(mid, first))
+		{
+			Swap(mid, first);
+		}
+		if (pred(last, mid))
+		{
+			Swap(last, mid);
+			if (pred(mid, first))
+			{
+				Swap(mid, first);
+			}
+		}
+	}
+
+	internal static unsafe void crh(pj* first, pj* mid, pj* last, qh pred)
+	{
+		Med3(first, mid, last, (left, right) => { qh order = pred; return crh(&order, left, right); });
+	}
+
+	internal static unsafe void crh(pj* first, pj* mid, pj* last, qi pred)
+	{
+		Med3(first, mid, last, (left, right) => { qi order = pred; return crh(&order, left, right); });
+	}
+
+	internal static unsafe void crh(pj* first, pj* mid, pj* last, qj pred)
+	{
+		Med3(first, mid, last, (left, right) => { qj order = pred; return crh(&order, left, right); });
+	}
+
+	internal static unsafe void crh(pj* first, pj* mid, pj* last, ql pred)
+	{
+		Med3(first, mid, last, crj);
+	}
+
+	internal static unsafe void crh(pj* first, pj* mid, pj* last, qm pred)
+	{
+		Med3(first, mid, last, (left, right) => crh(left) < crh(right));
+	}
+
+	/// <summary>The element at ring position position of the deque an iterator points into.</summary>
+	private static unsafe pj* DequeElement(pb* iterator, int position)
+	{
+		byte* deque = (byte*)*(int*)*(int*)iterator;
+		int block = position % *(int*)(deque + 20);
+		return (pj*)*(int*)(*(int*)(deque + 16) + block * 4);
+	}
+
+	/// <summary>
+	/// vector&lt;pj&gt;::_Insert of count elements before where: the tail moves up in place when
+	/// the capacity holds them, otherwise the elements move to new storage; copy writes the new
+	/// elements at the address it is given.
+	/// </summary>
+	private static unsafe void InsertRange(pl* vector, pg where, uint count, PjRangeCopy copy)
+	{
+		if (count == 0)
+		{
+			return;
+		}
+		pj* begin = (pj*)*(int*)((byte*)vector + 12);
+		pj* end = (pj*)*(int*)((byte*)vector + 16);
+		pj* position = (pj*)*(int*)((byte*)&where + 4);
+		uint size = (uint)(end - begin);
+		uint capacity = (uint)((pj*)*(int*)((byte*)vector + 20) - begin);
+		uint tail = (uint)(end - position) * 16;
+		if (size + count <= capacity)
+		{
+			crh(position + count, tail, position, tail);
+			copy(position);
+			*(int*)((byte*)vector + 16) = (int)(end + count);
+			return;
+		}
+		uint head = (uint)(position - begin) * 16;
+		crj(vector, Math.Max(size + count, capacity + capacity / 2));
+		pj* fresh = (pj*)*(int*)((byte*)vector + 12);
+		crh(fresh, head, begin, head);
+		pj* after = copy((pj*)((byte*)fresh + head));
+		crh(after, tail, position, tail);
+		*(int*)((byte*)vector + 16) = (int)(fresh + size + count);
+		crz(begin);
+	}
+
+	internal static unsafe void crh(pl* vector, pg where, pb first, pb last, me tag)
+	{
+		pb from = first, to = last;
+		int count = *(int*)((byte*)&to + 4) - *(int*)((byte*)&from + 4);
+		InsertRange(vector, where, (uint)count, destination => crh(first, last, destination, (pm*)((byte*)vector + 8)));
+	}
+
+	internal static unsafe void crh(pl* vector, pg where, pa first, pa last, me tag)
+	{
+		pa from = first, to = last;
+		uint count = (uint)((pj*)*(int*)((byte*)&to + 4) - (pj*)*(int*)((byte*)&from + 4));
+		InsertRange(vector, where, count, destination => crh(first, last, destination, (pm*)((byte*)vector + 8)));
+	}
+
+	/// <summary>std::_Uninitialized_copy from deque positions [first, last).</summary>
+	internal static unsafe pj* crh(pb first, pb last, pj* destination, pm* allocator)
+	{
+		for (int position = *(int*)((byte*)&first + 4); position != *(int*)((byte*)&last + 4); position++)
+		{
+			*destination++ = *DequeElement(&first, position);
+		}
+		return destination;
+	}
+
+	/// <summary>std::_Uninitialized_copy from vector elements [first, last).</summary>
+	internal static unsafe pj* crh(pa first, pa last, pj* destination, pm* allocator)
+	{
+		pj* from = (pj*)*(int*)((byte*)&first + 4);
+		uint bytes = (uint)((byte*)*(int*)((byte*)&last + 4) - (byte*)from);
+		crh(destination, bytes, from, bytes);
+		return (pj*)((byte*)destination + bytes);
+	}
+
+	internal static unsafe void ReverseRange(ByteVector* vector, byte* first, byte* last, RandomAccessTag tag)
+	{
+		ReverseBytes(vector, first, last);
+	}
+
+	/// <summary>vector&lt;mq.mr&gt;::clear: the storage stays.</summary>
+	internal static unsafe void crh(nt* vector)
+	{
+		*(int*)((byte*)vector + 16) = *(int*)((byte*)vector + 12);
+	}
+
+	/// <summary>std::copy of the bytes [first, last) to destination; the end of the copy.</summary>
+	private static unsafe int CopyBytes(long first, long last, long destination)
+	{
+		uint bytes = (uint)(last - first);
+		crh((void*)destination, bytes, (void*)first, bytes);
+		return (int)(destination + bytes);
+	}
+
+	internal static unsafe void crh(int first, mq.mr* last, int destination)
+	{
+		CopyBytes(first, (long)last, destination);
+	}
+
+	internal static unsafe int crh(nt* vector, mq.mr* first, int last, int destination)
+	{
+		return CopyBytes((long)first, last, destination);
+	}
+
+	internal static unsafe int crh(nt* vector, int first, int last, int destination)
+	{
+		return CopyBytes(first, last, destination);
+	}
+
+	internal static void crh(uint first, uint last, uint destination)
+	{
+		CopyBytes(first, last, destination);
+	}
+
+	internal static unsafe void crh(int first, byte* last, uint destination)
+	{
+		CopyBytes(first, (long)last, destination);
+	}
+
+	internal static unsafe int crh(uz* vector, byte* first, int last, int destination)
+	{
+		return CopyBytes((long)first, last, destination);
+	}
+
+	internal static unsafe int crh(uz* vector, int first, int last, int destination)
+	{
+		return CopyBytes(first, last, destination);
+	}
+
+	/// <summary>std::_Destroy_range over uz byte buffers: each frees its storage.</summary>
+	internal static unsafe void crh(uz* first, uz* last, aax* allocator, md tag)
+	{
+		for (; first != last; first++)
+		{
+			Tidy((ByteVector*)first);
+		}
+	}
+
+	internal static unsafe void crh(uint first, int last, aax* allocator, md tag)
+	{
+		crh((uz*)first, (uz*)last, allocator, tag);
+	}
+
+	/// <summary>std::_Destroy_range over mq records: each tidies its nt vector.</summary>
+	internal static unsafe void crh(mq* first, mq* last, nm* allocator, md tag)
+	{
+		for (; first != last; first++)
+		{
+			cri((nt*)first);
+		}
+	}
+
+	internal static unsafe void crh(uint first, int last, nm* allocator, md tag)
+	{
+		crh((mq*)first, (mq*)last, allocator, tag);
+	}
+
+	/// <summary>uz move assignment, done as the copy assignment.</summary>
+	internal static unsafe uz* dbt(uz* destination, uz* source)
+	{
+		return crh(destination, source);
+	}
+
+	/// <summary>uz::clear: the storage stays.</summary>
+	internal static unsafe void dbp(uz* vector)
+	{
+		*(int*)((byte*)vector + 16) = *(int*)((byte*)vector + 12);
+	}
+
+	/// <summary>uz::_Buy: the byte buffer has the same layout as ByteVector.</summary>
+	internal static unsafe bool cri(uz* vector, uint count)
+	{
+		return Allocate((ByteVector*)vector, count);
+	}
+
+	/// <summary>allocator&lt;uz&gt;::construct: an empty uz at p, then a copy of value.</summary>
+	internal static unsafe void crj(uz* p, uz* value)
+	{
+		*p = default(uz);
+		crh(p, value);
+	}
+}
