@@ -8,6 +8,18 @@ internal partial class Module1
 	/// <summary>memmove_s: copies count bytes, overlapping ranges included.</summary>
 	internal static unsafe void crh(void* destination, uint destinationSize, void* source, uint count)
 	{
+		byte* to = (byte*)destination;
+		byte* from = (byte*)source;
+		// Mono's Buffer.MemoryCopy copies forward, so a destination overlapping the source from
+		// above is copied from the end.
+		if (to > from && to < from + count && count <= destinationSize)
+		{
+			for (uint index = count; index-- > 0;)
+			{
+				to[index] = from[index];
+			}
+			return;
+		}
 		Buffer.MemoryCopy(source, destination, destinationSize, count);
 	}
 
