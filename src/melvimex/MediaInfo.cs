@@ -7,15 +7,7 @@ namespace melvimex
 		/// </summary>
 		public static int GetGCD(int a, int b)
 		{
-			a = System.Math.Abs(a);
-			b = System.Math.Abs(b);
-			while (b != 0)
-			{
-				int rest = a % b;
-				a = b;
-				b = rest;
-			}
-			return a;
+			return (int)global::Module1.crj((uint)System.Math.Abs(a), (uint)System.Math.Abs(b));
 		}
 	}
 }
