@@ -284,8 +284,8 @@ internal partial class Module1
 			{
 				SignalEvent(*(int*)((byte*)capture + 316L));
 			}
-			LeaveLock((CriticalSection*)((byte*)capture + 268L));
 		}
+		LeaveLock((CriticalSection*)((byte*)capture + 268L));
 	}
 
 	internal unsafe static int QueryProperty(AudioCapture* capture, PropertySet* properties, PropertyQuery query)

@@ -182,16 +182,19 @@ internal partial class Module1
 
 	/// <summary>
 	/// deque&lt;pj&gt;::clear: one 16-byte element a block, map at 16, map size 20, offset 24,
-	/// size 28; the blocks of the elements are freed.
+	/// size 28; every block of the map is freed, those that pop_front left behind too, and the
+	/// map is kept.
 	/// </summary>
 	internal static unsafe void dax(pi* h)
 	{
 		int* map = (int*)*(int*)((byte*)h + 16);
-		for (int index = 0; index < *(int*)((byte*)h + 28); index++)
+		for (int block = 0; block < *(int*)((byte*)h + 20); block++)
 		{
-			int block = (*(int*)((byte*)h + 24) + index) % *(int*)((byte*)h + 20);
-			crz(map[block]);
-			map[block] = 0;
+			if (map[block] != 0)
+			{
+				crz(map[block]);
+				map[block] = 0;
+			}
 		}
 		*(int*)((byte*)h + 24) = 0;
 		*(int*)((byte*)h + 28) = 0;
@@ -230,15 +233,6 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Hands a sample to the picture table at helper, which marks it pending in its flag at 0x6c
-	/// until the tracker resets it.
-	/// </summary>
-	internal static unsafe void crh(int helper, jl* n, long w, bool x, long t)
-	{
-		*((byte*)helper + 0x6c) = 1;
-	}
-
-	/// <summary>
 	/// The source kind: 1 when the first string names an existing file, 0 (no manual setup)
 	/// otherwise.
 	/// </summary>
@@ -249,7 +243,13 @@ internal partial class Module1
 
 	internal static unsafe int CheckBuffer(int buffer)
 	{
-		return FreeBlocks((HeapBlockList*)buffer);
+		int freed = FreeBlocks((HeapBlockList*)buffer);
+		if (freed != 0)
+		{
+			// The freed blocks leave the list empty.
+			*(int*)(buffer + 2000) = 0;
+		}
+		return freed;
 	}
 
 	internal static unsafe int ResetParser(PmtParser* parser)
@@ -295,11 +295,12 @@ internal partial class Module1
 
 	/// <summary>
 	/// One PAT section: the (transport stream id, version) entry from 12 is replaced for a known
-	/// id and appended for a new one; 0 for a section too short for its header.
+	/// id and appended for a new one; 0 for a section too short for its header or whose
+	/// section_length runs past length.
 	/// </summary>
 	internal static unsafe int ParseSection(PatParser* parser, byte* section, int length)
 	{
-		if (length < 8)
+		if (length < 8 || 3 + ((section[1] & 15) << 8 | section[2]) > length)
 		{
 			return 0;
 		}

@@ -103,6 +103,16 @@ internal partial class Module1
 		return false;
 	}
 
+	/// <summary>
+	/// Hands a sample to the DXVA decoder's picture table at helper (lm + 0x5c), a plain
+	/// stand-in: the sample and both times are ignored, and only the table's pending flag at
+	/// 0x6c is marked, which cri(lm*) clears.
+	/// </summary>
+	internal static unsafe void crh(int helper, jl* n, long w, bool x, long t)
+	{
+		*((byte*)helper + 0x6c) = 1;
+	}
+
 	/// <summary>DXVA graph setup: there is no DXVA device here.</summary>
 	internal static unsafe bool crh(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
 	{

@@ -112,4 +112,18 @@ public unsafe class AudioRingTests
 		Assert.Equal(100L, *(long*)(capture + 336));
 		Assert.Equal(new short[] { 1, 2, 3, 1, 2, 3, 4 }, new[] { buffer[0], buffer[1], buffer[2], buffer[3], buffer[4], buffer[5], buffer[6] });
 	}
+
+	[Fact]
+	public void WriteAudioWithNoBufferReleasesTheCaptureLock()
+	{
+		byte* capture = (byte*)Module1.cri(352);
+		Module1.WriteAudio((AudioCapture*)capture, new AudioPacket(48000, 2), 4, 100);
+		var other = new Thread(() =>
+		{
+			Module1.EnterLock((CriticalSection*)(capture + 268));
+			Module1.LeaveLock((CriticalSection*)(capture + 268));
+		}) { IsBackground = true };
+		other.Start();
+		Assert.True(other.Join(5000));
+	}
 }

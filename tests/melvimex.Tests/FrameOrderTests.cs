@@ -151,6 +151,25 @@ public unsafe class FrameOrderTests
 		Assert.Equal(new[] { 0, 2, 1, 1, 0, 0, 0, 0 }, seen);
 	}
 
+	// Destroying the table frees the block that pop_front left behind as well as the held one.
+	[Fact]
+	public void TableDestructorFreesEveryRingBlock()
+	{
+		byte* table = (byte*)Module1.cri(0x70);
+		int* ring = (int*)(table + 0x4c);
+		int* map = (int*)Module1.cri(16);
+		int[] blocks = { (int)Module1.cri(16), (int)Module1.cri(16) };
+		map[0] = blocks[0];
+		map[1] = blocks[1];
+		ring[4] = (int)map;
+		ring[5] = 4;
+		ring[7] = 2;
+		Module1.crj((pi*)ring);
+		Module1.cri((mh*)table);
+		foreach (int block in blocks)
+			Assert.Equal(0, Module1.FreeHeapBlock(Module1.GetProcessHeapHandle(), 0, block));
+	}
+
 	[Fact]
 	public void TrackerIsMadeForInterlacedDxvaAndTakesItsFieldMode()
 	{

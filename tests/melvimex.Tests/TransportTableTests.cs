@@ -71,6 +71,22 @@ public unsafe class TransportTableTests
 		Assert.Equal(1, Module1.ContainsPid(parser, 0x300));
 	}
 
+	// The refresh frees the list's heap blocks and leaves it empty, so a second refresh succeeds too.
+	[Fact]
+	public void PmtRefreshEmptiesTheBlockList()
+	{
+		PmtParser* parser = NewPmtParser();
+		int* list = *(int**)((byte*)parser + 12);
+		list[0] = (int)Module1.cri(8);
+		list[1] = (int)Module1.cri(8);
+		list[500] = 2;
+		Assert.Equal(1, Module1.Refresh(parser));
+		Assert.Equal(1, Module1.Refresh(parser));
+		Pmt(parser, 5, 3, true, 0, 0x100);
+		Assert.Equal(1, Pmt(parser, 5, 4, true, 0, 0x200));
+		Assert.Equal(1, Module1.ContainsPid(parser, 0x200));
+	}
+
 	// A short length makes a parse fail (0), so 1 shows the section was not parsed.
 	[Fact]
 	public void PatSectionIsParsedForUnknownIdOrNewVersion()
@@ -83,6 +99,10 @@ public unsafe class TransportTableTests
 		Assert.Equal(0, Module1.HandleSection(parser, Section(1, 3, true, 0), 6));
 		Assert.Equal(1, Module1.HandleSection(parser, Section(1, 3, true, 0), 16));
 		Assert.Equal(new[] { 1, 1, 3 }, new[] { p[2], p[3], p[4] });
+		Assert.Equal(0, Module1.HandleSection(parser, Section(1, 4, true, 0), 10));
+		Assert.Equal(3, p[4]);
+		Assert.Equal(1, Module1.HandleSection(parser, Section(1, 4, true, 0), 16));
+		Assert.Equal(4, p[4]);
 	}
 
 	[Fact]
