@@ -190,11 +190,8 @@ internal partial class Module1
 		int* map = (int*)*(int*)((byte*)h + 16);
 		for (int block = 0; block < *(int*)((byte*)h + 20); block++)
 		{
-			if (map[block] != 0)
-			{
-				crz(map[block]);
-				map[block] = 0;
-			}
+			crz(map[block]);
+			map[block] = 0;
 		}
 		*(int*)((byte*)h + 24) = 0;
 		*(int*)((byte*)h + 28) = 0;
