@@ -482,13 +482,13 @@ unsafe internal partial class Module1 {
     }
     /// <summary>
     /// Scans for a three-byte start code 00 00 01, reading four bytes at a time and masking to the
-    /// low three; the result points just past the start code. The scan stops three bytes before the
+    /// low three; the result points just past the start code. The scan stops four bytes before the
     /// end pointer at offset 266740, so a start code in the last three bytes is never reported.
     /// Returns null when nothing is found or when the start is already past that limit.
     /// </summary>
     internal static unsafe byte* crh(lr* h, byte* n) {
       byte* w = n;
-      uint x = (uint)(*(int*)((nint)h + 266740) - 3);
+      uint x = (uint)(*(int*)((nint)h + 266740) - 4);
       if (!((nuint)(nint)n > x)) {
         do {
           // The mask keeps the first three bytes of a little-endian read; 65536 is 0x010000, the
