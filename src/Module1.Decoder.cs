@@ -49,12 +49,12 @@ using melvimex;
         /// <summary>
         /// Allocates the 12-byte holder: the copied string at +0, a count of 0 at +4 and a count of
         /// 1 at +8. A failed copy of a non-null string or a failed allocation raises the error code
-        /// passed to crh. The finally block frees the holder only if an exception skipped both
+        /// passed to ComIssueError. The finally block frees the holder only if an exception skipped both
         /// branches.
         /// </summary>
         internal static unsafe dz* crh(dz* h, char* n)
         {
-            dz.ea* str = (dz.ea*) cri(12u);
+            dz.ea* str = (dz.ea*) AllocateMemory(12u);
             var flag = false;
             dz.ea* eaPtr2;
             try
@@ -63,11 +63,11 @@ using melvimex;
                 {
                     *((int*) ((byte*) str + 4)) = 0;
                     *((int*) ((byte*) str + 8)) = 1;
-                    char* chPtr = cra(n);
+                    char* chPtr = SysAllocString(n);
                     *((int*) str) = (int) chPtr;
                     if ((chPtr == null) && (n != null))
                     {
-                        crh(-2147024882);
+                        ComIssueError(-2147024882);
                     }
                     eaPtr2 = str;
                     flag = true;
@@ -82,13 +82,13 @@ using melvimex;
             {
                 if (!flag)
                 {
-                    crz(str);
+                    FreeMemory(str);
                 }
             }
             *((int*) h) = (int) eaPtr2;
             if (eaPtr2 == null)
             {
-                crh(-2147024882);
+                ComIssueError(-2147024882);
             }
             return h;
         }
@@ -109,7 +109,7 @@ using melvimex;
         /// </summary>
         internal static unsafe uint crh(dz.ea* h)
         {
-            var num = (uint) crh((int*) ((byte*) h + 8));
+            var num = (uint) InterlockedDecrement((int*) ((byte*) h + 8));
             if ((num != 0) || (h == null))
             {
                 return num;
@@ -117,14 +117,14 @@ using melvimex;
             var hHandle = (uint) (*((int*) h));
             if (hHandle != 0)
             {
-                crh(hHandle);
+                SysFreeString(hHandle);
             }
             var num3 = (uint) (*((int*) ((byte*) h + 4)));
             if (num3 != 0)
             {
-                csa(num3);
+                FreeArray(num3);
             }
-            crz(h);
+            FreeMemory(h);
             return num;
         }
 
@@ -176,7 +176,7 @@ using melvimex;
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool crh(hj* h, ej* n, b* w, ej* x, b* y)
         {
-            return crh(h, n, w, x, y, true);
+            return ConnectPins(h, n, w, x, y, true);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -199,7 +199,7 @@ using melvimex;
             switch ((*((int*) h) - 1))
             {
                 case 0:
-                    return ("CreateFilterResult.LoadLibraryError: " + new string(dat((cy*) ((byte*) h + 8))));
+                    return ("CreateFilterResult.LoadLibraryError: " + new string(GetCString((cy*) ((byte*) h + 8))));
 
                 case 1:
                     return "CreateFilterResult.GetProcAddressError";
@@ -225,7 +225,7 @@ using melvimex;
         {
             if (0 != *(((byte*) h)))
             {
-                crd();
+                CoUninitialize();
             }
         }
 
@@ -253,7 +253,7 @@ using melvimex;
 
         internal static unsafe void crh(dl* h)
         {
-            crh((ip*) h);
+            DeleteCriticalSection((CriticalSection*) h);
         }
 
         internal static unsafe void cri(dp* h)
@@ -263,7 +263,7 @@ using melvimex;
 
         internal static unsafe void crh(lc* h)
         {
-            cqz(*((int*) h));
+            CloseHolderHandle(*((int*) h));
         }
 
         internal static unsafe int crh(jv* h, ej* n)
@@ -320,7 +320,7 @@ using melvimex;
                         }
                         if (available)
                         {
-                            add = crh(h, n, w, x, num, @if, on, @do, out @or, out rt);
+                            add = SetupDxvaGraph(h, n, w, x, num, @if, on, @do, out @or, out rt);
                             if (add)
                             {
                                 Debug.Print("DXVA manual filter setup");
@@ -334,7 +334,7 @@ using melvimex;
                     }
                     if (useCpu)
                     {
-                        add = crh(h, n, w, x, num, @if, @in, @do, @is, on, out @or, out rt);
+                        add = SetupCpuGraph(h, n, w, x, num, @if, @in, @do, @is, on, out @or, out rt);
                         if (add)
                         {
                             Debug.Print("CPU manual filter setup");
@@ -418,7 +418,7 @@ using melvimex;
             cri(h);
             if ((n & 1) != 0)
             {
-                crz(h);
+                FreeMemory(h);
             }
             return h;
         }
@@ -453,14 +453,14 @@ using melvimex;
 
         /// <summary>
         /// Checked element access: the index must be below (end - begin) / element size, otherwise
-        /// cri() handles the out-of-range case. These accessors use 4-, 48-, 10-, 864- and
+        /// ThrowOutOfRange() handles the out-of-range case. These accessors use 4-, 48-, 10-, 864- and
         /// 2660-byte elements.
         /// </summary>
         internal static unsafe jl** crh(mi* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) >> 2)))
             {
-                cri();
+                ThrowOutOfRange();
             }
             return (jl**) ((int) (n * 4) + *((int*) ((byte*) h + 12)));
         }
@@ -469,7 +469,7 @@ using melvimex;
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0x30)))
             {
-                cri();
+                ThrowOutOfRange();
             }
             return (lw*) ((int) (n * 0x30) + *((int*) ((byte*) h + 12)));
         }
@@ -478,7 +478,7 @@ using melvimex;
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 10)))
             {
-                cri();
+                ThrowOutOfRange();
             }
             return (lz*) ((int) (n * 10) + *((int*) ((byte*) h + 12)));
         }
@@ -487,7 +487,7 @@ using melvimex;
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0x360)))
             {
-                cri();
+                ThrowOutOfRange();
             }
             return (mm*) ((int) (n * 0x360) + *((int*) ((byte*) h + 12)));
         }
@@ -496,39 +496,39 @@ using melvimex;
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0xa64)))
             {
-                cri();
+                ThrowOutOfRange();
             }
             return (mo*) ((int) (n * 0xa64) + *((int*) ((byte*) h + 12)));
         }
 
         internal static unsafe void crh(mv* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(mz* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(nd* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(nh* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(nl* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(np* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crj(mp* h)
@@ -539,8 +539,8 @@ using melvimex;
                 md md;
                 md md2;
                 md2 = md = new md();
-                crh(hHandle, *((int*) ((byte*) h + 0x10)), (nm*) ((byte*) h + 8), md2);
-                crz((void*) *((int*) ((byte*) h + 12)));
+                DestroyRange(hHandle, *((int*) ((byte*) h + 0x10)), (nm*) ((byte*) h + 8), md2);
+                FreeMemory((void*) *((int*) ((byte*) h + 12)));
             }
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -549,7 +549,7 @@ using melvimex;
 
         internal static unsafe void crh(ms* h, jl** n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         /// <summary>
@@ -561,7 +561,7 @@ using melvimex;
             *((int*) n) = 0;
             if (!(((uint) lw) <= (uint) *((int*) ((byte*) h + 0x10))))
             {
-                cri();
+                ThrowOutOfRange();
             }
             *((int*) n) = *((int*) h);
             *((int*) ((byte*) n + 4)) = lw;
@@ -577,7 +577,7 @@ using melvimex;
             *((int*) n) = 0;
             if (!(((uint) *((int*) ((byte*) h + 12))) <= (uint) lw))
             {
-                cri();
+                ThrowOutOfRange();
             }
             *((int*) n) = *((int*) h);
             *((int*) ((byte*) n + 4)) = lw;
@@ -586,7 +586,7 @@ using melvimex;
 
         internal static unsafe void crh(mw* h, lw* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe nr* crj(mk* h, nr* n)
@@ -595,7 +595,7 @@ using melvimex;
             *((int*) n) = 0;
             if (!(((uint) lz) <= (uint) *((int*) ((byte*) h + 0x10))))
             {
-                cri();
+                ThrowOutOfRange();
             }
             *((int*) n) = *((int*) h);
             *((int*) ((byte*) n + 4)) = lz;
@@ -608,7 +608,7 @@ using melvimex;
             *((int*) n) = 0;
             if (!(((uint) *((int*) ((byte*) h + 12))) <= (uint) lz))
             {
-                cri();
+                ThrowOutOfRange();
             }
             *((int*) n) = *((int*) h);
             *((int*) ((byte*) n + 4)) = lz;
@@ -617,17 +617,17 @@ using melvimex;
 
         internal static unsafe void crh(na* h, lz* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe void crh(ne* h, mm* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe void crh(ni* h, mo* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe void crh(mp* h, mq* n, mq* w)
@@ -635,12 +635,12 @@ using melvimex;
             md md;
             md md2;
             md2 = md = new md();
-            crh(n, w, (nm*) ((byte*) h + 8), md2);
+            DestroyRange(n, w, (nm*) ((byte*) h + 8), md2);
         }
 
         internal static unsafe void crh(nm* h, mq* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         /// <summary>
@@ -675,7 +675,7 @@ using melvimex;
             var num2 = (byte*) x + num;
             if (ptr > 0)
             {
-                crh((void*) x, (uint) num, (void*) n, (uint) num);
+                MoveMemory((void*) x, (uint) num, (void*) n, (uint) num);
             }
             return (jl**) num2;
         }
@@ -690,14 +690,14 @@ using melvimex;
             var ptr2 = (jl**) ((byte*) w - num);
             if (ptr > 0)
             {
-                crh((void*) ptr2, (uint) num, (void*) h, (uint) num);
+                MoveMemory((void*) ptr2, (uint) num, (void*) h, (uint) num);
             }
             return ptr2;
         }
 
         internal static unsafe void crh(nu* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void cri(nt* h)
@@ -705,7 +705,7 @@ using melvimex;
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
             {
-                crz((void*) hHandle);
+                FreeMemory((void*) hHandle);
             }
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -714,7 +714,7 @@ using melvimex;
 
         internal static unsafe void crh(nv* h, mq.mr* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         /// <summary>
@@ -729,7 +729,7 @@ using melvimex;
             }
             if (iy.INTERLACED == crj(h, n))
             {
-                var ptr = (lm*) cri(0x128u);
+                var ptr = (lm*) AllocateMemory(0x128u);
                 var flag = false;
                 lm* lmPtr2;
                 try
@@ -749,7 +749,7 @@ using melvimex;
                 {
                     if (!flag)
                     {
-                        crz(ptr);
+                        FreeMemory(ptr);
                     }
                 }
                 return (iz*) lmPtr2;
@@ -867,17 +867,17 @@ using melvimex;
 
         internal static unsafe void crh(pq* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(pu* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe void crh(pv* h)
         {
-            crz((void*) *((int*) h));
+            FreeMemory((void*) *((int*) h));
         }
 
         internal static unsafe int* crh(pk* h, int* n, uint w, int* x)
@@ -903,7 +903,7 @@ using melvimex;
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
             {
-                crz((void*) hHandle);
+                FreeMemory((void*) hHandle);
             }
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -912,12 +912,12 @@ using melvimex;
 
         internal static unsafe void crh(pm* h, pj* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe void crh(pr* h, int* n, uint w)
         {
-            crz(n);
+            FreeMemory(n);
         }
 
         internal static unsafe pj** crh(pj** h, pj** n, pj** w, px* x)
@@ -927,7 +927,7 @@ using melvimex;
             var num2 = (byte*) w + num;
             if (ptr > 0)
             {
-                crh((void*) w, (uint) num, (void*) h, (uint) num);
+                MoveMemory((void*) w, (uint) num, (void*) h, (uint) num);
             }
             return (pj**) num2;
         }
@@ -939,7 +939,7 @@ using melvimex;
             var num2 = (byte*) x + num;
             if (ptr > 0)
             {
-                crh((void*) x, (uint) num, (void*) n, (uint) num);
+                MoveMemory((void*) x, (uint) num, (void*) n, (uint) num);
             }
             return (int*) num2;
         }
@@ -951,7 +951,7 @@ using melvimex;
             var ptr2 = (int*) ((byte*) w - num);
             if (ptr > 0)
             {
-                crh((void*) ptr2, (uint) num, (void*) h, (uint) num);
+                MoveMemory((void*) ptr2, (uint) num, (void*) h, (uint) num);
             }
             return ptr2;
         }
@@ -962,7 +962,7 @@ using melvimex;
             *((int*) n) = 0;
             if (!(((uint) pj) <= (uint) *((int*) ((byte*) h + 0x10))))
             {
-                cri();
+                ThrowOutOfRange();
             }
             *((int*) n) = *((int*) h);
             *((int*) ((byte*) n + 4)) = pj;
@@ -971,7 +971,7 @@ using melvimex;
 
         /// <summary>
         /// Resets begin, end and capacity, then allocates n 16-byte elements; n above 0xfffffff
-        /// would overflow the byte size and goes to csp(). The end starts equal to begin, so the
+        /// would overflow the byte size and goes to ThrowLengthError(). The end starts equal to begin, so the
         /// container is empty with capacity n.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
@@ -986,7 +986,7 @@ using melvimex;
             }
             if (0xfffffff < n)
             {
-                csp();
+                ThrowLengthError();
             }
             var ptr = (pj*) crh((pm*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;
@@ -1000,7 +1000,7 @@ using melvimex;
             me me;
             me me2;
             me2 = me = new me();
-            crh(h, n, w, x, me2);
+            Insert(h, n, w, x, me2);
         }
 
         /// <summary>
@@ -1021,7 +1021,7 @@ using melvimex;
 
         internal static unsafe pj* crh(pl* h, pa n, pa w, pj* x)
         {
-            return crh(n, w, x, (pm*) ((byte*) h + 8));
+            return UninitializedCopy(n, w, x, (pm*) ((byte*) h + 8));
         }
 
         internal static unsafe void crh(mq* h, mh* n)
@@ -1052,7 +1052,7 @@ using melvimex;
                     // element range.
                     if (((uint) num) >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) >> 3)))
                     {
-                        cri();
+                        ThrowOutOfRange();
                     }
                     mrPtr = (mq.mr*) ((num * 8) + *((int*) ((byte*) h + 12)));
                     // Only entries whose first word is 1 are forwarded, with their offset turned
@@ -1082,7 +1082,7 @@ using melvimex;
             }
             if (0x1fffffff < n)
             {
-                csq();
+                ThrowLengthError();
             }
             var ptr = (mq.mr*) crh((nv*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;

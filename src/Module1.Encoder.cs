@@ -27,7 +27,7 @@ internal partial class Module1
 	{
 		// True only when the handle at offset 324 is signalled within n milliseconds
 		// (WaitForSingleObject gives 0).
-		return (byte)(0u == crj(*(int*)((IntPtr)h + 324), n) ? 1 : 0) != 0;
+		return (byte)(0u == WaitForSingleObject(*(int*)((IntPtr)h + 324), n) ? 1 : 0) != 0;
 	}
 
 	internal static unsafe sc crh(sq* h, tu* n)
@@ -52,14 +52,14 @@ internal partial class Module1
 
 	internal static unsafe void crh(zo* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe zo* crh(zo* h, zj* n)
 	{
 		// Allocates a 4-byte cell that stores the address of h and is linked back into h's first
 		// word. If the allocation returns null, h's first word becomes null.
-		void* w = cri(4u);
+		void* w = AllocateMemory(4u);
 		aa* x;
 		aa* y = (aa*)w;
 		bool done = false;
@@ -92,7 +92,7 @@ internal partial class Module1
 
 	internal static unsafe void crh(zr* h, zp.zq* n, uint w)
 	{
-		crz(n);
+		FreeMemory(n);
 	}
 
 	internal static unsafe sc crh(sg* h, tm* n)
@@ -116,40 +116,40 @@ internal partial class Module1
 		if (result != 0)
 		{
 			*(sbyte*)((IntPtr)h + 548) = 1;
-			crj((int)result, uint.MaxValue);
-			crd(*(int*)((IntPtr)h + 544));
+			WaitForSingleObject((int)result, uint.MaxValue);
+			CloseHandle(*(int*)((IntPtr)h + 544));
 			*(sbyte*)((IntPtr)h + 548) = 0;
 			*(int*)((IntPtr)h + 544) = 0;
 		}
-		crj((ip*)n);
+		EnterCriticalSection((CriticalSection*)n);
 		crh(h);
-		cri((ip*)n);
+		LeaveCriticalSection((CriticalSection*)n);
 		return (sc)0;
 	}
 
 	internal static unsafe void crh(aam* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe void crh(aas* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe void crh(aaw* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe void crh(aba* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe aam* crh(aam* h, aah* n)
 	{
-		void* w = cri(4u);
+		void* w = AllocateMemory(4u);
 		aa* x;
 		aa* y = (aa*)w;
 		bool done = false;
@@ -180,12 +180,12 @@ internal partial class Module1
 
 	internal static unsafe void crh(abf* h, abb.abc* n, uint w)
 	{
-		crz(n);
+		FreeMemory(n);
 	}
 
 	internal static unsafe aas* crh(aas* h, aan* n)
 	{
-		void* w = cri(4u);
+		void* w = AllocateMemory(4u);
 		aa* x;
 		aa* y = (aa*)w;
 		bool done = false;
@@ -216,7 +216,7 @@ internal partial class Module1
 
 	internal static unsafe void crh(abg* h, abd.abe* n, uint w)
 	{
-		crz(n);
+		FreeMemory(n);
 	}
 
 	internal static unsafe void crh(aag* h)
@@ -229,8 +229,8 @@ internal partial class Module1
 			// Releases the elements from offset 12 to offset 16 before the block itself.
 			// Afterwards all three pointers (begin, end, capacity at 20) are zeroed, so a second
 			// call does nothing.
-			crh(num, *(int*)((IntPtr)h + 16), (aax*)((IntPtr)h + 8), dummy2);
-			crz(*(int*)((IntPtr)h + 12));
+			DestroyRange(num, *(int*)((IntPtr)h + 16), (aax*)((IntPtr)h + 8), dummy2);
+			FreeMemory(*(int*)((IntPtr)h + 12));
 		}
 		*(int*)((IntPtr)h + 12) = 0;
 		*(int*)((IntPtr)h + 16) = 0;
@@ -239,19 +239,19 @@ internal partial class Module1
 
 	internal static unsafe void crh(aat* h, aaf** n, uint w)
 	{
-		crz(n);
+		FreeMemory(n);
 	}
 
 	internal static unsafe void crh(aag* h, uz* n, uz* w)
 	{
 		md dummy = default(md);
 		md dummy2 = dummy;
-		crh(n, w, (aax*)((IntPtr)h + 8), dummy2);
+		DestroyRange(n, w, (aax*)((IntPtr)h + 8), dummy2);
 	}
 
 	internal static unsafe void crh(aax* h, uz* n, uint w)
 	{
-		crz(n);
+		FreeMemory(n);
 	}
 
 	internal static unsafe aaf** crh(aae* h, aaf** n, uint w, aaf** x)
@@ -282,7 +282,7 @@ internal partial class Module1
 		IntPtr result = (IntPtr)x + num2;
 		if (num > 0)
 		{
-			crh(x, (uint)num2, n, (uint)num2);
+			MoveMemory(x, (uint)num2, n, (uint)num2);
 		}
 		return (aaf**)result;
 	}
@@ -296,7 +296,7 @@ internal partial class Module1
 		aaf** result = (aaf**)((IntPtr)w - num2);
 		if (num > 0)
 		{
-			crh(result, (uint)num2, h, (uint)num2);
+			MoveMemory(result, (uint)num2, h, (uint)num2);
 		}
 		return result;
 	}
@@ -332,7 +332,7 @@ internal partial class Module1
 				// Walks backwards from the end so that a copy into an overlapping higher
 				// destination does not overwrite source elements before they are read.
 				ptr = (uz*)((IntPtr)ptr - 24);
-				dbt((uz*)((long)ptr2 + (long)ptr), ptr);
+				MoveAssign((uz*)((long)ptr2 + (long)ptr), ptr);
 			}
 			while ((nint)ptr != (nint)h);
 		}
@@ -348,7 +348,7 @@ internal partial class Module1
 		{
 			if (n != null)
 			{
-				crj(n, w);
+				Construct(n, w);
 				flag = true;
 			}
 			else
@@ -377,7 +377,7 @@ internal partial class Module1
 			uint num3 = (uint)(num - num2);
 			if (num3 == 0)
 			{
-				dbp(h);
+				Clear(h);
 			}
 			else
 			{
@@ -385,7 +385,7 @@ internal partial class Module1
 				uint num5 = (uint)(*(int*)((IntPtr)h + 12));
 				if (num3 <= num4 - num5)
 				{
-					crh((uint)num2, (uint)num, num5);
+					Copy((uint)num2, (uint)num, num5);
 					*(int*)((IntPtr)h + 16) = *(int*)((IntPtr)h + 12) - *(int*)((IntPtr)n + 12) + *(int*)((IntPtr)n + 16);
 				}
 				else
@@ -405,8 +405,8 @@ internal partial class Module1
 					{
 						int num7 = *(int*)((IntPtr)n + 12);
 						byte* ptr = (byte*)(num7 - (int)num5 + (int)num4);
-						crh(num7, ptr, num5);
-						*(int*)((IntPtr)h + 16) = crh(h, ptr, *(int*)((IntPtr)n + 16), *(int*)((IntPtr)h + 16));
+						Copy(num7, ptr, num5);
+						*(int*)((IntPtr)h + 16) = Copy(h, ptr, *(int*)((IntPtr)n + 16), *(int*)((IntPtr)h + 16));
 					}
 					else
 					{
@@ -414,12 +414,12 @@ internal partial class Module1
 						// fails the target holds no data.
 						if (num5 != 0)
 						{
-							crz(num5);
+							FreeMemory(num5);
 						}
 						uint num8 = (uint)(*(int*)((IntPtr)n + 16) - *(int*)((IntPtr)n + 12));
-						if (cri(h, num8))
+						if (Allocate(h, num8))
 						{
-							*(int*)((IntPtr)h + 16) = crh(h, *(int*)((IntPtr)n + 12), *(int*)((IntPtr)n + 16), *(int*)((IntPtr)h + 12));
+							*(int*)((IntPtr)h + 16) = Copy(h, *(int*)((IntPtr)n + 12), *(int*)((IntPtr)n + 16), *(int*)((IntPtr)h + 12));
 						}
 					}
 				}
@@ -434,7 +434,7 @@ internal partial class Module1
 		IntPtr result = (IntPtr)x + (int)num;
 		if (num > 0)
 		{
-			crh(x, num, n, num);
+			MoveMemory(x, num, n, num);
 		}
 		return (byte*)result;
 	}
@@ -444,7 +444,7 @@ internal partial class Module1
 		uint num = (uint)(*(int*)h);
 		if (num != 0)
 		{
-			csa(num);
+			FreeArray(num);
 		}
 		*(int*)h = 0;
 	}
@@ -756,7 +756,7 @@ internal partial class Module1
 
 	internal static unsafe void crh(sk* h)
 	{
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 	}
 
 	internal static unsafe void cri(st* h)
@@ -957,14 +957,14 @@ internal partial class Module1
 		}
 		if (*(int*)((IntPtr)h + 200) == 0)
 		{
-			aci* ptr = (aci*)cri(40u);
+			aci* ptr = (aci*)AllocateMemory(40u);
 			aci* ptr2;
 			bool flag = false;
 			try
 			{
 				if (ptr != null)
 				{
-					ptr2 = crj(ptr);
+					ptr2 = Construct(ptr);
 					flag = true;
 				}
 				else
@@ -977,7 +977,7 @@ internal partial class Module1
 			{
 				if (!flag)
 				{
-					crz(ptr);
+					FreeMemory(ptr);
 				}
 			}
 			*(int*)((IntPtr)h + 200) = (int)ptr2;
@@ -1034,7 +1034,7 @@ internal partial class Module1
 			// the three routines below check before they accept the buffer.
 			if (0 != (ushort)(w & 0x40))
 			{
-				byte* ptr = (byte*)crh(n + 32, 1u);
+				byte* ptr = (byte*)AllocateZeroed(n + 32, 1u);
 				if (ptr != null)
 				{
 					*(int*)ptr = 1179014466;
@@ -1083,7 +1083,7 @@ internal partial class Module1
 		{
 			return (sc)(-6);
 		}
-		crh(n);
+		FreeMemory(n);
 		return (sc)0;
 	}
 }

@@ -262,7 +262,7 @@ internal partial class Module1
 	{
 		// Holds the capture lock while the buffer, the fill count and the first timestamp are
 		// changed together.
-		EnterLock((CriticalSection*)((byte*)capture + 268L));
+		EnterCriticalSection((CriticalSection*)((byte*)capture + 268L));
 		uint buffer = (uint)*(int*)((byte*)capture + 324L);
 		if (buffer != 0U)
 		{
@@ -282,10 +282,10 @@ internal partial class Module1
 			// written reaches sampleCount.
 			if (sampleCount <= written)
 			{
-				SignalEvent(*(int*)((byte*)capture + 316L));
+				SetEvent(*(int*)((byte*)capture + 316L));
 			}
 		}
-		LeaveLock((CriticalSection*)((byte*)capture + 268L));
+		LeaveCriticalSection((CriticalSection*)((byte*)capture + 268L));
 	}
 
 	internal unsafe static int QueryProperty(AudioCapture* capture, PropertySet* properties, PropertyQuery query)
@@ -301,15 +301,15 @@ internal partial class Module1
 
 	internal unsafe static void CloseCaptureHandle(VideoCapture* capture)
 	{
-		if (0 == IsInvalidHandle(*(int*)((byte*)capture + 320L)))
+		if (0 == ReleaseMutex(*(int*)((byte*)capture + 320L)))
 		{
 			// A failed close is only logged. The slot is reset either way so the handle is not
 			// closed twice.
-			if (0 == CloseNativeHandle(*(int*)((byte*)capture + 320L)))
+			if (0 == CloseHandle(*(int*)((byte*)capture + 320L)))
 			{
 				melvimex.Debug.Print("close handle failed");
 			}
-			*(int*)((byte*)capture + 320L) = MakeHandle(0, 0, 0);
+			*(int*)((byte*)capture + 320L) = CreateMutex(0, 0, 0);
 		}
 	}
 
@@ -1271,7 +1271,7 @@ internal partial class Module1
 	internal unsafe static uint Release(SinkClock* clock)
 	{
 		// The returned count is the one after decrementing.
-		return (uint)DecrementReference((int*)((byte*)clock + 32L));
+		return (uint)InterlockedDecrement((int*)((byte*)clock + 32L));
 	}
 
 	[DebuggerStepThrough]

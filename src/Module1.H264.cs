@@ -76,7 +76,7 @@ unsafe internal partial class Module1 {
       pj* w = (pj*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -86,7 +86,7 @@ unsafe internal partial class Module1 {
       // Index check: the list holds elements of 16 bytes each between its start at 12 and its end
       // at 16.
       if (n >= (uint)(*(int*)((nint)h + 16) - *(int*)((nint)h + 12) >> 4)) {
-        cri();
+        ThrowOutOfRange();
       }
       return (pj*)((int)((n * 16u)) + *(int*)((nint)h + 12));
     }
@@ -96,7 +96,7 @@ unsafe internal partial class Module1 {
       w = x;
       *(int*)n = 0;
       if (w > (uint)(*(int*)((nint)h + 28) + (int)x)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -108,7 +108,7 @@ unsafe internal partial class Module1 {
       w = (uint)(*(int*)((nint)h + 28)) + x;
       *(int*)n = 0;
       if (x > w) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -124,7 +124,7 @@ unsafe internal partial class Module1 {
         x = 1;
       }
       if ((byte)x == 0 || (byte)((int)w == *(int*)n ? 1 : 0) == 0) {
-        cri();
+        ThrowOutOfRange();
       }
       return (byte)((byte)(*(int*)((nint)h + 4) == *(int*)((nint)n + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
     }
@@ -132,7 +132,7 @@ unsafe internal partial class Module1 {
       mq* w = (mq*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -142,7 +142,7 @@ unsafe internal partial class Module1 {
       mq* w = (mq*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -152,7 +152,7 @@ unsafe internal partial class Module1 {
       mq.mr* w = (mq.mr*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -162,7 +162,7 @@ unsafe internal partial class Module1 {
       mq.mr* w = (mq.mr*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -182,12 +182,12 @@ unsafe internal partial class Module1 {
         @if = *(int*)((nint)n + 12);
         x = @in - @if >> 3;
         if (x == 0) {
-          crh(h);
+          Clear(h);
         } else {
           w = *(int*)((nint)h + 12);
           @do = *(int*)((nint)h + 16) - w >> 3;
           if ((uint)x <= (uint)@do) {
-            crh(@if, (mq.mr*)@in, w);
+            Copy(@if, (mq.mr*)@in, w);
             *(int*)((nint)h + 16) = ((*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3) * 8) + *(int*)((nint)h + 12);
           } else {
             if (w == 0) {
@@ -198,15 +198,15 @@ unsafe internal partial class Module1 {
             if ((uint)x <= (uint)by) {
               @as = *(int*)((nint)n + 12);
               y = (mq.mr*)((@do * 8) + @as);
-              crh(@as, y, w);
-              *(int*)((nint)h + 16) = crh(h, y, *(int*)((nint)n + 16), *(int*)((nint)h + 16));
+              Copy(@as, y, w);
+              *(int*)((nint)h + 16) = Copy(h, y, *(int*)((nint)n + 16), *(int*)((nint)h + 16));
             } else {
               if (w != 0) {
-                crz(w);
+                FreeMemory(w);
               }
               uint @is = (uint)(*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3);
               if (crh(h, @is)) {
-                *(int*)((nint)h + 16) = crh(h, *(int*)((nint)n + 12), *(int*)((nint)n + 16), *(int*)((nint)h + 12));
+                *(int*)((nint)h + 16) = Copy(h, *(int*)((nint)n + 12), *(int*)((nint)n + 16), *(int*)((nint)h + 12));
               }
             }
           }
@@ -216,7 +216,7 @@ unsafe internal partial class Module1 {
     }
     internal static unsafe void crh(pl* h, pg n, pb w, pb x) {
       me y;
-      crh(h, n, w, x, y);
+      Insert(h, n, w, x, y);
     }
     internal static unsafe void crj(pj* h, pj* n, pj* w, qh x) {
       int y;
@@ -333,7 +333,7 @@ unsafe internal partial class Module1 {
       return w;
     }
     internal static unsafe pj* crh(pl* h, pb n, pb w, pj* x) {
-      return crh(n, w, x, (pm*)((nint)h + 8));
+      return UninitializedCopy(n, w, x, (pm*)((nint)h + 8));
     }
     internal static unsafe void crh(lr.lu* h, oa* n) {
       lw* w;
@@ -822,7 +822,7 @@ unsafe internal partial class Module1 {
       mm* w = (mm*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -832,7 +832,7 @@ unsafe internal partial class Module1 {
       mm* w = (mm*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -842,7 +842,7 @@ unsafe internal partial class Module1 {
       mo* w = (mo*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;
@@ -852,7 +852,7 @@ unsafe internal partial class Module1 {
       mo* w = (mo*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
-        cri();
+        ThrowOutOfRange();
       }
       *(int*)n = *(int*)h;
       *(int*)((nint)n + 4) = (int)w;

@@ -174,9 +174,9 @@ internal partial class Module1
 	{
 		pi* ring = (pi*)((byte*)h + 0x4c);
 		dax(ring);
-		crz(*(int*)((byte*)ring + 16));
+		FreeMemory(*(int*)((byte*)ring + 16));
 		*(int*)((byte*)ring + 16) = 0;
-		crz(*(int*)h);
+		FreeMemory(*(int*)h);
 		*(int*)h = 0;
 	}
 
@@ -190,7 +190,7 @@ internal partial class Module1
 		int* map = (int*)*(int*)((byte*)h + 16);
 		for (int block = 0; block < *(int*)((byte*)h + 20); block++)
 		{
-			crz(map[block]);
+			FreeMemory(map[block]);
 			map[block] = 0;
 		}
 		*(int*)((byte*)h + 24) = 0;
@@ -235,7 +235,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe lf crh(cy* x, cy* y)
 	{
-		return File.Exists(new string(dat(x))) ? (lf)1 : 0;
+		return File.Exists(new string(GetCString(x))) ? (lf)1 : 0;
 	}
 
 	internal static unsafe int CheckBuffer(int buffer)
@@ -322,7 +322,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void CloseFile(FileSink* sink)
 	{
-		crd(*(int*)((byte*)sink + 76));
+		CloseHandle(*(int*)((byte*)sink + 76));
 		*(int*)((byte*)sink + 76) = -1;
 	}
 

@@ -110,13 +110,13 @@ internal partial class Module1
             if (firstCount > 0)
             {
                 firstBytes = (uint)(firstCount * 4);
-                crj((void*)destination, firstBytes, (readIndex * 4 + *(int*)((byte*)((byte*)deque + 4))), firstBytes);
+                CopyMemory((void*)destination, firstBytes, (readIndex * 4 + *(int*)((byte*)((byte*)deque + 4))), firstBytes);
             }
 
             if (secondCount > 0)
             {
                 secondBytes = (uint)(secondCount * 4);
-                crj((void*)(firstCount * 4 + (nint)destination), secondBytes, *(int*)((byte*)((byte*)deque + 4)), secondBytes);
+                CopyMemory((void*)(firstCount * 4 + (nint)destination), secondBytes, *(int*)((byte*)((byte*)deque + 4)), secondBytes);
             }
         }
     }
@@ -390,7 +390,7 @@ internal partial class Module1
 
     internal static unsafe void Destruct(er* holder)
     {
-        daq((cy*)((byte*)((byte*)holder + 8)));
+        Destroy((cy*)((byte*)((byte*)holder + 8)));
     }
 
     internal static unsafe void NotifyAnalyzedGrabInfo(dc* callback, bool first, bool second)
@@ -403,7 +403,7 @@ internal partial class Module1
 
     internal static unsafe void Destruct(ez* holder)
     {
-        crh((dw*)holder);
+        DestroyRendererBase((dw*)holder);
     }
 
     internal static unsafe int AcceptMediaType(el* filter, dj* mediaType)
@@ -515,11 +515,11 @@ internal partial class Module1
 
     /// <summary>
     /// Enters the lock at 224 without leaving it, so the caller must release it, as
-    /// ResetAudioBuffer does with cri.
+    /// ResetAudioBuffer does with LeaveCriticalSection.
     /// </summary>
     internal static unsafe void EnterAudioLock(ir* renderer)
     {
-        crj((ip*)((byte*)((byte*)renderer + 224)));
+        EnterCriticalSection((CriticalSection*)((byte*)((byte*)renderer + 224)));
     }
 
     internal static unsafe void OnAudioSample(ir* renderer, dx* sample)
@@ -534,8 +534,8 @@ internal partial class Module1
     {
         bo* deque;
         uint dequeAddress;
-        ip* lockObject = (ip*)((byte*)((byte*)renderer + 224));
-        crj(lockObject);
+        CriticalSection* lockObject = (CriticalSection*)((byte*)((byte*)renderer + 224));
+        EnterCriticalSection(lockObject);
         *(sbyte*)((byte*)((byte*)renderer + 343)) = 0;
         *(sbyte*)((byte*)((byte*)renderer + 344)) = 0;
         dequeAddress = (uint)(*(int*)((byte*)((byte*)renderer + 404)));
@@ -548,12 +548,12 @@ internal partial class Module1
             *(int*)((byte*)((byte*)deque + 24)) = 0;
         }
 
-        cri(lockObject);
+        LeaveCriticalSection(lockObject);
         return 0;
     }
 
     /// <summary>
-    /// A null sample returns 0 without calling crb.
+    /// A null sample returns 0 without calling SetEvent.
     /// </summary>
     internal static unsafe int ForwardAudioSample(ir* renderer, dx* sample)
     {
@@ -562,7 +562,7 @@ internal partial class Module1
             return 0;
         }
 
-        crb(*(int*)((byte*)((byte*)renderer + 84)));
+        SetEvent(*(int*)((byte*)((byte*)renderer + 84)));
         return 1;
     }
 
@@ -582,13 +582,13 @@ internal partial class Module1
     internal static unsafe dm* AcquireAutoLock(dm* autoLock, dl* lockObject)
     {
         *(int*)autoLock = (int)lockObject;
-        crj((ip*)lockObject);
+        EnterCriticalSection((CriticalSection*)lockObject);
         return autoLock;
     }
 
     internal static unsafe void ReleaseAutoLock(dm* autoLock)
     {
-        cri((ip*)*(int*)autoLock);
+        LeaveCriticalSection((CriticalSection*)*(int*)autoLock);
     }
 
     /// <summary>
@@ -845,7 +845,7 @@ internal partial class Module1
 
             // Waits up to 30000 on the handle at 388 and turns a result of 258 into a timeout
             // exception. Setting 392 afterwards tells UnlockRender to process that handle.
-            if (258u == crj(*(int*)((byte*)((byte*)renderer + 388)), 30000u))
+            if (258u == WaitForSingleObject(*(int*)((byte*)((byte*)renderer + 388)), 30000u))
             {
                 throw new melvimex.DShowTimeoutException((System.String)"DirectShow rendering is timeout. in lock");
             }
@@ -866,30 +866,30 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// If 392 is set, calls crc on the handle at 388. When crc returns 0, the handle goes to crd
-    /// and is replaced by crh(0, 0, 0). Flag 392 clears either way.
+    /// If 392 is set, calls ReleaseMutex on the handle at 388. When that returns 0, the handle goes
+    /// to CloseHandle and is replaced by CreateMutex(0, 0, 0). Flag 392 clears either way.
     /// </summary>
     internal static unsafe void UnlockRender(ja* renderer, bool immediate, long sampleTime)
     {
         if (*(byte*)((byte*)((byte*)renderer + 392)) != 0)
         {
-            if (0 == crc(*(int*)((byte*)((byte*)renderer + 388))))
+            if (0 == ReleaseMutex(*(int*)((byte*)((byte*)renderer + 388))))
             {
-                if (0 == crd(*(int*)((byte*)((byte*)renderer + 388))))
+                if (0 == CloseHandle(*(int*)((byte*)((byte*)renderer + 388))))
                 {
                     melvimex.Debug.Print((System.String)"close handle failed");
                 }
 
-                *(int*)((byte*)((byte*)renderer + 388)) = crh(0, 0, 0);
+                *(int*)((byte*)((byte*)renderer + 388)) = CreateMutex(0, 0, 0);
             }
 
             *(sbyte*)((byte*)((byte*)renderer + 392)) = 0;
         }
 
-        // Flag 544 skips the crb call for one unlock only, because it is cleared on every pass.
-        if (*(byte*)((byte*)((byte*)renderer + 544)) == 0 && crj(*(int*)((byte*)((byte*)renderer + 352)), 0u) != 0u)
+        // Flag 544 skips the SetEvent call for one unlock only, because it is cleared on every pass.
+        if (*(byte*)((byte*)((byte*)renderer + 544)) == 0 && WaitForSingleObject(*(int*)((byte*)((byte*)renderer + 352)), 0u) != 0u)
         {
-            crb(*(int*)((byte*)((byte*)renderer + 352)));
+            SetEvent(*(int*)((byte*)((byte*)renderer + 352)));
         }
 
         *(sbyte*)((byte*)((byte*)renderer + 544)) = 0;

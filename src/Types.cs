@@ -13,7 +13,6 @@ internal struct ByteArrayHandle { }
 internal struct ByteVector { }
 internal struct ByteVectorIterator { }
 internal struct CallbackHandle { }
-[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct CriticalSection { }
 internal struct DataBuffer { }
 internal struct EncoderDevice { }
 internal struct EncoderSession { }
@@ -131,7 +130,7 @@ internal struct ho { }
 internal struct ic { }
 internal struct il { }
 internal struct io { }
-[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct ip { }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct CriticalSection { }
 internal struct ir { }
 internal struct iz { }
 internal struct j { }

@@ -6,7 +6,7 @@ using System.Text;
 internal partial class Module1
 {
 	/// <summary>memmove_s: copies count bytes, overlapping ranges included.</summary>
-	internal static unsafe void crh(void* destination, uint destinationSize, void* source, uint count)
+	internal static unsafe void MoveMemory(void* destination, uint destinationSize, void* source, uint count)
 	{
 		byte* to = (byte*)destination;
 		byte* from = (byte*)source;
@@ -23,15 +23,10 @@ internal partial class Module1
 		Buffer.MemoryCopy(source, destination, destinationSize, count);
 	}
 
-	internal static unsafe void MoveMemory(void* destination, uint destinationSize, void* source, uint count)
-	{
-		crh(destination, destinationSize, source, count);
-	}
-
 	/// <summary>memcpy_s with the source given as a 32-bit address.</summary>
-	internal static unsafe void crj(void* destination, uint destinationSize, int source, uint count)
+	internal static unsafe void CopyMemory(void* destination, uint destinationSize, int source, uint count)
 	{
-		crh(destination, destinationSize, (void*)source, count);
+		MoveMemory(destination, destinationSize, (void*)source, count);
 	}
 
 	/// <summary>wcslen.</summary>

@@ -5,7 +5,7 @@
 // fails (there is no DXVA device), the CPU setup succeeds for a known source kind.
 internal partial class Module1
 {
-	internal static unsafe void crh(dw* renderer)
+	internal static unsafe void DestroyRendererBase(dw* renderer)
 	{
 	}
 
@@ -98,7 +98,7 @@ internal partial class Module1
 	}
 
 	/// <summary>Connects two pins in the host's graph; there is no graph here.</summary>
-	internal static unsafe bool crh(hj* graph, ej* output, b* outputType, ej* input, b* inputType, bool direct)
+	internal static unsafe bool ConnectPins(hj* graph, ej* output, b* outputType, ej* input, b* inputType, bool direct)
 	{
 		return false;
 	}
@@ -114,7 +114,7 @@ internal partial class Module1
 	}
 
 	/// <summary>DXVA graph setup: there is no DXVA device here.</summary>
-	internal static unsafe bool crh(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	internal static unsafe bool SetupDxvaGraph(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
 	{
 		videoType = default(melvimex.VideoStreamType);
 		audioType = default(melvimex.AudioStreamType);
@@ -122,7 +122,7 @@ internal partial class Module1
 	}
 
 	/// <summary>CPU graph setup: succeeds for a known source kind with the default stream types.</summary>
-	internal static unsafe bool crh(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, bool c, bool e, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	internal static unsafe bool SetupCpuGraph(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, bool c, bool e, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
 	{
 		videoType = default(melvimex.VideoStreamType);
 		audioType = default(melvimex.AudioStreamType);

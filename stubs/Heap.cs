@@ -78,70 +78,44 @@ internal static unsafe class NativeHeap
 internal partial class Module1
 {
 	/// <summary>operator new: the block, or null.</summary>
-	internal static unsafe void* cri(uint size)
+	internal static unsafe void* AllocateMemory(uint size)
 	{
 		return NativeHeap.Allocate(size);
 	}
 
-	/// <summary>operator delete; null is allowed.</summary>
-	internal static unsafe void crz(void* p)
+	/// <summary>operator delete and free; null is allowed.</summary>
+	internal static unsafe void FreeMemory(void* p)
 	{
 		NativeHeap.Free(p);
 	}
 
-	internal static unsafe void crz(int p)
+	internal static unsafe void FreeMemory(int p)
 	{
-		crz((void*)p);
+		FreeMemory((void*)p);
 	}
 
-	internal static unsafe void crz(uint p)
+	internal static unsafe void FreeMemory(uint p)
 	{
-		crz((void*)p);
-	}
-
-	internal static unsafe void* AllocateMemory(uint size)
-	{
-		return cri(size);
-	}
-
-	internal static unsafe void FreeMemory(void* p)
-	{
-		crz(p);
-	}
-
-	internal static void FreeMemory(int p)
-	{
-		crz(p);
-	}
-
-	internal static void FreeMemory(uint p)
-	{
-		crz(p);
+		FreeMemory((void*)p);
 	}
 
 	/// <summary>operator delete[].</summary>
-	internal static void csa(uint p)
+	internal static void FreeArray(uint p)
 	{
-		crz(p);
+		FreeMemory(p);
 	}
 
 	/// <summary>calloc: a zero-filled block of count * size bytes, or null.</summary>
-	internal static unsafe void* crh(uint count, uint size)
+	internal static unsafe void* AllocateZeroed(uint count, uint size)
 	{
 		ulong bytes = (ulong)count * size;
-		return bytes > uint.MaxValue ? null : cri((uint)bytes);
-	}
-
-	/// <summary>free.</summary>
-	internal static unsafe void crh(void* p)
-	{
-		crz(p);
+		return bytes > uint.MaxValue ? null : AllocateMemory((uint)bytes);
 	}
 
 	/// <summary>allocator&lt;T&gt;::allocate: throws when the heap has no block.</summary>
 	private static unsafe void* AllocateOrThrow(ulong bytes)
 	{
-		void* block = bytes > uint.MaxValue ? null : cri((uint)bytes);
+		void* block = bytes > uint.MaxValue ? null : AllocateMemory((uint)bytes);
 		if (block == null)
 		{
 			throw new OutOfMemoryException("bad allocation");

@@ -9,11 +9,11 @@ internal partial class Module1
 
 	internal static void CloseDevice(uint handle)
 	{
-		crd((int)handle);
+		CloseHandle((int)handle);
 	}
 
 	/// <summary>The system-memory buffer allocator's constructor.</summary>
-	internal static unsafe aci* crj(aci* allocator)
+	internal static unsafe aci* Construct(aci* allocator)
 	{
 		*allocator = default(aci);
 		return allocator;

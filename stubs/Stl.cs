@@ -11,30 +11,15 @@ internal partial class Module1
 	private unsafe delegate pj* PjRangeCopy(pj* destination);
 
 	/// <summary>std::out_of_range: a checked subscript or iterator failed. Never returns.</summary>
-	internal static void cri()
-	{
-		throw new ArgumentOutOfRangeException(null, "invalid vector subscript or iterator");
-	}
-
 	internal static void ThrowOutOfRange()
 	{
-		cri();
+		throw new ArgumentOutOfRangeException(null, "invalid vector subscript or iterator");
 	}
 
 	/// <summary>std::length_error: a vector would grow too long. Never returns.</summary>
 	internal static void ThrowLengthError()
 	{
 		throw new ArgumentException("vector too long");
-	}
-
-	internal static void csp()
-	{
-		ThrowLengthError();
-	}
-
-	internal static void csq()
-	{
-		ThrowLengthError();
 	}
 
 	/// <summary>Replaces the string's copy with count characters of charSize bytes from source.</summary>
@@ -46,21 +31,21 @@ internal partial class Module1
 		{
 			copy[count * charSize + index] = 0;
 		}
-		crz(*(int*)text);
+		FreeMemory(*(int*)text);
 		*(int*)text = (int)copy;
 		*((int*)text + 1) = count;
 	}
 
 	/// <summary>std::string::clear with its storage freed.</summary>
-	internal static unsafe void dbw(ad* text)
+	internal static unsafe void Tidy(ad* text)
 	{
-		crz(*(int*)text);
+		FreeMemory(*(int*)text);
 		*(int*)text = 0;
 		*((int*)text + 1) = 0;
 	}
 
 	/// <summary>std::string::assign(const char*).</summary>
-	internal static unsafe void crj(ad* text, sbyte* source)
+	internal static unsafe void Assign(ad* text, sbyte* source)
 	{
 		int count = 0;
 		while (source[count] != 0)
@@ -70,19 +55,19 @@ internal partial class Module1
 		AssignString(text, source, count, 1);
 	}
 
-	internal static unsafe void dar(cy* text)
+	internal static unsafe void Tidy(cy* text)
 	{
-		dbw((ad*)text);
+		Tidy((ad*)text);
 	}
 
 	/// <summary>std::wstring::~wstring.</summary>
-	internal static unsafe void daq(cy* text)
+	internal static unsafe void Destroy(cy* text)
 	{
-		dar(text);
+		Tidy(text);
 	}
 
 	/// <summary>std::wstring::assign(const wchar_t*).</summary>
-	internal static unsafe void cri(cy* text, char* source)
+	internal static unsafe void Assign(cy* text, char* source)
 	{
 		AssignString(text, source, (int)GetStringLength(source), 2);
 	}
@@ -90,7 +75,7 @@ internal partial class Module1
 	private static readonly unsafe char* emptyText = (char*)AllocateOrThrow(2);
 
 	/// <summary>std::wstring::c_str: never null.</summary>
-	internal static unsafe char* dat(cy* text)
+	internal static unsafe char* GetCString(cy* text)
 	{
 		return *(int*)text == 0 ? emptyText : (char*)*(int*)text;
 	}
@@ -171,7 +156,7 @@ internal partial class Module1
 		uint tail = (uint)(end - position) * 16;
 		if (size + count <= capacity)
 		{
-			crh(position + count, tail, position, tail);
+			MoveMemory(position + count, tail, position, tail);
 			copy(position);
 			*(int*)((byte*)vector + 16) = (int)(end + count);
 			return;
@@ -179,29 +164,29 @@ internal partial class Module1
 		uint head = (uint)(position - begin) * 16;
 		crj(vector, Math.Max(size + count, capacity + capacity / 2));
 		pj* fresh = (pj*)*(int*)((byte*)vector + 12);
-		crh(fresh, head, begin, head);
+		MoveMemory(fresh, head, begin, head);
 		pj* after = copy((pj*)((byte*)fresh + head));
-		crh(after, tail, position, tail);
+		MoveMemory(after, tail, position, tail);
 		*(int*)((byte*)vector + 16) = (int)(fresh + size + count);
-		crz(begin);
+		FreeMemory(begin);
 	}
 
-	internal static unsafe void crh(pl* vector, pg where, pb first, pb last, me tag)
+	internal static unsafe void Insert(pl* vector, pg where, pb first, pb last, me tag)
 	{
 		pb from = first, to = last;
 		int count = *(int*)((byte*)&to + 4) - *(int*)((byte*)&from + 4);
-		InsertRange(vector, where, (uint)count, destination => crh(first, last, destination, (pm*)((byte*)vector + 8)));
+		InsertRange(vector, where, (uint)count, destination => UninitializedCopy(first, last, destination, (pm*)((byte*)vector + 8)));
 	}
 
-	internal static unsafe void crh(pl* vector, pg where, pa first, pa last, me tag)
+	internal static unsafe void Insert(pl* vector, pg where, pa first, pa last, me tag)
 	{
 		pa from = first, to = last;
 		uint count = (uint)((pj*)*(int*)((byte*)&to + 4) - (pj*)*(int*)((byte*)&from + 4));
-		InsertRange(vector, where, count, destination => crh(first, last, destination, (pm*)((byte*)vector + 8)));
+		InsertRange(vector, where, count, destination => UninitializedCopy(first, last, destination, (pm*)((byte*)vector + 8)));
 	}
 
 	/// <summary>std::_Uninitialized_copy from deque positions [first, last).</summary>
-	internal static unsafe pj* crh(pb first, pb last, pj* destination, pm* allocator)
+	internal static unsafe pj* UninitializedCopy(pb first, pb last, pj* destination, pm* allocator)
 	{
 		for (int position = *(int*)((byte*)&first + 4); position != *(int*)((byte*)&last + 4); position++)
 		{
@@ -211,11 +196,11 @@ internal partial class Module1
 	}
 
 	/// <summary>std::_Uninitialized_copy from vector elements [first, last).</summary>
-	internal static unsafe pj* crh(pa first, pa last, pj* destination, pm* allocator)
+	internal static unsafe pj* UninitializedCopy(pa first, pa last, pj* destination, pm* allocator)
 	{
 		pj* from = (pj*)*(int*)((byte*)&first + 4);
 		uint bytes = (uint)((byte*)*(int*)((byte*)&last + 4) - (byte*)from);
-		crh(destination, bytes, from, bytes);
+		MoveMemory(destination, bytes, from, bytes);
 		return (pj*)((byte*)destination + bytes);
 	}
 
@@ -225,7 +210,7 @@ internal partial class Module1
 	}
 
 	/// <summary>vector&lt;mq.mr&gt;::clear: the storage stays.</summary>
-	internal static unsafe void crh(nt* vector)
+	internal static unsafe void Clear(nt* vector)
 	{
 		*(int*)((byte*)vector + 16) = *(int*)((byte*)vector + 12);
 	}
@@ -234,47 +219,47 @@ internal partial class Module1
 	private static unsafe int CopyBytes(long first, long last, long destination)
 	{
 		uint bytes = (uint)(last - first);
-		crh((void*)destination, bytes, (void*)first, bytes);
+		MoveMemory((void*)destination, bytes, (void*)first, bytes);
 		return (int)(destination + bytes);
 	}
 
-	internal static unsafe void crh(int first, mq.mr* last, int destination)
+	internal static unsafe void Copy(int first, mq.mr* last, int destination)
 	{
 		CopyBytes(first, (long)last, destination);
 	}
 
-	internal static unsafe int crh(nt* vector, mq.mr* first, int last, int destination)
+	internal static unsafe int Copy(nt* vector, mq.mr* first, int last, int destination)
 	{
 		return CopyBytes((long)first, last, destination);
 	}
 
-	internal static unsafe int crh(nt* vector, int first, int last, int destination)
+	internal static unsafe int Copy(nt* vector, int first, int last, int destination)
 	{
 		return CopyBytes(first, last, destination);
 	}
 
-	internal static void crh(uint first, uint last, uint destination)
+	internal static void Copy(uint first, uint last, uint destination)
 	{
 		CopyBytes(first, last, destination);
 	}
 
-	internal static unsafe void crh(int first, byte* last, uint destination)
+	internal static unsafe void Copy(int first, byte* last, uint destination)
 	{
 		CopyBytes(first, (long)last, destination);
 	}
 
-	internal static unsafe int crh(uz* vector, byte* first, int last, int destination)
+	internal static unsafe int Copy(uz* vector, byte* first, int last, int destination)
 	{
 		return CopyBytes((long)first, last, destination);
 	}
 
-	internal static unsafe int crh(uz* vector, int first, int last, int destination)
+	internal static unsafe int Copy(uz* vector, int first, int last, int destination)
 	{
 		return CopyBytes(first, last, destination);
 	}
 
 	/// <summary>std::_Destroy_range over uz byte buffers: each frees its storage.</summary>
-	internal static unsafe void crh(uz* first, uz* last, aax* allocator, md tag)
+	internal static unsafe void DestroyRange(uz* first, uz* last, aax* allocator, md tag)
 	{
 		for (; first != last; first++)
 		{
@@ -282,13 +267,13 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void crh(uint first, int last, aax* allocator, md tag)
+	internal static unsafe void DestroyRange(uint first, int last, aax* allocator, md tag)
 	{
-		crh((uz*)first, (uz*)last, allocator, tag);
+		DestroyRange((uz*)first, (uz*)last, allocator, tag);
 	}
 
 	/// <summary>std::_Destroy_range over mq records: each tidies its nt vector.</summary>
-	internal static unsafe void crh(mq* first, mq* last, nm* allocator, md tag)
+	internal static unsafe void DestroyRange(mq* first, mq* last, nm* allocator, md tag)
 	{
 		for (; first != last; first++)
 		{
@@ -296,31 +281,31 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void crh(uint first, int last, nm* allocator, md tag)
+	internal static unsafe void DestroyRange(uint first, int last, nm* allocator, md tag)
 	{
-		crh((mq*)first, (mq*)last, allocator, tag);
+		DestroyRange((mq*)first, (mq*)last, allocator, tag);
 	}
 
 	/// <summary>uz move assignment, done as the copy assignment.</summary>
-	internal static unsafe uz* dbt(uz* destination, uz* source)
+	internal static unsafe uz* MoveAssign(uz* destination, uz* source)
 	{
 		return crh(destination, source);
 	}
 
 	/// <summary>uz::clear: the storage stays.</summary>
-	internal static unsafe void dbp(uz* vector)
+	internal static unsafe void Clear(uz* vector)
 	{
 		*(int*)((byte*)vector + 16) = *(int*)((byte*)vector + 12);
 	}
 
 	/// <summary>uz::_Buy: the byte buffer has the same layout as ByteVector.</summary>
-	internal static unsafe bool cri(uz* vector, uint count)
+	internal static unsafe bool Allocate(uz* vector, uint count)
 	{
 		return Allocate((ByteVector*)vector, count);
 	}
 
 	/// <summary>allocator&lt;uz&gt;::construct: an empty uz at p, then a copy of value.</summary>
-	internal static unsafe void crj(uz* p, uz* value)
+	internal static unsafe void Construct(uz* p, uz* value)
 	{
 		*p = default(uz);
 		crh(p, value);

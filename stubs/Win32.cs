@@ -61,18 +61,13 @@ internal partial class Module1
 	private static readonly int processHeap = NativeHandles.Open(new object());
 
 	/// <summary>CreateMutexW(NULL, FALSE, NULL): a new unowned mutex.</summary>
-	internal static int crh(int attributes, int initialOwner, int name)
+	internal static int CreateMutex(int attributes, int initialOwner, int name)
 	{
 		return NativeHandles.Open(new Mutex(initialOwner != 0));
 	}
 
-	internal static int MakeHandle(int attributes, int initialOwner, int name)
-	{
-		return crh(attributes, initialOwner, name);
-	}
-
 	/// <summary>WaitForSingleObject: 0 when signalled, 128 abandoned, 258 timed out.</summary>
-	internal static uint crj(int handle, uint timeoutMs)
+	internal static uint WaitForSingleObject(int handle, uint timeoutMs)
 	{
 		WaitHandle waitHandle = NativeHandles.Get(handle) as WaitHandle;
 		if (waitHandle == null)
@@ -91,7 +86,7 @@ internal partial class Module1
 	}
 
 	/// <summary>ReleaseMutex: 0 when the calling thread does not own the mutex.</summary>
-	internal static int crc(int handle)
+	internal static int ReleaseMutex(int handle)
 	{
 		try
 		{
@@ -105,35 +100,20 @@ internal partial class Module1
 		}
 	}
 
-	internal static int IsInvalidHandle(int handle)
-	{
-		return crc(handle);
-	}
-
 	/// <summary>CloseHandle: 0 for a handle that is not open.</summary>
-	internal static int crd(int handle)
+	internal static int CloseHandle(int handle)
 	{
 		return NativeHandles.Close(handle) ? 1 : 0;
 	}
 
-	internal static int CloseNativeHandle(int handle)
-	{
-		return crd(handle);
-	}
-
 	/// <summary>SetEvent.</summary>
-	internal static int crb(int handle)
+	internal static int SetEvent(int handle)
 	{
 		EventWaitHandle waitHandle = NativeHandles.Get(handle) as EventWaitHandle;
 		return waitHandle != null && waitHandle.Set() ? 1 : 0;
 	}
 
-	internal static void SignalEvent(int handle)
-	{
-		crb(handle);
-	}
-
-	private static unsafe object CriticalSectionOf(ip* section)
+	private static unsafe object CriticalSectionOf(CriticalSection* section)
 	{
 		lock (criticalSections)
 		{
@@ -147,34 +127,24 @@ internal partial class Module1
 	}
 
 	/// <summary>EnterCriticalSection: re-entrant for the owning thread.</summary>
-	internal static unsafe void crj(ip* section)
+	internal static unsafe void EnterCriticalSection(CriticalSection* section)
 	{
 		Monitor.Enter(CriticalSectionOf(section));
 	}
 
 	/// <summary>LeaveCriticalSection.</summary>
-	internal static unsafe void cri(ip* section)
+	internal static unsafe void LeaveCriticalSection(CriticalSection* section)
 	{
 		Monitor.Exit(CriticalSectionOf(section));
 	}
 
 	/// <summary>DeleteCriticalSection.</summary>
-	internal static unsafe void crh(ip* section)
+	internal static unsafe void DeleteCriticalSection(CriticalSection* section)
 	{
 		lock (criticalSections)
 		{
 			criticalSections.Remove((long)section);
 		}
-	}
-
-	internal static unsafe void EnterLock(CriticalSection* section)
-	{
-		crj((ip*)section);
-	}
-
-	internal static unsafe void LeaveLock(CriticalSection* section)
-	{
-		cri((ip*)section);
 	}
 
 	/// <summary>
@@ -215,58 +185,53 @@ internal partial class Module1
 	}
 
 	/// <summary>SysAllocString: the characters of a copy whose byte length stands before them.</summary>
-	internal static unsafe char* cra(char* text)
+	internal static unsafe char* SysAllocString(char* text)
 	{
 		if (text == null)
 		{
 			return null;
 		}
 		uint length = GetStringLength(text);
-		int* block = (int*)cri(4 + (length + 1) * 2);
+		int* block = (int*)AllocateMemory(4 + (length + 1) * 2);
 		if (block == null)
 		{
 			return null;
 		}
 		*block = (int)length * 2;
 		char* copy = (char*)(block + 1);
-		crh(copy, (length + 1) * 2, text, (length + 1) * 2);
+		MoveMemory(copy, (length + 1) * 2, text, (length + 1) * 2);
 		return copy;
 	}
 
 	/// <summary>SysFreeString.</summary>
-	internal static void crh(uint text)
+	internal static void SysFreeString(uint text)
 	{
 		if (text != 0)
 		{
-			crz(text - 4);
+			FreeMemory(text - 4);
 		}
 	}
 
 	/// <summary>InterlockedDecrement: the decremented value.</summary>
-	internal static unsafe int crh(int* value)
+	internal static unsafe int InterlockedDecrement(int* value)
 	{
 		return Interlocked.Decrement(ref *value);
 	}
 
-	internal static unsafe int DecrementReference(int* value)
-	{
-		return crh(value);
-	}
-
 	/// <summary>_com_issue_error: throws the HRESULT.</summary>
-	internal static void crh(int hr)
+	internal static void ComIssueError(int hr)
 	{
 		throw new COMException("COM error", hr);
 	}
 
 	/// <summary>CoUninitialize: no COM runs here, so there is nothing to undo.</summary>
-	internal static void crd()
+	internal static void CoUninitialize()
 	{
 	}
 
 	/// <summary>Closes the handle an lc holder owns.</summary>
-	internal static void cqz(int handle)
+	internal static void CloseHolderHandle(int handle)
 	{
-		crd(handle);
+		CloseHandle(handle);
 	}
 }

@@ -21,12 +21,12 @@ namespace melvimex
 	{
 		public static void* createAudioDeque(uint size)
 		{
-			return global::Module1.cri(size);
+			return global::Module1.AllocateMemory(size);
 		}
 
 		public static void freeAudioDeque(AudioDeque* deque)
 		{
-			global::Module1.crz(deque);
+			global::Module1.FreeMemory(deque);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace melvimex
 		/// </summary>
 		public static AudioDeque* huge_AudioDeque_init(AudioDeque* deque, int maxCount)
 		{
-			void* storage = global::Module1.cri((uint)maxCount <= 1073741823u ? (uint)maxCount << 2 : uint.MaxValue);
+			void* storage = global::Module1.AllocateMemory((uint)maxCount <= 1073741823u ? (uint)maxCount << 2 : uint.MaxValue);
 			if (storage == null)
 			{
 				throw new OutOfMemoryException("audio deque alloc");
@@ -69,7 +69,7 @@ namespace melvimex
 		{
 			if (deque != null)
 			{
-				global::Module1.crz(*(int*)((byte*)deque + 4));
+				global::Module1.FreeMemory(*(int*)((byte*)deque + 4));
 				AudioDequeMethods.freeAudioDeque(deque);
 				deque = null;
 			}

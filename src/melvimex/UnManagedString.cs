@@ -10,8 +10,8 @@ namespace melvimex
 			// The ANSI copy depends on the system code page, so characters it cannot represent may
 			// be changed. The temporary buffer is freed after the native string copies it.
 			IntPtr source = Marshal.StringToHGlobalAnsi(@in);
-			global::Module1.dbw(@out);
-			global::Module1.crj(@out, (sbyte*)source.ToPointer());
+			global::Module1.Tidy(@out);
+			global::Module1.Assign(@out, (sbyte*)source.ToPointer());
 			Marshal.FreeHGlobal(source);
 		}
 
@@ -19,8 +19,8 @@ namespace melvimex
 		{
 			// Produces a UTF-16 copy; the temporary buffer is freed once it has been copied.
 			IntPtr source = Marshal.StringToHGlobalUni(@in);
-			global::Module1.dar(@out);
-			global::Module1.cri(@out, (char*)source.ToPointer());
+			global::Module1.Tidy(@out);
+			global::Module1.Assign(@out, (char*)source.ToPointer());
 			Marshal.FreeHGlobal(source);
 		}
 	}

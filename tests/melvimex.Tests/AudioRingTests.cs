@@ -6,8 +6,8 @@ public unsafe class AudioRingTests
 {
 	static AudioDeque* NewRing(int capacity)
 	{
-		byte* q = (byte*)Module1.cri(32);
-		*(int*)(q + 4) = (int)Module1.cri((uint)capacity * 4);
+		byte* q = (byte*)Module1.AllocateMemory(32);
+		*(int*)(q + 4) = (int)Module1.AllocateMemory((uint)capacity * 4);
 		*(int*)(q + 8) = capacity;
 		return (AudioDeque*)q;
 	}
@@ -36,8 +36,8 @@ public unsafe class AudioRingTests
 	public void EachSampleWidthIsConvertedAndSplitAtTheEndOfStorage()
 	{
 		AudioDeque* q = NewRing(8);
-		byte* src = (byte*)Module1.cri(20);
-		int* got = (int*)Module1.cri(20);
+		byte* src = (byte*)Module1.AllocateMemory(20);
+		int* got = (int*)Module1.AllocateMemory(20);
 		float[] floats = { 0.5f, -0.25f, 1f, -1f, 2f };
 		for (int w = 1; w <= 5; w++)
 		{
@@ -76,8 +76,8 @@ public unsafe class AudioRingTests
 	public void OverflowDropsTheExcessAndAFullRingAcceptsNothing()
 	{
 		AudioDeque* q = NewRing(4);
-		int* s = (int*)Module1.cri(24);
-		int* got = (int*)Module1.cri(24);
+		int* s = (int*)Module1.AllocateMemory(24);
+		int* got = (int*)Module1.AllocateMemory(24);
 		for (int i = 0; i < 6; i++)
 			s[i] = i + 1;
 		Module1.PushBackAudioDeque(q, s, 6, 4);
@@ -93,21 +93,21 @@ public unsafe class AudioRingTests
 	[Fact]
 	public void WriteAudioSignalsOnlyWhenTheWholePacketWasTaken()
 	{
-		byte* capture = (byte*)Module1.cri(352);
+		byte* capture = (byte*)Module1.AllocateMemory(352);
 		int signal = NativeHandles.Open(new ManualResetEvent(false));
 		*(int*)(capture + 316) = signal;
-		short* buffer = (short*)Module1.cri(16);
+		short* buffer = (short*)Module1.AllocateMemory(16);
 		*(int*)(capture + 324) = (int)buffer;
 		*(int*)(capture + 328) = 6;
-		var packet = new AudioPacket(48000, 2) { sampleCount = 2, samples = (int*)Module1.cri(16) };
+		var packet = new AudioPacket(48000, 2) { sampleCount = 2, samples = (int*)Module1.AllocateMemory(16) };
 		for (int i = 0; i < 4; i++)
 			packet.samples[i] = (i + 1) << 16 | 0xFFFF;
 		Module1.WriteAudio((AudioCapture*)capture, packet, 4, 100);
-		Assert.NotEqual(0u, Module1.crj(signal, 0u));
+		Assert.NotEqual(0u, Module1.WaitForSingleObject(signal, 0u));
 		Assert.Equal(3, *(int*)(capture + 344));
 		*(int*)(capture + 328) = 16;
 		Module1.WriteAudio((AudioCapture*)capture, packet, 4, 200);
-		Assert.Equal(0u, Module1.crj(signal, 0u));
+		Assert.Equal(0u, Module1.WaitForSingleObject(signal, 0u));
 		Assert.Equal(7, *(int*)(capture + 344));
 		Assert.Equal(100L, *(long*)(capture + 336));
 		Assert.Equal(new short[] { 1, 2, 3, 1, 2, 3, 4 }, new[] { buffer[0], buffer[1], buffer[2], buffer[3], buffer[4], buffer[5], buffer[6] });
@@ -116,12 +116,12 @@ public unsafe class AudioRingTests
 	[Fact]
 	public void WriteAudioWithNoBufferReleasesTheCaptureLock()
 	{
-		byte* capture = (byte*)Module1.cri(352);
+		byte* capture = (byte*)Module1.AllocateMemory(352);
 		Module1.WriteAudio((AudioCapture*)capture, new AudioPacket(48000, 2), 4, 100);
 		var other = new Thread(() =>
 		{
-			Module1.EnterLock((CriticalSection*)(capture + 268));
-			Module1.LeaveLock((CriticalSection*)(capture + 268));
+			Module1.EnterCriticalSection((CriticalSection*)(capture + 268));
+			Module1.LeaveCriticalSection((CriticalSection*)(capture + 268));
 		}) { IsBackground = true };
 		other.Start();
 		Assert.True(other.Join(5000));

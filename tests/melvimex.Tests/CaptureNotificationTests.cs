@@ -34,7 +34,7 @@ public unsafe class CaptureNotificationTests
 		capture.ResolutionChanged += (width, height) => seen.Add($"size {width}x{height}");
 		capture.RenderingError += e => seen.Add(ReferenceEquals(e, error) ? "error" : "other error");
 		capture.AnalyzedGrabInfo += (first, second) => seen.Add($"grab {first} {second}");
-		dc* callback = (dc*)Module1.cri(100);
+		dc* callback = (dc*)Module1.AllocateMemory(100);
 		*(int*)((byte*)callback + 96) = Handle(capture);
 		Module1.NotifyRenderedSampleVideoData(callback);
 		Module1.NotifyResolutionChanged(callback, 1920, 1080);
@@ -56,7 +56,7 @@ public unsafe class CaptureNotificationTests
 		};
 		foreach (var free in frees)
 		{
-			int* slot = (int*)Module1.cri(4);
+			int* slot = (int*)Module1.AllocateMemory(4);
 			WeakReference target = Fill(slot);
 			GC.Collect();
 			Assert.True(target.IsAlive);
@@ -64,7 +64,7 @@ public unsafe class CaptureNotificationTests
 			Assert.Equal(0, *slot);
 			GC.Collect();
 			Assert.False(target.IsAlive);
-			Module1.crz(slot);
+			Module1.FreeMemory(slot);
 		}
 	}
 }

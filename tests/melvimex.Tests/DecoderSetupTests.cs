@@ -8,13 +8,13 @@ public unsafe class DecoderSetupTests
 {
 	static bool Setup(cy* source, bool? explicitValue, bool forceCpu, DXVAScheduleHelper helper)
 	{
-		return Module1.crh(null, null, null, source, (cy*)Module1.cri(8), explicitValue, forceCpu, helper,
+		return Module1.crh(null, null, null, source, (cy*)Module1.AllocateMemory(8), explicitValue, forceCpu, helper,
 			false, false, false, false, out VideoStreamType video, out AudioStreamType audio);
 	}
 
 	static cy* Source(string path)
 	{
-		cy* source = (cy*)Module1.cri(8);
+		cy* source = (cy*)Module1.AllocateMemory(8);
 		UnManagedString.String2wstring(source, path);
 		return source;
 	}

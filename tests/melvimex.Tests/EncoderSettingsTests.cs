@@ -6,7 +6,7 @@ public unsafe class EncoderSettingsTests
 	[Fact]
 	public void PresetsFillProfileRateControlAndTheExtensionChain()
 	{
-		byte* te = (byte*)Module1.cri(720);
+		byte* te = (byte*)Module1.AllocateMemory(720);
 		Module1.crh((te*)te, true, 4000);
 		Module1.crh((te*)te, 2000);
 		Assert.Equal(77, *(short*)(te + 324));
@@ -19,7 +19,7 @@ public unsafe class EncoderSettingsTests
 		Assert.Equal(0x504F4443, *(int*)(te + 624));
 		Assert.Equal(64, *(int*)(te + 628));
 
-		byte* tc = (byte*)Module1.cri(720);
+		byte* tc = (byte*)Module1.AllocateMemory(720);
 		Module1.crh((tc*)tc, false, false, 8000000);
 		Assert.Equal(1, *(short*)(tc + 340));
 		Assert.Equal(6000, *(ushort*)(tc + 346));
@@ -29,8 +29,8 @@ public unsafe class EncoderSettingsTests
 	[Fact]
 	public void HeightAlignsTo16ProgressiveAnd32Interlaced()
 	{
-		ti* ti = (ti*)Module1.cri(452);
-		byte* abl = (byte*)Module1.cri(68);
+		ti* ti = (ti*)Module1.AllocateMemory(452);
+		byte* abl = (byte*)Module1.AllocateMemory(68);
 		*(short*)((byte*)ti + 314) = 1;
 		Assert.Equal(0, Module1.crh(ti, (abl*)abl, 1918, 1100));
 		Assert.Equal(1920, *(ushort*)(abl + 36));
@@ -44,7 +44,7 @@ public unsafe class EncoderSettingsTests
 	[Fact]
 	public void BufferSizeIs256UnlessTheBlocksDiffer()
 	{
-		byte* ti = (byte*)Module1.cri(452);
+		byte* ti = (byte*)Module1.AllocateMemory(452);
 		uint size;
 		Module1.crh((ti*)ti, &size);
 		Assert.Equal(256u, size);
@@ -57,7 +57,7 @@ public unsafe class EncoderSettingsTests
 	[Fact]
 	public void AllocatorIsMadeOnceAndChecksTagAndFlag()
 	{
-		byte* abj = (byte*)Module1.cri(208);
+		byte* abj = (byte*)Module1.AllocateMemory(208);
 		Assert.Equal(0, (int)Module1.crh((abj*)abj, (sp*)null));
 		int first = *(int*)(abj + 200);
 		Module1.crh((abj*)abj, (sp*)null);
@@ -73,7 +73,7 @@ public unsafe class EncoderSettingsTests
 		Assert.Equal(0, (int)Module1.crj(aci, mid));
 		Assert.Equal(0, (int)Module1.crh(aci, mid));
 
-		void* bad = Module1.cri(64);
+		void* bad = Module1.AllocateMemory(64);
 		Assert.Equal(-6, (int)Module1.crh(aci, bad, &data));
 		Assert.Equal(-6, (int)Module1.crj(aci, bad));
 		Assert.Equal(-6, (int)Module1.crh(aci, bad));
@@ -83,8 +83,8 @@ public unsafe class EncoderSettingsTests
 	[Fact]
 	public void RequestsNeedAMemoryTypeAndTheAllocatorFlag0x40()
 	{
-		byte* tu = (byte*)Module1.cri(92);
-		abj* abj = (abj*)Module1.cri(208);
+		byte* tu = (byte*)Module1.AllocateMemory(92);
+		abj* abj = (abj*)Module1.AllocateMemory(208);
 		Assert.Equal(-2, (int)Module1.crh((sq*)null, (tu*)null));
 		Assert.Equal(-3, (int)Module1.crh((sq*)null, (tu*)tu));
 		*(ushort*)(tu + 84) = 0x100;

@@ -4,7 +4,7 @@ using Xunit;
 [Collection("ayf")]
 public unsafe class FrameOrderTests
 {
-	static pj* Entries(int count) => (pj*)Module1.cri((uint)count * 16);
+	static pj* Entries(int count) => (pj*)Module1.AllocateMemory((uint)count * 16);
 
 	static pj* Entry(int frame, int kind, int code = 0)
 	{
@@ -102,8 +102,8 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void SlotLookupStopsAtTheFirstEmptySlot()
 	{
-		byte* table = (byte*)Module1.cri(0x70);
-		byte* entries = (byte*)Module1.cri(3 * 32);
+		byte* table = (byte*)Module1.AllocateMemory(0x70);
+		byte* entries = (byte*)Module1.AllocateMemory(3 * 32);
 		*(int*)table = (int)entries;
 		*(int*)(table + 4) = 3;
 		for (int i = 0; i < 3; i++)
@@ -121,8 +121,8 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void HalfReleasedFieldIsReleasedOnTheSecondCall()
 	{
-		byte* table = (byte*)Module1.cri(0x70);
-		byte* entry = (byte*)Module1.cri(32);
+		byte* table = (byte*)Module1.AllocateMemory(0x70);
+		byte* entry = (byte*)Module1.AllocateMemory(32);
 		*(int*)(table + 20) = 1;
 		entry[4] = entry[5] = 1;
 		*(ushort*)(entry + 12) = 9;
@@ -138,7 +138,7 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void RingAdvancesWrapsAndResetsWhenEmpty()
 	{
-		int* r = (int*)Module1.cri(32);
+		int* r = (int*)Module1.AllocateMemory(32);
 		r[5] = 4;
 		r[6] = r[7] = 3;
 		var seen = new int[8];
@@ -155,10 +155,10 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void TableDestructorFreesEveryRingBlock()
 	{
-		byte* table = (byte*)Module1.cri(0x70);
+		byte* table = (byte*)Module1.AllocateMemory(0x70);
 		int* ring = (int*)(table + 0x4c);
-		int* map = (int*)Module1.cri(16);
-		int[] blocks = { (int)Module1.cri(16), (int)Module1.cri(16) };
+		int* map = (int*)Module1.AllocateMemory(16);
+		int[] blocks = { (int)Module1.AllocateMemory(16), (int)Module1.AllocateMemory(16) };
 		map[0] = blocks[0];
 		map[1] = blocks[1];
 		ring[4] = (int)map;

@@ -8,14 +8,14 @@ public unsafe class H264ParsingTests
 
 	static byte* Bytes(params byte[] b)
 	{
-		byte* p = (byte*)Module1.cri((uint)b.Length + 4);
+		byte* p = (byte*)Module1.AllocateMemory((uint)b.Length + 4);
 		for (int i = 0; i < b.Length; i++) p[i] = b[i];
 		return p;
 	}
 
 	static byte* Parser(byte[] data, int prefix)
 	{
-		byte* h = (byte*)Module1.cri(266780);
+		byte* h = (byte*)Module1.AllocateMemory(266780);
 		byte* buf = Bytes(data);
 		*(int*)(h + 266736) = (int)buf;
 		*(int*)(h + 266740) = (int)buf + data.Length;
@@ -53,12 +53,12 @@ public unsafe class H264ParsingTests
 			+ "1" + U(1001, 32) + U(60000, 32) + "1"
 			+ "1" + Ue(1) + U(4, 4) + U(6, 4) + Ue(9) + Ue(300) + "1" + Ue(0) + Ue(0) + "0" + U(23, 5) + U(22, 5) + U(21, 5) + U(24, 5)
 			+ "0" + "1" + "0" + "1" + "1" + Ue(2) + Ue(1) + Ue(16) + Ue(15) + Ue(0) + Ue(4);
-		byte* buf = (byte*)Module1.cri((uint)bits.Length / 8 + 1);
+		byte* buf = (byte*)Module1.AllocateMemory((uint)bits.Length / 8 + 1);
 		for (int i = 0; i < bits.Length; i++) if (bits[i] == '1') buf[i >> 3] |= (byte)(0x80 >> (i & 7));
-		byte* r = (byte*)Module1.cri(16);
+		byte* r = (byte*)Module1.AllocateMemory(16);
 		*(int*)(r + 4) = (int)buf;
 		*(int*)(r + 8) = bits.Length / 8 + 1;
-		byte* h = (byte*)Module1.cri(266780);
+		byte* h = (byte*)Module1.AllocateMemory(266780);
 		h[1668] = 1;
 		Module1.crh((lr*)h, (ly*)h, (qd*)r);
 
@@ -76,7 +76,7 @@ public unsafe class H264ParsingTests
 	[Fact]
 	public void DpbSizeFollowsLevelHeaderAndVuiLimit()
 	{
-		byte* h = (byte*)Module1.cri(266780);
+		byte* h = (byte*)Module1.AllocateMemory(266780);
 		Assert.Equal(16, Module1.crh((lr*)h));
 		Sps(h);
 		Assert.Equal(4, Module1.crh((lr*)h));
@@ -89,9 +89,9 @@ public unsafe class H264ParsingTests
 	[Fact]
 	public void CropOf1088LinesReports1080()
 	{
-		byte* h = Sps((byte*)Module1.cri(266780));
+		byte* h = Sps((byte*)Module1.AllocateMemory(266780));
 		h[83200] = 1;
-		int* crop = (int*)Module1.cri(16);
+		int* crop = (int*)Module1.AllocateMemory(16);
 		Module1.crh((lr*)h, 0u, (j*)crop, false);
 		Assert.Equal(new[] { 0, 0, 1920, 1080 }, new[] { crop[0], crop[1], crop[2], crop[3] });
 	}
@@ -99,9 +99,9 @@ public unsafe class H264ParsingTests
 	[Fact]
 	public void PocWrapsFrom14To1As17()
 	{
-		byte* poc = (byte*)Module1.cri(24);
+		byte* poc = (byte*)Module1.AllocateMemory(24);
 		*(int*)(poc + 4) = 14;
-		Module1.crh((of*)poc, (of.og*)Module1.cri(4), 1, 0, 0u);
+		Module1.crh((of*)poc, (of.og*)Module1.AllocateMemory(4), 1, 0, 0u);
 		Assert.Equal(17, *(int*)(poc + 16));
 	}
 }

@@ -5,14 +5,14 @@ public unsafe class MuxWriterTests
 {
 	static byte* NewSink()
 	{
-		byte* owner = (byte*)Module1.cri(96);
+		byte* owner = (byte*)Module1.AllocateMemory(96);
 		*(int*)(owner + 76) = -1;
 		return owner;
 	}
 
 	static char* Name(string text)
 	{
-		char* name = (char*)Module1.cri((uint)(text.Length * 2 + 2));
+		char* name = (char*)Module1.AllocateMemory((uint)(text.Length * 2 + 2));
 		for (int i = 0; i < text.Length; i++)
 		{
 			name[i] = text[i];
@@ -59,7 +59,7 @@ public unsafe class MuxWriterTests
 	[Fact]
 	public void FileWriterInterfaceIs4BytesInAndFinishSucceeds()
 	{
-		int* result = (int*)Module1.cri(4);
+		int* result = (int*)Module1.AllocateMemory(4);
 		byte* face = (byte*)Module1.CreateFileWriter(null, result);
 		Assert.Equal(0, *result);
 		Assert.Equal(1, Module1.Finish((MuxFileWriter*)(face - 4)));

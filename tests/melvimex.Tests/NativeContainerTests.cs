@@ -26,7 +26,7 @@ public unsafe class NativeContainerTests
 	[Fact]
 	public void ByteVectorIsFilledReversedReadAndTidied()
 	{
-		ByteVector* v = (ByteVector*)Module1.cri(24);
+		ByteVector* v = (ByteVector*)Module1.AllocateMemory(24);
 		Assert.True(Module1.Allocate(v, 5));
 		byte* begin = (byte*)Field(v, 12);
 		byte one = 1, nine = 9;
@@ -44,18 +44,18 @@ public unsafe class NativeContainerTests
 	[Fact]
 	public void OutOfRangeAccessAndInconsistentVectorThrow()
 	{
-		ByteVector* v = (ByteVector*)Module1.cri(24);
+		ByteVector* v = (ByteVector*)Module1.AllocateMemory(24);
 		Module1.Allocate(v, 4);
 		*(int*)((byte*)v + 16) = Field(v, 12) + 4;
 		Assert.Throws<ArgumentOutOfRangeException>(() => Module1.ElementAt(v, 4));
 		*(int*)((byte*)v + 16) = Field(v, 12) - 1;
-		Assert.Throws<ArgumentOutOfRangeException>(() => Module1.GetBegin(v, (ByteVectorIterator*)Module1.cri(8)));
+		Assert.Throws<ArgumentOutOfRangeException>(() => Module1.GetBegin(v, (ByteVectorIterator*)Module1.AllocateMemory(8)));
 	}
 
 	[Fact]
 	public void CopyBackwardHandlesOverlap()
 	{
-		short* p = (short*)Module1.cri(14);
+		short* p = (short*)Module1.AllocateMemory(14);
 		for (short i = 0; i < 5; i++)
 		{
 			p[i] = (short)(i + 1);
@@ -66,7 +66,7 @@ public unsafe class NativeContainerTests
 
 	private static nt* Longs(uint capacity, int count, long first)
 	{
-		nt* v = (nt*)Module1.cri(24);
+		nt* v = (nt*)Module1.AllocateMemory(24);
 		Module1.crh(v, capacity);
 		long* begin = (long*)Field(v, 12);
 		for (int i = 0; i < count; i++)
@@ -100,17 +100,17 @@ public unsafe class NativeContainerTests
 	[Fact]
 	public void EraseSubtreeFreesEveryNodeButTheHead()
 	{
-		byte* head = (byte*)Module1.cri(42);
+		byte* head = (byte*)Module1.AllocateMemory(42);
 		head[41] = 1;
 		byte*[] nodes = new byte*[3];
 		for (int i = 0; i < 3; i++)
 		{
-			nodes[i] = (byte*)Module1.cri(42);
+			nodes[i] = (byte*)Module1.AllocateMemory(42);
 			*(int*)nodes[i] = *(int*)(nodes[i] + 8) = (int)head;
 		}
 		*(int*)nodes[0] = (int)nodes[1];
 		*(int*)(nodes[0] + 8) = (int)nodes[2];
-		NodeTree* tree = (NodeTree*)Module1.cri(28);
+		NodeTree* tree = (NodeTree*)Module1.AllocateMemory(28);
 		*(int*)((byte*)tree + 24) = (int)head;
 		Module1.EraseSubtree(tree, (PacketMap.Node*)nodes[0]);
 		foreach (byte* node in nodes)
@@ -123,7 +123,7 @@ public unsafe class NativeContainerTests
 	[Fact]
 	public void IteratorsOfDifferentContainersThrow()
 	{
-		int* left = (int*)Module1.cri(8), right = (int*)Module1.cri(8);
+		int* left = (int*)Module1.AllocateMemory(8), right = (int*)Module1.AllocateMemory(8);
 		left[0] = right[0] = 100;
 		left[1] = right[1] = 200;
 		Assert.True(Module1.IteratorsEqual((NodeTree.Iterator*)left, (NodeTree.Iterator*)right));

@@ -5,7 +5,7 @@ public unsafe class NativeStringTests
 {
 	static char* Wide(string s)
 	{
-		char* p = (char*)Module1.cri((uint)(s.Length + 1) * 2);
+		char* p = (char*)Module1.AllocateMemory((uint)(s.Length + 1) * 2);
 		for (int i = 0; i < s.Length; i++)
 			p[i] = s[i];
 		return p;
@@ -14,12 +14,12 @@ public unsafe class NativeStringTests
 	[Fact]
 	public void ManagedStringsAreCopiedIntoNativeStrings()
 	{
-		cy* w = (cy*)Module1.cri(8);
+		cy* w = (cy*)Module1.AllocateMemory(8);
 		UnManagedString.String2wstring(w, "a longer text");
 		UnManagedString.String2wstring(w, "\u00fcn\u00ef");
-		Assert.Equal("\u00fcn\u00ef", new string(Module1.dat(w)));
+		Assert.Equal("\u00fcn\u00ef", new string(Module1.GetCString(w)));
 		Assert.Equal(3, ((int*)w)[1]);
-		ad* a = (ad*)Module1.cri(8);
+		ad* a = (ad*)Module1.AllocateMemory(8);
 		UnManagedString.String2string(a, "abc");
 		Assert.Equal("abc", new string((sbyte*)*(int*)a));
 		Assert.Equal(3, ((int*)a)[1]);
@@ -28,7 +28,7 @@ public unsafe class NativeStringTests
 	[Fact]
 	public void EachCreateFilterResultCodeHasItsMessage()
 	{
-		int* result = (int*)Module1.cri(16);
+		int* result = (int*)Module1.AllocateMemory(16);
 		UnManagedString.String2wstring((cy*)(result + 2), "x.ax");
 		result[1] = -5;
 		string[] expected = { "CreateFilterResult.LoadLibraryError: x.ax", "CreateFilterResult.GetProcAddressError",
@@ -44,8 +44,8 @@ public unsafe class NativeStringTests
 	[Fact]
 	public void TheBstrHolderIsFreedOnlyWhenItsCountReachesZero()
 	{
-		dz* first = (dz*)Module1.cri(4);
-		dz* second = (dz*)Module1.cri(4);
+		dz* first = (dz*)Module1.AllocateMemory(4);
+		dz* second = (dz*)Module1.AllocateMemory(4);
 		Module1.crh(first, Wide("abc"));
 		byte* data = (byte*)*(int*)first;
 		char* text = (char*)*(int*)data;
@@ -65,14 +65,14 @@ public unsafe class NativeStringTests
 	[Fact]
 	public void FormattedAndCopiedTextIsTerminatedWhenItDoesNotFit()
 	{
-		int* args = (int*)Module1.cri(16);
+		int* args = (int*)Module1.AllocateMemory(16);
 		args[0] = -5;
 		args[1] = (int)Wide("ab");
 		args[2] = 255;
 		args[3] = -1;
 		char* format = Wide("%d-%s %x %u%%");
-		char* dest = (char*)Module1.cri(64);
-		uint* written = (uint*)Module1.cri(4);
+		char* dest = (char*)Module1.AllocateMemory(64);
+		uint* written = (uint*)Module1.AllocateMemory(4);
 		const string full = "-5-ab ff 4294967295%";
 		foreach (var (size, hr, text) in new[] { (64u, 0, full), (21u, 0, full), (4u, -2147024774, "-5-") })
 		{

@@ -16,9 +16,9 @@ public unsafe class RenderTimingTests
 		uint result = 0;
 		OnOtherThread(() =>
 		{
-			result = Module1.crj(mutex, 0u);
+			result = Module1.WaitForSingleObject(mutex, 0u);
 			if (result == 0)
-				Module1.crc(mutex);
+				Module1.ReleaseMutex(mutex);
 		});
 		return result;
 	}
@@ -26,8 +26,8 @@ public unsafe class RenderTimingTests
 	[Fact]
 	public void LockThenUnlockFreesTheMutexAndSignalsTheEvent()
 	{
-		byte* r = (byte*)Module1.cri(592);
-		int mutex = Module1.crh(0, 0, 0);
+		byte* r = (byte*)Module1.AllocateMemory(592);
+		int mutex = Module1.CreateMutex(0, 0, 0);
 		var done = new ManualResetEvent(false);
 		*(int*)(r + 388) = mutex;
 		*(int*)(r + 352) = NativeHandles.Open(done);
@@ -47,7 +47,7 @@ public unsafe class RenderTimingTests
 	[Fact]
 	public void LateOrHandledSampleRecordsNothing()
 	{
-		byte* r = (byte*)Module1.cri(592);
+		byte* r = (byte*)Module1.AllocateMemory(592);
 		*(long*)(r + 576) = 1000;
 		Assert.False(Module1.LockRender((ja*)r, false, 51000));
 		*(int*)(r + 112) = 1;
@@ -58,7 +58,7 @@ public unsafe class RenderTimingTests
 	[Fact]
 	public void ImmediateSampleStoresItsTimeWithoutWaiting()
 	{
-		byte* r = (byte*)Module1.cri(592);
+		byte* r = (byte*)Module1.AllocateMemory(592);
 		Assert.True(Module1.LockRender((ja*)r, true, 777));
 		Assert.Equal((777L, 777L), (*(long*)(r + 520), *(long*)(r + 512)));
 		Assert.Equal((1, 1, 0), (r[529], r[530], r[392]));
@@ -67,7 +67,7 @@ public unsafe class RenderTimingTests
 	[Fact]
 	public void BusyCheckThrowsAfterThirtySeconds()
 	{
-		byte* r = (byte*)Module1.cri(592);
+		byte* r = (byte*)Module1.AllocateMemory(592);
 		r[0x210] = 1;
 		*(long*)(r + 0x218) = NanoClock.Now - 31000000000L;
 		Assert.Throws<DShowTimeoutException>(() => Module1.cri((ja*)r));
@@ -77,8 +77,8 @@ public unsafe class RenderTimingTests
 	[Fact]
 	public void UnlockFromAnotherThreadRecreatesTheMutex()
 	{
-		byte* r = (byte*)Module1.cri(592);
-		int mutex = Module1.crh(0, 0, 0);
+		byte* r = (byte*)Module1.AllocateMemory(592);
+		int mutex = Module1.CreateMutex(0, 0, 0);
 		*(int*)(r + 388) = mutex;
 		Assert.True(Module1.LockRender((ja*)r, false, 100000));
 

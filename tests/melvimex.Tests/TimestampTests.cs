@@ -4,7 +4,7 @@ public unsafe class TimestampTests
 {
 	static TimeStampState.Options* Options(byte restart, byte closed, byte select, byte secondOnly)
 	{
-		byte* options = (byte*)Module1.cri(4);
+		byte* options = (byte*)Module1.AllocateMemory(4);
 		options[0] = restart;
 		options[1] = closed;
 		options[2] = select;
@@ -14,7 +14,7 @@ public unsafe class TimestampTests
 
 	static int* TimeBase()
 	{
-		int* timeBase = (int*)Module1.cri(8);
+		int* timeBase = (int*)Module1.AllocateMemory(8);
 		timeBase[0] = 100;
 		timeBase[1] = 10;
 		return timeBase;
@@ -23,9 +23,9 @@ public unsafe class TimestampTests
 	// Pattern {2,3,2}, time base {100,10}, offset 0, extra 1; outputs at ints 4 and 5.
 	static int* Fields(TimeStampState.Options* options, uint frame, int lastFrame = 0, int* timeBase = null)
 	{
-		int* state = (int*)Module1.cri(24);
+		int* state = (int*)Module1.AllocateMemory(24);
 		state[2] = lastFrame;
-		int* pattern = (int*)Module1.cri(12);
+		int* pattern = (int*)Module1.AllocateMemory(12);
 		pattern[0] = 2;
 		pattern[1] = 3;
 		pattern[2] = 2;
@@ -35,7 +35,7 @@ public unsafe class TimestampTests
 
 	static int* Frames(TimeStampState.Options* options, uint frame, int lastFrame = 0)
 	{
-		int* state = (int*)Module1.cri(24);
+		int* state = (int*)Module1.AllocateMemory(24);
 		state[2] = lastFrame;
 		Module1.ComputeFrameTimes((TimeStampState*)state, options, frame, 4);
 		return state;
@@ -98,7 +98,7 @@ public unsafe class TimestampTests
 	[Fact]
 	public void FrameClockHandsOutStartAndStopTimes()
 	{
-		byte* clock = (byte*)Module1.cri(16);
+		byte* clock = (byte*)Module1.AllocateMemory(16);
 		*(double*)clock = 25.0;
 		long start, stop;
 		Assert.Equal(0, Module1.crh((tq*)clock, &start, &stop));

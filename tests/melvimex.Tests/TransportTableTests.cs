@@ -4,15 +4,15 @@ public unsafe class TransportTableTests
 {
 	static PmtParser* NewPmtParser()
 	{
-		byte* parser = (byte*)Module1.cri(4056);
-		*(int*)(parser + 12) = (int)Module1.cri(2004);
+		byte* parser = (byte*)Module1.AllocateMemory(4056);
+		*(int*)(parser + 12) = (int)Module1.AllocateMemory(2004);
 		return (PmtParser*)parser;
 	}
 
 	static byte* Section(int id, int version, bool current, int number, params int[] pids)
 	{
 		int length = 16 + 5 * pids.Length;
-		byte* s = (byte*)Module1.cri((uint)length);
+		byte* s = (byte*)Module1.AllocateMemory((uint)length);
 		s[1] = (byte)(0xB0 | (length - 3) >> 8);
 		s[2] = (byte)(length - 3);
 		s[3] = (byte)(id >> 8);
@@ -77,8 +77,8 @@ public unsafe class TransportTableTests
 	{
 		PmtParser* parser = NewPmtParser();
 		int* list = *(int**)((byte*)parser + 12);
-		list[0] = (int)Module1.cri(8);
-		list[1] = (int)Module1.cri(8);
+		list[0] = (int)Module1.AllocateMemory(8);
+		list[1] = (int)Module1.AllocateMemory(8);
 		list[500] = 2;
 		Assert.Equal(1, Module1.Refresh(parser));
 		Assert.Equal(1, Module1.Refresh(parser));
@@ -91,7 +91,7 @@ public unsafe class TransportTableTests
 	[Fact]
 	public void PatSectionIsParsedForUnknownIdOrNewVersion()
 	{
-		PatParser* parser = (PatParser*)Module1.cri(256);
+		PatParser* parser = (PatParser*)Module1.AllocateMemory(256);
 		int* p = (int*)parser;
 		Assert.Equal(1, Module1.HandleSection(parser, Section(1, 2, true, 0), 16));
 		Assert.Equal(new[] { 1, 1, 2 }, new[] { p[2], p[3], p[4] });
@@ -108,7 +108,7 @@ public unsafe class TransportTableTests
 	[Fact]
 	public void TablesAreCopiedWithTheirEntries()
 	{
-		int* source = (int*)Module1.cri(128), target = (int*)Module1.cri(128);
+		int* source = (int*)Module1.AllocateMemory(128), target = (int*)Module1.AllocateMemory(128);
 		for (int i = 0; i < 32; i++)
 		{
 			source[i] = 100 + i;
@@ -121,7 +121,7 @@ public unsafe class TransportTableTests
 		}
 		Assert.Equal(0, target[16]);
 
-		target = (int*)Module1.cri(128);
+		target = (int*)Module1.AllocateMemory(128);
 		source[13] = 2;
 		Assert.Equal(1, Module1.Copy((StreamTable*)target, (StreamTable*)source));
 		foreach (int i in new[] { 0, 6, 10, 12, 13, 14, 19 })

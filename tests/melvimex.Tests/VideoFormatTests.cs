@@ -9,7 +9,7 @@ public unsafe class VideoFormatTests
 
 	static hx* Vih(int width, int height)
 	{
-		byte* p = (byte*)Module1.cri(88);
+		byte* p = (byte*)Module1.AllocateMemory(88);
 		*(int*)(p + 52) = width;
 		*(int*)(p + 56) = height;
 		*(ushort*)(p + 62) = 32;
@@ -18,8 +18,8 @@ public unsafe class VideoFormatTests
 
 	static byte* Parse2(int width, int height, int flags, int aspectX, int aspectY)
 	{
-		byte* r = (byte*)Module1.cri(592);
-		byte* p = (byte*)Module1.cri(112);
+		byte* r = (byte*)Module1.AllocateMemory(592);
+		byte* p = (byte*)Module1.AllocateMemory(112);
 		*(int*)(p + 48) = flags;
 		*(int*)(p + 56) = aspectX;
 		*(int*)(p + 60) = aspectY;
@@ -31,7 +31,7 @@ public unsafe class VideoFormatTests
 
 	static byte* Parse(hx* header)
 	{
-		byte* r = (byte*)Module1.cri(592);
+		byte* r = (byte*)Module1.AllocateMemory(592);
 		Module1.ParseVideoInfoHeader((ja*)r, header);
 		return r;
 	}
@@ -39,12 +39,12 @@ public unsafe class VideoFormatTests
 	[Fact]
 	public void MediaTypeFormatGivesTheRendererItsSizeAndAspect()
 	{
-		byte* mediaType = (byte*)Module1.cri(72);
+		byte* mediaType = (byte*)Module1.AllocateMemory(72);
 		*(Guid*)(mediaType + 44) = FormatVideoInfo;
 		hx* header = Vih(1920, 1080);
 		*(long*)((byte*)header + 40) = 333667;
 		*(int*)(mediaType + 68) = (int)header;
-		b* expected = (b*)Module1.cri(16);
+		b* expected = (b*)Module1.AllocateMemory(16);
 		*(Guid*)expected = FormatVideoInfo;
 
 		Assert.Equal(1, Module1.IsEqualGuid(Module1.GetMediaTypeFormatType((dj*)mediaType), expected));
