@@ -174,7 +174,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(hj* h, ej* n, b* w, ej* x, b* y)
+        internal static unsafe bool crh(hj* h, ej* n, Guid* w, ej* x, Guid* y)
         {
             return ConnectPins(h, n, w, x, y, true);
         }
@@ -721,7 +721,7 @@ using melvimex;
         /// An interlaced tracker is built only when ayf is set and the format is interlaced; the
         /// 0x128-byte block is freed if construction throws.
         /// </summary>
-        internal static unsafe iz* crh(b h, b n, int w, int x, long y)
+        internal static unsafe iz* crh(Guid h, Guid n, int w, int x, long y)
         {
             if (!ayf)
             {

@@ -216,9 +216,9 @@ internal partial class Module1
 	/// INTERLACED when the format type n is FORMAT_VideoInfo2, the format that carries interlace
 	/// flags.
 	/// </summary>
-	internal static unsafe iy crj(b h, b n)
+	internal static unsafe iy crj(Guid h, Guid n)
 	{
-		return *(Guid*)&n == formatVideoInfo2 ? iy.INTERLACED : 0;
+		return n == formatVideoInfo2 ? iy.INTERLACED : 0;
 	}
 
 	/// <summary>

@@ -3,7 +3,7 @@ internal partial class Module1
     /// <summary>
     /// Compares all 16 bytes and returns 1 for equal and 0 otherwise, as an int.
     /// </summary>
-    internal static unsafe int GuidEquals(b* first, b* second)
+    internal static unsafe int GuidEquals(System.Guid* first, System.Guid* second)
     {
         for (int index = 0; index < 16; index++)
         {
@@ -16,7 +16,7 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe int IsEqualGuid(b* first, b* second)
+    internal static unsafe int IsEqualGuid(System.Guid* first, System.Guid* second)
     {
         return GuidEquals(first, second);
     }
@@ -33,15 +33,15 @@ internal partial class Module1
     /// <summary>
     /// Returns the address of formattype at 44, not a copy.
     /// </summary>
-    internal static unsafe b* GetMediaTypeFormatType(dj* mediaType)
+    internal static unsafe System.Guid* GetMediaTypeFormatType(dj* mediaType)
     {
-        return (b*)((byte*)((byte*)mediaType + 44));
+        return (System.Guid*)((byte*)((byte*)mediaType + 44));
     }
 
     /// <summary>
     /// Empties the ring and zeroes the running push total; the storage and capacity are kept.
     /// </summary>
-    internal static unsafe void ClearAudioDeque(bo* deque)
+    internal static unsafe void ClearAudioDeque(melvimex.AudioDeque* deque)
     {
         *(int*)((byte*)((byte*)deque + 12)) = 0;
         *(int*)((byte*)((byte*)deque + 16)) = 0;
@@ -54,7 +54,7 @@ internal partial class Module1
     /// them. A null destination discards them without copying. The capacity at 8 must be nonzero
     /// for the index wrap.
     /// </summary>
-    internal static unsafe void PopFrontAudioDeque(bo* deque, int* destination, int count)
+    internal static unsafe void PopFrontAudioDeque(melvimex.AudioDeque* deque, int* destination, int count)
     {
         int popCount;
         popCount = count;
@@ -78,7 +78,7 @@ internal partial class Module1
     /// Copies without consuming, so the read index and count are left unchanged. Asking for more
     /// than is stored copies nothing and only prints and asserts.
     /// </summary>
-    internal static unsafe void CopyFrontAudioDeque(bo* deque, int* destination, int count)
+    internal static unsafe void CopyFrontAudioDeque(melvimex.AudioDeque* deque, int* destination, int count)
     {
         if (count > *(int*)((byte*)((byte*)deque + 20)))
         {
@@ -127,7 +127,7 @@ internal partial class Module1
     /// push total at 24, and a converter flag at 28. Every slot is 4 bytes, whatever the input
     /// width.
     /// </summary>
-    internal static unsafe void PushBackAudioDeque(bo* deque, short* samples, int count, int sampleSize)
+    internal static unsafe void PushBackAudioDeque(melvimex.AudioDeque* deque, short* samples, int count, int sampleSize)
     {
         melvimex.Debug.Assert(true);
         int pushCount;
@@ -192,7 +192,7 @@ internal partial class Module1
         *(int*)((byte*)((byte*)deque + 24)) = *(int*)((byte*)((byte*)deque + 24)) + pushCount;
     }
 
-    internal static unsafe void PushBackAudioDeque(bo* deque, byte* samples, int count, int sampleSize)
+    internal static unsafe void PushBackAudioDeque(melvimex.AudioDeque* deque, byte* samples, int count, int sampleSize)
     {
         melvimex.Debug.Assert(true);
         int pushCount;
@@ -251,7 +251,7 @@ internal partial class Module1
         *(int*)((byte*)((byte*)deque + 24)) = *(int*)((byte*)((byte*)deque + 24)) + pushCount;
     }
 
-    internal static unsafe void PushBackAudioDeque(bo* deque, int* samples, int count, int sampleSize)
+    internal static unsafe void PushBackAudioDeque(melvimex.AudioDeque* deque, int* samples, int count, int sampleSize)
     {
         melvimex.Debug.Assert(true);
         int pushCount;
@@ -532,7 +532,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int ResetAudioBuffer(ir* renderer)
     {
-        bo* deque;
+        melvimex.AudioDeque* deque;
         uint dequeAddress;
         CriticalSection* lockObject = (CriticalSection*)((byte*)((byte*)renderer + 224));
         EnterCriticalSection(lockObject);
@@ -541,7 +541,7 @@ internal partial class Module1
         dequeAddress = (uint)(*(int*)((byte*)((byte*)renderer + 404)));
         if (dequeAddress != 0u)
         {
-            deque = (bo*)dequeAddress;
+            deque = (melvimex.AudioDeque*)dequeAddress;
             *(int*)((byte*)((byte*)deque + 12)) = 0;
             *(int*)((byte*)((byte*)deque + 16)) = 0;
             *(int*)((byte*)((byte*)deque + 20)) = 0;

@@ -1,5 +1,3 @@
-global using bo = melvimex.AudioDeque;
-
 // The native structs of the mixed-mode library, seen from C# only through pointers or as
 // by-value tags. A struct read by offset needs no fields; where the code passes it by value or
 // takes its size, StructLayout gives the native size.
@@ -93,7 +91,6 @@ internal struct acc { }
 internal struct acd { }
 [StructLayout(LayoutKind.Sequential, Size = 40)] internal struct aci { }
 internal struct az { }
-[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct b { }
 internal struct bk { }
 internal struct dc { }
 [StructLayout(LayoutKind.Sequential, Size = 72)] internal struct dj { }

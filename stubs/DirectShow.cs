@@ -98,7 +98,7 @@ internal partial class Module1
 	}
 
 	/// <summary>Connects two pins in the host's graph; there is no graph here.</summary>
-	internal static unsafe bool ConnectPins(hj* graph, ej* output, b* outputType, ej* input, b* inputType, bool direct)
+	internal static unsafe bool ConnectPins(hj* graph, ej* output, System.Guid* outputType, ej* input, System.Guid* inputType, bool direct)
 	{
 		return false;
 	}

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace melvimex
 {
 	/// <summary>
-	/// The native audio ring (bo in the Module1 files): storage address at 4, capacity 8, read
-	/// index 12, write index 16, stored count 20, running push total 24, converter flag 28.
+	/// The native audio ring: storage address at 4, capacity 8, read index 12, write index 16,
+	/// stored count 20, running push total 24, converter flag 28.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 32)]
 	internal struct AudioDeque

@@ -173,7 +173,7 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void TrackerIsMadeForInterlacedDxvaAndTakesItsFieldMode()
 	{
-		b major = default, format = default;
+		Guid major = default, format = default;
 		*(Guid*)&format = new Guid("f72a76a0-eb0a-11d0-ace4-0000c0cc16ba");
 		Assert.True(Module1.crh(major, format, 1, 2, 3L) == null);
 		iz* other, made;

@@ -44,7 +44,7 @@ public unsafe class VideoFormatTests
 		hx* header = Vih(1920, 1080);
 		*(long*)((byte*)header + 40) = 333667;
 		*(int*)(mediaType + 68) = (int)header;
-		b* expected = (b*)Module1.AllocateMemory(16);
+		Guid* expected = (Guid*)Module1.AllocateMemory(16);
 		*(Guid*)expected = FormatVideoInfo;
 
 		Assert.Equal(1, Module1.IsEqualGuid(Module1.GetMediaTypeFormatType((dj*)mediaType), expected));
