@@ -4,7 +4,7 @@ using melvimex;
 
     internal partial class Module1
     {
-        internal static unsafe PlanerYUVTextureSetYV dal(jb* h)
+        internal static unsafe PlanerYUVTextureSetYV GetTextureSet(jb* h)
         {
             // The first 4 bytes hold a GCHandle stored as a 32-bit integer, so this only works in
             // a 32-bit process.
@@ -14,7 +14,7 @@ using melvimex;
         }
 
         [System.Diagnostics.DebuggerStepThrough]
-        internal static unsafe void crh(jc* h)
+        internal static unsafe void FreeGcRoot(jc* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
@@ -24,7 +24,7 @@ using melvimex;
         }
 
         [System.Diagnostics.DebuggerStepThrough]
-        internal static unsafe void crh(jd* h)
+        internal static unsafe void FreeGcRoot(jd* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
@@ -32,7 +32,7 @@ using melvimex;
             *((int*) h) = 0;
         }
 
-        internal static unsafe DXVAScheduleHelper crj(jd* h)
+        internal static unsafe DXVAScheduleHelper GetScheduleHelper(jd* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
@@ -52,7 +52,7 @@ using melvimex;
         /// passed to ComIssueError. The finally block frees the holder only if an exception skipped both
         /// branches.
         /// </summary>
-        internal static unsafe dz* crh(dz* h, char* n)
+        internal static unsafe dz* ConstructBstr(dz* h, char* n)
         {
             dz.ea* str = (dz.ea*) AllocateMemory(12u);
             var flag = false;
@@ -93,12 +93,12 @@ using melvimex;
             return h;
         }
 
-        internal static unsafe void crh(dz* h)
+        internal static unsafe void Destroy(dz* h)
         {
             var hHandle = (uint) (*((int*) h));
             if (hHandle != 0)
             {
-                crh((dz.ea*) hHandle);
+                Release((dz.ea*) hHandle);
                 *((int*) h) = 0;
             }
         }
@@ -107,7 +107,7 @@ using melvimex;
         /// Releases one reference; the string and the object at +4 are freed only once the count
         /// returns 0.
         /// </summary>
-        internal static unsafe uint crh(dz.ea* h)
+        internal static unsafe uint Release(dz.ea* h)
         {
             var num = (uint) InterlockedDecrement((int*) ((byte*) h + 8));
             if ((num != 0) || (h == null))
@@ -129,7 +129,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool cri(ja* h)
+        internal static unsafe bool IsBusy(ja* h)
         {
             // A nonzero value at +0x70 always clears the busy flag before the timeout check.
             if (*((int*) ((byte*) h + 0x70)) != 0)
@@ -147,7 +147,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crj(ja* h)
+        internal static unsafe bool IsInterlaced(ja* h)
         {
             // Mode 1 forces true and mode 2 forces false; any other mode falls back to the stored
             // flag at +0x221.
@@ -180,7 +180,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dao(er* h)
+        internal static unsafe bool IsSuccess(er* h)
         {
             if (0 != *(((int*) h)))
             {
@@ -193,7 +193,7 @@ using melvimex;
         /// Codes 1 to 4 map to the load, lookup, class-object and instance failures. The last two
         /// include the HRESULT at +4, and any other code gives null.
         /// </summary>
-        internal static unsafe string dah(er* h)
+        internal static unsafe string GetMessage(er* h)
         {
             int num;
             switch ((*((int*) h) - 1))
@@ -221,7 +221,7 @@ using melvimex;
             return null;
         }
 
-        internal static unsafe void crh(km* h)
+        internal static unsafe void Destroy(km* h)
         {
             if (0 != *(((byte*) h)))
             {
@@ -229,7 +229,7 @@ using melvimex;
             }
         }
 
-        internal static unsafe void crh(kn* h)
+        internal static unsafe void Destroy(kn* h)
         {
             var nint = new IntPtr(*((int*) h));
             Marshal.FreeHGlobal(nint);
@@ -238,7 +238,7 @@ using melvimex;
         /// <summary>
         /// Negative HRESULTs are failures; zero and positive success codes pass.
         /// </summary>
-        internal static void crh(int h, string n)
+        internal static void CheckProxyHelperResult(int h, string n)
         {
             if (h < 0)
             {
@@ -246,22 +246,22 @@ using melvimex;
             }
         }
 
-        internal static unsafe void crh(ku* h)
+        internal static unsafe void Destroy(ku* h)
         {
-            crh((kv*) h);
+            Destroy((kv*) h);
         }
 
-        internal static unsafe void crh(dl* h)
+        internal static unsafe void Destroy(dl* h)
         {
             DeleteCriticalSection((CriticalSection*) h);
         }
 
-        internal static unsafe void cri(dp* h)
+        internal static unsafe void Destroy(dp* h)
         {
-            crh((io*) ((byte*) h + 4));
+            Destroy((io*) ((byte*) h + 4));
         }
 
-        internal static unsafe void crh(lc* h)
+        internal static unsafe void Destroy(lc* h)
         {
             CloseHolderHandle(*((int*) h));
         }
@@ -271,13 +271,13 @@ using melvimex;
             return 0;
         }
 
-        internal static unsafe void crh(ja* h, ix n)
+        internal static unsafe void SetInterlaceMode(ja* h, ix n)
         {
             *((int*) ((byte*) h + 0x224)) = (int) n;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(ho** h, ja** n, ir** w, cy* x, cy* y, bool? @as, [MarshalAs(UnmanagedType.U1)] bool by, DXVAScheduleHelper @do, [MarshalAs(UnmanagedType.U1)] bool @if, [MarshalAs(UnmanagedType.U1)] bool @in, [MarshalAs(UnmanagedType.U1)] bool @is, [MarshalAs(UnmanagedType.U1)] bool on, out VideoStreamType @or, out AudioStreamType rt)
+        internal static unsafe bool SetupManualFilter(ho** h, ja** n, ir** w, cy* x, cy* y, bool? @as, [MarshalAs(UnmanagedType.U1)] bool by, DXVAScheduleHelper @do, [MarshalAs(UnmanagedType.U1)] bool @if, [MarshalAs(UnmanagedType.U1)] bool @in, [MarshalAs(UnmanagedType.U1)] bool @is, [MarshalAs(UnmanagedType.U1)] bool on, out VideoStreamType @or, out AudioStreamType rt)
         {
             var add = false;
             @or = default(VideoStreamType);
@@ -293,7 +293,7 @@ using melvimex;
             {
                 return false;
             }
-            lf num = crh(x, y);
+            lf num = GetSourceKind(x, y);
             if ((int) num != 0)
             {
                 // The lock is held over both the hardware and the CPU attempt and is released in
@@ -354,11 +354,11 @@ using melvimex;
             return add;
         }
 
-        internal static unsafe void crc(void* h, void* n)
+        internal static unsafe void PlacementDelete(void* h, void* n)
         {
         }
 
-        internal static unsafe void crh(iz* h, iw n)
+        internal static unsafe void SetFieldMode(iz* h, iw n)
         {
             *((int*) ((byte*) h + 24)) = (int) n;
         }
@@ -370,7 +370,7 @@ using melvimex;
         /// <summary>
         /// Resets the attached object at +0x5c when there is one, then raises the flag at +0x120.
         /// </summary>
-        internal static unsafe void cri(lm* h)
+        internal static unsafe void Reset(lm* h)
         {
             mh* g;
             var num = (uint) (*((int*) ((byte*) h + 0x5c)));
@@ -388,7 +388,7 @@ using melvimex;
         /// interlaced flag at +0x54. Any other value trips the assertion and leaves +0x58
         /// unchanged.
         /// </summary>
-        internal static unsafe void crh(lm* h, iw n)
+        internal static unsafe void SetFieldMode(lm* h, iw n)
         {
             *((int*) ((byte*) h + 24)) = (int) n;
             switch (n)
@@ -413,9 +413,9 @@ using melvimex;
         /// <summary>
         /// Runs cleanup and frees the memory only when bit 0 of n is set.
         /// </summary>
-        internal static unsafe void* crh(mh* h, uint n)
+        internal static unsafe void* Delete(mh* h, uint n)
         {
-            cri(h);
+            Destroy(h);
             if ((n & 1) != 0)
             {
                 FreeMemory(h);
@@ -424,7 +424,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(lm* h, jl* n, long w, [MarshalAs(UnmanagedType.U1)] bool x)
+        internal static unsafe bool ForwardSample(lm* h, jl* n, long w, [MarshalAs(UnmanagedType.U1)] bool x)
         {
             if (*((int*) ((byte*) h + 0x5c)) == 0)
             {
@@ -432,7 +432,7 @@ using melvimex;
             }
             // Forwards only when the helper at +0x5c exists; the time at +0x10 is converted to
             // REFERENCE_TIME units.
-            crh(*((int*) ((byte*) h + 0x5c)), n, w, x, NanoClock.toREFERENCE_TIME(*((long*) ((byte*) h + 0x10))));
+            SubmitPictureSample(*((int*) ((byte*) h + 0x5c)), n, w, x, NanoClock.toREFERENCE_TIME(*((long*) ((byte*) h + 0x10))));
             return true;
         }
 
@@ -440,7 +440,7 @@ using melvimex;
         internal static unsafe bool crh(lm* h, ly* n)
         {
             int num;
-            if ((*((byte*) h + 0x121) == 0) && !crj(h, n))
+            if ((*((byte*) h + 0x121) == 0) && !CodesFields(h, n))
             {
                 num = 0;
             }
@@ -456,7 +456,7 @@ using melvimex;
         /// ThrowOutOfRange() handles the out-of-range case. These accessors use 4-, 48-, 10-, 864- and
         /// 2660-byte elements.
         /// </summary>
-        internal static unsafe jl** crh(mi* h, uint n)
+        internal static unsafe jl** ElementAt(mi* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) >> 2)))
             {
@@ -465,7 +465,7 @@ using melvimex;
             return (jl**) ((int) (n * 4) + *((int*) ((byte*) h + 12)));
         }
 
-        internal static unsafe lw* crj(mj* h, uint n)
+        internal static unsafe lw* ElementAt(mj* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0x30)))
             {
@@ -474,7 +474,7 @@ using melvimex;
             return (lw*) ((int) (n * 0x30) + *((int*) ((byte*) h + 12)));
         }
 
-        internal static unsafe lz* crj(mk* h, uint n)
+        internal static unsafe lz* ElementAt(mk* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 10)))
             {
@@ -483,7 +483,7 @@ using melvimex;
             return (lz*) ((int) (n * 10) + *((int*) ((byte*) h + 12)));
         }
 
-        internal static unsafe mm* crj(ml* h, uint n)
+        internal static unsafe mm* ElementAt(ml* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0x360)))
             {
@@ -492,7 +492,7 @@ using melvimex;
             return (mm*) ((int) (n * 0x360) + *((int*) ((byte*) h + 12)));
         }
 
-        internal static unsafe mo* crj(mn* h, uint n)
+        internal static unsafe mo* ElementAt(mn* h, uint n)
         {
             if (n >= ((uint) ((*((int*) ((byte*) h + 0x10)) - *((int*) ((byte*) h + 12))) / 0xa64)))
             {
@@ -501,37 +501,37 @@ using melvimex;
             return (mo*) ((int) (n * 0xa64) + *((int*) ((byte*) h + 12)));
         }
 
-        internal static unsafe void crh(mv* h)
+        internal static unsafe void FreeBuffer(mv* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(mz* h)
+        internal static unsafe void FreeBuffer(mz* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(nd* h)
+        internal static unsafe void FreeBuffer(nd* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(nh* h)
+        internal static unsafe void FreeBuffer(nh* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(nl* h)
+        internal static unsafe void FreeBuffer(nl* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(np* h)
+        internal static unsafe void FreeBuffer(np* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crj(mp* h)
+        internal static unsafe void Tidy(mp* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -547,7 +547,7 @@ using melvimex;
             *((int*) ((byte*) h + 20)) = 0;
         }
 
-        internal static unsafe void crh(ms* h, jl** n, uint w)
+        internal static unsafe void Deallocate(ms* h, jl** n, uint w)
         {
             FreeMemory(n);
         }
@@ -555,7 +555,7 @@ using melvimex;
         /// <summary>
         /// Builds an iterator at begin (+12) after checking begin is not past end.
         /// </summary>
-        internal static unsafe nq* crj(mj* h, nq* n)
+        internal static unsafe nq* GetBegin(mj* h, nq* n)
         {
             var lw = *((int*) ((byte*) h + 12));
             *((int*) n) = 0;
@@ -571,7 +571,7 @@ using melvimex;
         /// <summary>
         /// Builds an iterator at end (+0x10), checking the same ordering.
         /// </summary>
-        internal static unsafe nq* crh(mj* h, nq* n)
+        internal static unsafe nq* GetEnd(mj* h, nq* n)
         {
             var lw = *((int*) ((byte*) h + 0x10));
             *((int*) n) = 0;
@@ -584,12 +584,12 @@ using melvimex;
             return n;
         }
 
-        internal static unsafe void crh(mw* h, lw* n, uint w)
+        internal static unsafe void Deallocate(mw* h, lw* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe nr* crj(mk* h, nr* n)
+        internal static unsafe nr* GetBegin(mk* h, nr* n)
         {
             var lz = *((int*) ((byte*) h + 12));
             *((int*) n) = 0;
@@ -602,7 +602,7 @@ using melvimex;
             return n;
         }
 
-        internal static unsafe nr* crh(mk* h, nr* n)
+        internal static unsafe nr* GetEnd(mk* h, nr* n)
         {
             var lz = *((int*) ((byte*) h + 0x10));
             *((int*) n) = 0;
@@ -615,22 +615,22 @@ using melvimex;
             return n;
         }
 
-        internal static unsafe void crh(na* h, lz* n, uint w)
+        internal static unsafe void Deallocate(na* h, lz* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe void crh(ne* h, mm* n, uint w)
+        internal static unsafe void Deallocate(ne* h, mm* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe void crh(ni* h, mo* n, uint w)
+        internal static unsafe void Deallocate(ni* h, mo* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe void crh(mp* h, mq* n, mq* w)
+        internal static unsafe void DestroyRange(mp* h, mq* n, mq* w)
         {
             md md;
             md md2;
@@ -638,7 +638,7 @@ using melvimex;
             DestroyRange(n, w, (nm*) ((byte*) h + 8), md2);
         }
 
-        internal static unsafe void crh(nm* h, mq* n, uint w)
+        internal static unsafe void Deallocate(nm* h, mq* n, uint w)
         {
             FreeMemory(n);
         }
@@ -647,7 +647,7 @@ using melvimex;
         /// Fills w pointer-sized slots from n with the value at x and returns the position just
         /// past them.
         /// </summary>
-        internal static unsafe jl** crh(mi* h, jl** n, uint w, jl** x)
+        internal static unsafe jl** Fill(mi* h, jl** n, uint w, jl** x)
         {
             jl** ptrPtr;
             var num = w;
@@ -668,7 +668,7 @@ using melvimex;
         /// <summary>
         /// Copies the range [n, w) to x and returns the end of the copied range.
         /// </summary>
-        internal static unsafe jl** crh(mi* h, jl** n, jl** w, jl** x)
+        internal static unsafe jl** Copy(mi* h, jl** n, jl** w, jl** x)
         {
             var ptr = (uint) (int) (((byte*) w - (byte*) n) >> 2);
             var num = (int) ptr * 4;
@@ -683,7 +683,7 @@ using melvimex;
         /// <summary>
         /// Copies [h, n) so that it ends at w and returns the new start, as a backward move does.
         /// </summary>
-        internal static unsafe jl** crh(jl** h, jl** n, jl** w)
+        internal static unsafe jl** CopyBackward(jl** h, jl** n, jl** w)
         {
             var ptr = (int) (((byte*) n - (byte*) h) >> 2);
             var num = ptr * 4;
@@ -695,12 +695,12 @@ using melvimex;
             return ptr2;
         }
 
-        internal static unsafe void crh(nu* h)
+        internal static unsafe void FreeBuffer(nu* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void cri(nt* h)
+        internal static unsafe void Tidy(nt* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -712,7 +712,7 @@ using melvimex;
             *((int*) ((byte*) h + 20)) = 0;
         }
 
-        internal static unsafe void crh(nv* h, mq.mr* n, uint w)
+        internal static unsafe void Deallocate(nv* h, mq.mr* n, uint w)
         {
             FreeMemory(n);
         }
@@ -721,13 +721,13 @@ using melvimex;
         /// An interlaced tracker is built only when ayf is set and the format is interlaced; the
         /// 0x128-byte block is freed if construction throws.
         /// </summary>
-        internal static unsafe iz* crh(Guid h, Guid n, int w, int x, long y)
+        internal static unsafe iz* CreateInterlaceTracker(Guid h, Guid n, int w, int x, long y)
         {
             if (!ayf)
             {
                 return null;
             }
-            if (iy.INTERLACED == crj(h, n))
+            if (iy.INTERLACED == GetInterlaceMode(h, n))
             {
                 var ptr = (lm*) AllocateMemory(0x128u);
                 var flag = false;
@@ -736,7 +736,7 @@ using melvimex;
                 {
                     if (ptr != null)
                     {
-                        lmPtr2 = crh(ptr, w, x, y);
+                        lmPtr2 = Construct(ptr, w, x, y);
                         flag = true;
                     }
                     else
@@ -757,7 +757,7 @@ using melvimex;
             return null;
         }
 
-        internal static unsafe void crh(mh* h, ph* n)
+        internal static unsafe void ReleasePicture(mh* h, ph* n)
         {
             // If only the flag at +5 is set and +6 is clear, only that flag is cleared and the
             // entry stays in use; otherwise the whole entry is reset and the used count at +20
@@ -785,7 +785,7 @@ using melvimex;
         /// Releases each of the 16 slots at +0x18 and marks it 0xff (empty); the low 7 bits of a
         /// slot select a 32-byte entry in the array whose address is stored at +0.
         /// </summary>
-        internal static unsafe void crh(mh* h)
+        internal static unsafe void ReleaseAllPictures(mh* h)
         {
             var pPtr = (byte*) h + 0x18;
             uint num = 0x10;
@@ -794,21 +794,21 @@ using melvimex;
                 var num3 = pPtr[0];
                 if (num3 != 0xff)
                 {
-                    crh(h, (ph*) (((num3 & 0x7f) * 0x20) + *((int*) h)));
+                    ReleasePicture(h, (ph*) (((num3 & 0x7f) * 0x20) + *((int*) h)));
                 }
                 pPtr[0] = 0xff;
                 pPtr++;
                 num--;
             }
             while (num > 0);
-            dax((pi*) ((byte*) h + 0x4c));
+            Clear((pi*) ((byte*) h + 0x4c));
         }
 
         /// <summary>
         /// Searches the slot index table for a live entry with frame number n; 0x7f marks both an
         /// empty slot and "not found", so the search stops at the first empty slot.
         /// </summary>
-        internal static unsafe byte crh(mh* h, ushort n)
+        internal static unsafe byte FindPicture(mh* h, ushort n)
         {
             var num = 0;
             var num2 = *((int*) ((byte*) h + 4));
@@ -835,7 +835,7 @@ using melvimex;
             return 0x7f;
         }
 
-        internal static unsafe uint crh(pi* h)
+        internal static unsafe uint GetSize(pi* h)
         {
             return *((uint*) ((byte*) h + 0x1c));
         }
@@ -844,7 +844,7 @@ using melvimex;
         /// Moves the read index at +0x18 forward, wrapping to 0 at the capacity at +0x14, and drops
         /// the count at +0x1c; when the count reaches 0 the index is reset.
         /// </summary>
-        internal static unsafe void crj(pi* h)
+        internal static unsafe void PopFront(pi* h)
         {
             var hHandle = *((uint*) ((byte*) h + 0x1c));
             if (hHandle != 0)
@@ -865,22 +865,22 @@ using melvimex;
             }
         }
 
-        internal static unsafe void crh(pq* h)
+        internal static unsafe void FreeBuffer(pq* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(pu* h)
+        internal static unsafe void FreeBuffer(pu* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void crh(pv* h)
+        internal static unsafe void FreeBuffer(pv* h)
         {
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe int* crh(pk* h, int* n, uint w, int* x)
+        internal static unsafe int* Fill(pk* h, int* n, uint w, int* x)
         {
             int* numPtr;
             var num = w;
@@ -898,7 +898,7 @@ using melvimex;
             return (int*) ((byte*) n + (int) (w * 4));
         }
 
-        internal static unsafe void crj(pl* h)
+        internal static unsafe void Tidy(pl* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -910,17 +910,17 @@ using melvimex;
             *((int*) ((byte*) h + 20)) = 0;
         }
 
-        internal static unsafe void crh(pm* h, pj* n, uint w)
+        internal static unsafe void Deallocate(pm* h, pj* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe void crh(pr* h, int* n, uint w)
+        internal static unsafe void Deallocate(pr* h, int* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe pj** crh(pj** h, pj** n, pj** w, px* x)
+        internal static unsafe pj** Copy(pj** h, pj** n, pj** w, px* x)
         {
             var ptr = (uint) (int) (((byte*) n - (byte*) h) >> 2);
             var num = (int) ptr * 4;
@@ -932,7 +932,7 @@ using melvimex;
             return (pj**) num2;
         }
 
-        internal static unsafe int* crh(pk* h, int* n, int* w, int* x)
+        internal static unsafe int* Copy(pk* h, int* n, int* w, int* x)
         {
             var ptr = (uint) (int) (((byte*) w - (byte*) n) >> 2);
             var num = (int) ptr * 4;
@@ -944,7 +944,7 @@ using melvimex;
             return (int*) num2;
         }
 
-        internal static unsafe int* crh(int* h, int* n, int* w)
+        internal static unsafe int* CopyBackward(int* h, int* n, int* w)
         {
             var ptr = (int) (((byte*) n - (byte*) h) >> 2);
             var num = ptr * 4;
@@ -956,7 +956,7 @@ using melvimex;
             return ptr2;
         }
 
-        internal static unsafe py* crj(pl* h, py* n)
+        internal static unsafe py* GetBegin(pl* h, py* n)
         {
             var pj = *((int*) ((byte*) h + 12));
             *((int*) n) = 0;
@@ -975,7 +975,7 @@ using melvimex;
         /// container is empty with capacity n.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crj(pl* h, uint n)
+        internal static unsafe bool Allocate(pl* h, uint n)
         {
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -995,7 +995,7 @@ using melvimex;
             return true;
         }
 
-        internal static unsafe void crh(pl* h, pg n, pa w, pa x)
+        internal static unsafe void Insert(pl* h, pg n, pa w, pa x)
         {
             me me;
             me me2;
@@ -1007,24 +1007,24 @@ using melvimex;
         /// True when the positions at +4 differ.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(pz* h, pz* n)
+        internal static unsafe bool IteratorsNotEqual(pz* h, pz* n)
         {
             return (((*((int*) ((byte*) h + 4)) == *((int*) ((byte*) n + 4))) ? 1 : 0) == 0);
         }
 
-        internal static unsafe pz* daz(pz* h)
+        internal static unsafe pz* Increment(pz* h)
         {
             var num = *((int*) ((byte*) h + 4)) + 1;
             *((int*) ((byte*) h + 4)) = num;
             return h;
         }
 
-        internal static unsafe pj* crh(pl* h, pa n, pa w, pj* x)
+        internal static unsafe pj* UninitializedCopy(pl* h, pa n, pa w, pj* x)
         {
             return UninitializedCopy(n, w, x, (pm*) ((byte*) h + 8));
         }
 
-        internal static unsafe void crh(mq* h, mh* n)
+        internal static unsafe void ApplyRefPicMarking(mq* h, mh* n)
         {
             int num;
             int* mqPtr;
@@ -1059,7 +1059,7 @@ using melvimex;
                     // into a distance back from the newest position.
                     if (*((int*) mrPtr) == 1)
                     {
-                        crh(n, (num3 - *((int*) ((byte*) mrPtr + 4))) - 1, *mqPtr, *((int*) ((byte*) h + 0x1c)), (ll) (*((int*) ((byte*) h + 0x20))));
+                        ReleaseShortTermPicture(n, (num3 - *((int*) ((byte*) mrPtr + 4))) - 1, *mqPtr, *((int*) ((byte*) h + 0x1c)), (ll) (*((int*) ((byte*) h + 0x20))));
                     }
                     num++;
                 }
@@ -1071,7 +1071,7 @@ using melvimex;
         /// Same pattern for 8-byte elements, with 0x1fffffff as the overflow limit.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(nt* h, uint n)
+        internal static unsafe bool Allocate(nt* h, uint n)
         {
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -1092,7 +1092,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool cri(lh* h)
+        internal static unsafe bool IsExhausted(lh* h)
         {
             int num;
             // Reports exhaustion when the bit position at +12 has reached the byte count at +8
@@ -1108,15 +1108,15 @@ using melvimex;
             return (num != 0);
         }
 
-        internal static unsafe uint crd(qd* h)
+        internal static unsafe uint ReadUnsignedExpGolomb(qd* h)
         {
-            return crc(h);
+            return ReadExpGolombCode(h);
         }
 
-        internal static unsafe int cri(qd* h)
+        internal static unsafe int ReadSignedExpGolomb(qd* h)
         {
             int num2;
-            uint num3 = crc(h);
+            uint num3 = ReadExpGolombCode(h);
             // Maps an unsigned code to a signed value: 0,1,2,3,4 become 0,1,-1,2,-2. Odd codes
             // stay positive, even codes are negated.
             num2 = (int) (((uint) ((int) num3 + 1)) >> 1);
@@ -1128,7 +1128,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crj(qd* h)
+        internal static unsafe bool NoMoreRbspData(qd* h)
         {
             byte* numPtr;
             int num, num2;
@@ -1173,7 +1173,7 @@ using melvimex;
             return ((((((int) numPtr - num2)) << 3) - num) + 7) <= num4;
         }
 
-        internal static unsafe byte* crh(byte* h, byte* n, byte* w, byte* x, int* y, int* z)
+        internal static unsafe byte* Search(byte* h, byte* n, byte* w, byte* x, int* y, int* z)
         {
             byte* numPtr;
             var num = (int) (n - h);
@@ -1205,7 +1205,7 @@ using melvimex;
             return n;
         }
 
-        internal static unsafe int crj(lh* h)
+        internal static unsafe int GetBitPosition(lh* h)
         {
             return *((int*) ((byte*) h + 12));
         }
@@ -1216,7 +1216,7 @@ using melvimex;
         /// is doubled and the low bit is set when the field type at +3 matches x, so the two fields
         /// of one frame sort next to each other.
         /// </summary>
-        internal static unsafe int crh(pj* h, int n, int w, ll x)
+        internal static unsafe int GetPicNum(pj* h, int n, int w, ll x)
         {
             int num;
             int num2 = *((ushort*) h);
@@ -1241,7 +1241,7 @@ using melvimex;
         /// limit at +0, the wrap step at +4 and the mode at +8; true when n sorts after w.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(qi* h, pj* n, pj* w)
+        internal static unsafe bool Compare(qi* h, pj* n, pj* w)
         {
             ll rt;
             int num2;
@@ -1271,7 +1271,7 @@ using melvimex;
         /// w's.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(qh* h, pj* n, pj* w)
+        internal static unsafe bool Compare(qh* h, pj* n, pj* w)
         {
             int num2;
             int num = *((ushort*) n);
@@ -1289,7 +1289,7 @@ using melvimex;
         /// <summary>
         /// Same doubling rule applied to the byte at +2 instead of the 16-bit value.
         /// </summary>
-        internal static unsafe int crh(pj* h, ll n)
+        internal static unsafe int GetLongTermPicNum(pj* h, ll n)
         {
             if ((((ll) 3) == n))
             {

@@ -7,7 +7,7 @@ internal partial class Module1
 	/// Swaps two bytes in place; when both pointers are the same the swap is skipped, so a
 	/// self-swap leaves the byte unchanged.
 	/// </summary>
-	internal static unsafe void crh(sbyte* h, sbyte* n)
+	internal static unsafe void Swap(sbyte* h, sbyte* n)
 	{
 		if ((IntPtr)h != (IntPtr)n)
 		{
@@ -23,14 +23,14 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool dbr(yn* h, uint n)
+	internal static unsafe bool WaitForEvent(yn* h, uint n)
 	{
 		// True only when the handle at offset 324 is signalled within n milliseconds
 		// (WaitForSingleObject gives 0).
 		return (byte)(0u == WaitForSingleObject(*(int*)((IntPtr)h + 324), n) ? 1 : 0) != 0;
 	}
 
-	internal static unsafe sc crh(sq* h, tu* n)
+	internal static unsafe sc CheckRequestType(sq* h, tu* n)
 	{
 		if (!((IntPtr)0 != (IntPtr)n))
 		{
@@ -50,12 +50,12 @@ internal partial class Module1
 		return (sc)w;
 	}
 
-	internal static unsafe void crh(zo* h)
+	internal static unsafe void FreeProxy(zo* h)
 	{
 		FreeMemory(*(int*)h);
 	}
 
-	internal static unsafe zo* crh(zo* h, zj* n)
+	internal static unsafe zo* AllocateProxy(zo* h, zj* n)
 	{
 		// Allocates a 4-byte cell that stores the address of h and is linked back into h's first
 		// word. If the allocation returns null, h's first word becomes null.
@@ -83,14 +83,14 @@ internal partial class Module1
 			// escapes before the flag is set.
 			if (!done)
 			{
-				crc(y, w);
+				PlacementDelete(y, w);
 			}
 		}
 		*(int*)h = (int)x;
 		return h;
 	}
 
-	internal static unsafe void crh(zr* h, zp.zq* n, uint w)
+	internal static unsafe void Deallocate(zr* h, zp.zq* n, uint w)
 	{
 		FreeMemory(n);
 	}
@@ -127,12 +127,12 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe void crh(aam* h)
+	internal static unsafe void FreeProxy(aam* h)
 	{
 		FreeMemory(*(int*)h);
 	}
 
-	internal static unsafe void crh(aas* h)
+	internal static unsafe void FreeProxy(aas* h)
 	{
 		FreeMemory(*(int*)h);
 	}
@@ -147,7 +147,7 @@ internal partial class Module1
 		FreeMemory(*(int*)h);
 	}
 
-	internal static unsafe aam* crh(aam* h, aah* n)
+	internal static unsafe aam* AllocateProxy(aam* h, aah* n)
 	{
 		void* w = AllocateMemory(4u);
 		aa* x;
@@ -171,19 +171,19 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				crc(y, w);
+				PlacementDelete(y, w);
 			}
 		}
 		*(int*)h = (int)x;
 		return h;
 	}
 
-	internal static unsafe void crh(abf* h, abb.abc* n, uint w)
+	internal static unsafe void Deallocate(abf* h, abb.abc* n, uint w)
 	{
 		FreeMemory(n);
 	}
 
-	internal static unsafe aas* crh(aas* h, aan* n)
+	internal static unsafe aas* AllocateProxy(aas* h, aan* n)
 	{
 		void* w = AllocateMemory(4u);
 		aa* x;
@@ -207,19 +207,19 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				crc(y, w);
+				PlacementDelete(y, w);
 			}
 		}
 		*(int*)h = (int)x;
 		return h;
 	}
 
-	internal static unsafe void crh(abg* h, abd.abe* n, uint w)
+	internal static unsafe void Deallocate(abg* h, abd.abe* n, uint w)
 	{
 		FreeMemory(n);
 	}
 
-	internal static unsafe void crh(aag* h)
+	internal static unsafe void Tidy(aag* h)
 	{
 		uint num = (uint)(*(int*)((IntPtr)h + 12));
 		if (num != 0)
@@ -237,24 +237,24 @@ internal partial class Module1
 		*(int*)((IntPtr)h + 20) = 0;
 	}
 
-	internal static unsafe void crh(aat* h, aaf** n, uint w)
+	internal static unsafe void Deallocate(aat* h, aaf** n, uint w)
 	{
 		FreeMemory(n);
 	}
 
-	internal static unsafe void crh(aag* h, uz* n, uz* w)
+	internal static unsafe void DestroyRange(aag* h, uz* n, uz* w)
 	{
 		md dummy = default(md);
 		md dummy2 = dummy;
 		DestroyRange(n, w, (aax*)((IntPtr)h + 8), dummy2);
 	}
 
-	internal static unsafe void crh(aax* h, uz* n, uint w)
+	internal static unsafe void Deallocate(aax* h, uz* n, uint w)
 	{
 		FreeMemory(n);
 	}
 
-	internal static unsafe aaf** crh(aae* h, aaf** n, uint w, aaf** x)
+	internal static unsafe aaf** Fill(aae* h, aaf** n, uint w, aaf** x)
 	{
 		aaf** ptr = n;
 		uint num = w;
@@ -273,7 +273,7 @@ internal partial class Module1
 		return (aaf**)((IntPtr)n + (int)(w * 4u));
 	}
 
-	internal static unsafe aaf** crh(aae* h, aaf** n, aaf** w, aaf** x)
+	internal static unsafe aaf** Copy(aae* h, aaf** n, aaf** w, aaf** x)
 	{
 		// Converts the byte distance between w and n into a count of 4-byte pointers, then copies
 		// that range to x. The return value is the end of the destination range.
@@ -287,7 +287,7 @@ internal partial class Module1
 		return (aaf**)result;
 	}
 
-	internal static unsafe aaf** crh(aaf** h, aaf** n, aaf** w)
+	internal static unsafe aaf** CopyBackward(aaf** h, aaf** n, aaf** w)
 	{
 		int num = (int)((long)n - (long)h >> 2);
 		int num2 = num * 4;
@@ -301,7 +301,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe uz* crj(uz* h, uz* n, uz* w)
+	internal static unsafe uz* Copy(uz* h, uz* n, uz* w)
 	{
 		// Elements are 24 bytes wide. The result is the end of the destination range: w plus the
 		// same number of whole elements as lie between h and n.
@@ -312,7 +312,7 @@ internal partial class Module1
 			uz* ptr2 = (uz*)((long)w - (long)h);
 			do
 			{
-				crh((uz*)((long)ptr2 + (long)ptr), ptr);
+				Assign((uz*)((long)ptr2 + (long)ptr), ptr);
 				ptr = (uz*)((IntPtr)ptr + 24);
 			}
 			while (ptr != n);
@@ -320,7 +320,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe uz* crh(uz* h, uz* n, uz* w)
+	internal static unsafe uz* CopyBackward(uz* h, uz* n, uz* w)
 	{
 		uz* result = (uz*)((long)w - ((long)n - (long)h) / 24 * 24);
 		uz* ptr = n;
@@ -339,7 +339,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe void crh(aax* h, uz* n, uz* w)
+	internal static unsafe void Construct(aax* h, uz* n, uz* w)
 	{
 		uz* ptr = n;
 		void* ptr2 = n;
@@ -360,12 +360,12 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				crc(ptr, ptr2);
+				PlacementDelete(ptr, ptr2);
 			}
 		}
 	}
 
-	internal static unsafe uz* crh(uz* h, uz* n)
+	internal static unsafe uz* Assign(uz* h, uz* n)
 	{
 		if (h != n)
 		{
@@ -428,7 +428,7 @@ internal partial class Module1
 		return h;
 	}
 
-	internal static unsafe byte* dbm(uz* h, byte* n, byte* w, byte* x)
+	internal static unsafe byte* UninitializedCopy(uz* h, byte* n, byte* w, byte* x)
 	{
 		uint num = (uint)(int)((long)w - (long)n);
 		IntPtr result = (IntPtr)x + (int)num;
@@ -459,7 +459,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe void crh(te* h, [MarshalAs(UnmanagedType.U1)] bool n, int w)
+	internal static unsafe void Initialize(te* h, [MarshalAs(UnmanagedType.U1)] bool n, int w)
 	{
 		// Stores the two linked entries inline at offsets 624 and 688; the list pointer at offset
 		// 392 points to the entry at 688, which in turn points to the entry at 624.
@@ -490,7 +490,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 3750;
 	}
 
-	internal static unsafe void crj(te* h)
+	internal static unsafe void SetBaseline30Cbr(te* h)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 326) = 30;
@@ -501,7 +501,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void crb(te* h, int n, int w)
+	internal static unsafe void SetBaseline30Vbr(te* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 326) = 30;
@@ -512,7 +512,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void crc(te* h, int n, int w)
+	internal static unsafe void SetMain31Vbr(te* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -530,7 +530,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void cri(te* h, int n, int w)
+	internal static unsafe void SetHigh41Vbr(te* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 100;
 		*(short*)((IntPtr)h + 326) = 41;
@@ -539,7 +539,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void cri(te* h, int n)
+	internal static unsafe void SetMainCbr(te* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 340) = 1;
@@ -549,7 +549,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 352) = 3;
 	}
 
-	internal static unsafe void crj(te* h, int n)
+	internal static unsafe void SetMain21Cbr(te* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 21;
@@ -561,7 +561,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void crh(te* h, int n)
+	internal static unsafe void SetMain31Vbr(te* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -572,7 +572,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void crh(te* h)
+	internal static unsafe void SetBaselineVbr(te* h)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 334) = 1;
@@ -583,7 +583,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = 768;
 	}
 
-	internal static unsafe void crj(te* h, int n, int w)
+	internal static unsafe void SetMain31Gop60Vbr(te* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -593,7 +593,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void crh(te* h, int n, int w)
+	internal static unsafe void SetMainGop60Vbr(te* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 332) = 60;
@@ -602,7 +602,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void crh(tc* h, [MarshalAs(UnmanagedType.U1)] bool n, [MarshalAs(UnmanagedType.U1)] bool w, int x)
+	internal static unsafe void SetMainLevelCbr(tc* h, [MarshalAs(UnmanagedType.U1)] bool n, [MarshalAs(UnmanagedType.U1)] bool w, int x)
 	{
 		int num;
 		if (!w)
@@ -660,7 +660,7 @@ internal partial class Module1
 		*(ushort*)((IntPtr)h + 348) = num8;
 	}
 
-	internal static unsafe void crh(tc* h, byte* n, int w, [MarshalAs(UnmanagedType.U1)] bool x)
+	internal static unsafe void SetHighLevelVbr(tc* h, byte* n, int w, [MarshalAs(UnmanagedType.U1)] bool x)
 	{
 		*(short*)((IntPtr)h + 324) = 64;
 		*(short*)((IntPtr)h + 326) = 4;
@@ -701,7 +701,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 396) = 2;
 	}
 
-	internal static ulong crh(long h)
+	internal static ulong ReferenceTimeToPts(long h)
 	{
 		double num = h;
 		double num2 = num;
@@ -719,7 +719,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static long crh(ulong h)
+	internal static long PtsToReferenceTime(ulong h)
 	{
 		// The inverse conversion: ulong.MaxValue maps back to -10,000,000. Example: 45000 becomes
 		// 5,000,000.
@@ -735,7 +735,7 @@ internal partial class Module1
 		return -2147467263;
 	}
 
-	internal static unsafe int crh(tq* h, long* n, long* w)
+	internal static unsafe int GetNextFrameTimes(tq* h, long* n, long* w)
 	{
 		if (n != null && w != null)
 		{
@@ -759,9 +759,9 @@ internal partial class Module1
 		FreeMemory(*(int*)h);
 	}
 
-	internal static unsafe void cri(st* h)
+	internal static unsafe void Destroy(st* h)
 	{
-		crh((du*)h);
+		Destroy((du*)h);
 	}
 
 	internal static unsafe sc crh(ti* h, si* n)
@@ -770,7 +770,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe int crh(ti* h, abl* n, ushort w, ushort x)
+	internal static unsafe int SetFrameSize(ti* h, abl* n, ushort w, ushort x)
 	{
 		if (n == null)
 		{
@@ -831,9 +831,9 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe void crb(dt* h)
+	internal static unsafe void Destroy(dt* h)
 	{
-		crd((il*)h);
+		Destroy((il*)h);
 	}
 
 	internal static unsafe int crh(tg* h, uint n, cx* w)
@@ -876,7 +876,7 @@ internal partial class Module1
 		return (acd*)(*(int*)h);
 	}
 
-	internal static unsafe sc crh(double h, uint* n, uint* w)
+	internal static unsafe sc ConvertFrameRate(double h, uint* n, uint* w)
 	{
 		if (n == null)
 		{
@@ -909,7 +909,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static uint crj(uint h, uint n)
+	internal static uint GetGCD(uint h, uint n)
 	{
 		// Euclid's algorithm. A zero on either side returns the other value. Example: 1920 and
 		// 1080 give 120.
@@ -947,7 +947,7 @@ internal partial class Module1
 		return num3;
 	}
 
-	internal static unsafe sc crh(abj* h, sp* n)
+	internal static unsafe sc Init(abj* h, sp* n)
 	{
 		// Succeeds only when n is null. The 40-byte allocator is created at most once and kept at
 		// offset 200.
@@ -990,12 +990,12 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc crh(abj* h, void* n, void** w)
+	internal static unsafe sc GetFrameHandle(abj* h, void* n, void** w)
 	{
 		return (sc)(-3);
 	}
 
-	internal static unsafe sc crh(abj* h, tu* n)
+	internal static unsafe sc CheckRequestType(abj* h, tu* n)
 	{
 		sc result;
 		if (!((IntPtr)0 != (IntPtr)n))
@@ -1026,7 +1026,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe sc crh(aci* h, uint n, ushort w, void** x)
+	internal static unsafe sc AllocBuffer(aci* h, uint n, ushort w, void** x)
 	{
 		if (x != null)
 		{
@@ -1050,7 +1050,7 @@ internal partial class Module1
 		return (sc)(-2);
 	}
 
-	internal static unsafe sc crh(aci* h, void* n, byte** w)
+	internal static unsafe sc LockBuffer(aci* h, void* n, byte** w)
 	{
 		if (w == null)
 		{
@@ -1068,7 +1068,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc crj(aci* h, void* n)
+	internal static unsafe sc UnlockBuffer(aci* h, void* n)
 	{
 		if (n == null || 1179014466 != *(int*)n)
 		{
@@ -1077,7 +1077,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc crh(aci* h, void* n)
+	internal static unsafe sc FreeBuffer(aci* h, void* n)
 	{
 		if (n == null || 1179014466 != *(int*)n)
 		{

@@ -7,7 +7,7 @@ unsafe internal partial class Module1 {
     /// unless the mode is 3, where only the byte at 2 counts.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool crh(qj* h, pj* n, pj* w) {
+    internal static unsafe bool Compare(qj* h, pj* n, pj* w) {
       int x;
       int y = *(int*)h;
       int @as, by;
@@ -30,14 +30,14 @@ unsafe internal partial class Module1 {
       return (byte)((int)@in < x ? 1 : 0) != 0;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool crj(pj* h, pj* n) {
+    internal static unsafe bool IsLongTermFrameIdxLess(pj* h, pj* n) {
       return (byte)((uint)(*(byte*)((nint)h + 2)) < (uint)(*(byte*)((nint)n + 2)) ? 1 : 0) != 0;
     }
     /// <summary>
     /// Returns the value at 8, the value at 12, or the smaller of both, chosen by the kind byte at
     /// 3; any other kind asserts and gives 0.
     /// </summary>
-    internal static unsafe int crh(pj* h) {
+    internal static unsafe int GetPicOrderCnt(pj* h) {
       int n = *(byte*)((nint)h + 3);
       switch (n) {
         case 1: {
@@ -63,7 +63,7 @@ unsafe internal partial class Module1 {
       return 0;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool dba(pj* h, pj* n) {
+    internal static unsafe bool IsSamePicture(pj* h, pj* n) {
       int w;
       if (*(ushort*)h == *(ushort*)n && *(byte*)((nint)h + 3) == *(byte*)((nint)n + 3)) {
         w = 1;
@@ -72,7 +72,7 @@ unsafe internal partial class Module1 {
       }
       return (byte)w != 0;
     }
-    internal static unsafe py* crh(pl* h, py* n) {
+    internal static unsafe py* GetEnd(pl* h, py* n) {
       pj* w = (pj*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
@@ -82,7 +82,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe pj* dbc(pl* h, uint n) {
+    internal static unsafe pj* ElementAt(pl* h, uint n) {
       // Index check: the list holds elements of 16 bytes each between its start at 12 and its end
       // at 16.
       if (n >= (uint)(*(int*)((nint)h + 16) - *(int*)((nint)h + 12) >> 4)) {
@@ -90,7 +90,7 @@ unsafe internal partial class Module1 {
       }
       return (pj*)((int)((n * 16u)) + *(int*)((nint)h + 12));
     }
-    internal static unsafe pb* crj(pi* h, pb* n) {
+    internal static unsafe pb* GetBegin(pi* h, pb* n) {
       uint w;
       uint x = (uint)(*(int*)((nint)h + 24));
       w = x;
@@ -102,7 +102,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe pb* crh(pi* h, pb* n) {
+    internal static unsafe pb* GetEnd(pi* h, pb* n) {
       uint w;
       uint x = (uint)(*(int*)((nint)h + 24));
       w = (uint)(*(int*)((nint)h + 28)) + x;
@@ -115,7 +115,7 @@ unsafe internal partial class Module1 {
       return n;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool crh(pg* h, pg* n) {
+    internal static unsafe bool IteratorsNotEqual(pg* h, pg* n) {
       uint w = (uint)(*(int*)h);
       int x;
       if (w == 0u) {
@@ -128,7 +128,7 @@ unsafe internal partial class Module1 {
       }
       return (byte)((byte)(*(int*)((nint)h + 4) == *(int*)((nint)n + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
     }
-    internal static unsafe qr* crj(mp* h, qr* n) {
+    internal static unsafe qr* GetEnd(mp* h, qr* n) {
       mq* w = (mq*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
@@ -138,7 +138,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qr* crh(mp* h, qr* n) {
+    internal static unsafe qr* GetBegin(mp* h, qr* n) {
       mq* w = (mq*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
@@ -148,7 +148,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qb* crj(nt* h, qb* n) {
+    internal static unsafe qb* GetBegin(nt* h, qb* n) {
       mq.mr* w = (mq.mr*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
@@ -158,7 +158,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qb* crh(nt* h, qb* n) {
+    internal static unsafe qb* GetEnd(nt* h, qb* n) {
       mq.mr* w = (mq.mr*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
@@ -173,7 +173,7 @@ unsafe internal partial class Module1 {
     /// contents fit within the used part or the capacity, and otherwise frees the storage and
     /// allocates anew. Self-assignment does nothing.
     /// </summary>
-    internal static unsafe nt* crh(nt* h, nt* n) {
+    internal static unsafe nt* Assign(nt* h, nt* n) {
       if ((nint)h != (nint)n) {
         int w, x;
         mq.mr* y;
@@ -205,7 +205,7 @@ unsafe internal partial class Module1 {
                 FreeMemory(w);
               }
               uint @is = (uint)(*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3);
-              if (crh(h, @is)) {
+              if (Allocate(h, @is)) {
                 *(int*)((nint)h + 16) = Copy(h, *(int*)((nint)n + 12), *(int*)((nint)n + 16), *(int*)((nint)h + 12));
               }
             }
@@ -214,11 +214,11 @@ unsafe internal partial class Module1 {
       }
       return h;
     }
-    internal static unsafe void crh(pl* h, pg n, pb w, pb x) {
+    internal static unsafe void Insert(pl* h, pg n, pb w, pb x) {
       me y;
       Insert(h, n, w, x, y);
     }
-    internal static unsafe void crj(pj* h, pj* n, pj* w, qh x) {
+    internal static unsafe void Median(pj* h, pj* n, pj* w, qh x) {
       int y;
       pj* @as;
       int by;
@@ -239,7 +239,7 @@ unsafe internal partial class Module1 {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void crj(pj* h, pj* n, pj* w, qi x) {
+    internal static unsafe void Median(pj* h, pj* n, pj* w, qi x) {
       int y;
       pj* @as;
       int by;
@@ -258,7 +258,7 @@ unsafe internal partial class Module1 {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void crj(pj* h, pj* n, pj* w, qj x) {
+    internal static unsafe void Median(pj* h, pj* n, pj* w, qj x) {
       int y;
       pj* @as;
       int by;
@@ -277,7 +277,7 @@ unsafe internal partial class Module1 {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void crj(pj* h, pj* n, pj* w, ql x) {
+    internal static unsafe void Median(pj* h, pj* n, pj* w, ql x) {
       int y;
       pj* @as;
       int by;
@@ -296,7 +296,7 @@ unsafe internal partial class Module1 {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void crj(pj* h, pj* n, pj* w, qm x) {
+    internal static unsafe void Median(pj* h, pj* n, pj* w, qm x) {
       int y;
       pj* @as;
       int by;
@@ -319,12 +319,12 @@ unsafe internal partial class Module1 {
     /// Moves elements of 36 bytes each backward from the end so that overlapping ranges copy
     /// correctly, and returns the new start of the destination.
     /// </summary>
-    internal static unsafe mq* crh(mq* h, mq* n, mq* w, me x, md y, bk @as) {
+    internal static unsafe mq* CopyBackward(mq* h, mq* n, mq* w, me x, md y, bk @as) {
       if ((nint)h != (nint)n) {
         do {
           n = (mq*)((nint)n - 36);
           w = (mq*)((nint)w - 36);
-          crh((nt*)w, (nt*)n);
+          Assign((nt*)w, (nt*)n);
           *(int*)((nint)w + 24) = *(int*)((nint)n + 24);
           *(int*)((nint)w + 28) = *(int*)((nint)n + 28);
           *(int*)((nint)w + 32) = *(int*)((nint)n + 32);
@@ -332,7 +332,7 @@ unsafe internal partial class Module1 {
       }
       return w;
     }
-    internal static unsafe pj* crh(pl* h, pb n, pb w, pj* x) {
+    internal static unsafe pj* UninitializedCopy(pl* h, pb n, pb w, pj* x) {
       return UninitializedCopy(n, w, x, (pm*)((nint)h + 8));
     }
     internal static unsafe void crh(lr.lu* h, oa* n) {
@@ -341,7 +341,7 @@ unsafe internal partial class Module1 {
       int y = *(int*)((nint)h + 8);
       x = (mj*)y;
       if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 48 == 0 ? 1 : 0) == 0) {
-        w = crj(x);
+        w = Front(x);
         *(byte*)((nint)n + 3) = *(byte*)((nint)w + 20);
         *(byte*)((nint)n + 4) = *(byte*)((nint)w + 21);
         *(int*)((nint)n + 8) = *(int*)((nint)w + 24);
@@ -356,7 +356,7 @@ unsafe internal partial class Module1 {
       int y = *(int*)((nint)h + 12);
       x = (mn*)y;
       if ((byte)((*(int*)((nint)x + 16) - *(int*)((nint)x + 12)) / 2660 == 0 ? 1 : 0) == 0) {
-        w = crj(x);
+        w = Front(x);
         *(byte*)((nint)n + 3) = *(byte*)((nint)w + 17);
         *(byte*)((nint)n + 4) = *(byte*)((nint)w + 18);
         *(int*)((nint)n + 8) = *(int*)((nint)w + 20);
@@ -376,7 +376,7 @@ unsafe internal partial class Module1 {
     /// length prefix whose width is held at 266768.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool crj(lr* h) {
+    internal static unsafe bool NextNalUnit(lr* h) {
       lr* n;
       int w;
       uint x;
@@ -394,7 +394,7 @@ unsafe internal partial class Module1 {
         // On the first call neither the current unit nor the next start code is known, so the
         // first start code is searched from the buffer start at 266736.
         if (*(int*)((nint)h + 266748) == 0 && *(int*)@do == 0) {
-          rt = crh(h, (byte*)(*(int*)((nint)h + 266736)));
+          rt = FindStartCode(h, (byte*)(*(int*)((nint)h + 266736)));
           *(int*)((nint)h + 266748) = (int)rt;
           if (rt == null) {
             return false;
@@ -409,7 +409,7 @@ unsafe internal partial class Module1 {
           *(int*)((nint)h + 266748) = (int)@or;
         }
         x = (uint)(*(int*)((nint)h + 266748));
-        @is = crh(h, (byte*)x);
+        @is = FindStartCode(h, (byte*)x);
         *(int*)@do = (int)@is;
         // With no following start code, the unit runs to the buffer end. Otherwise its length
         // stops three bytes before the next unit's payload, which excludes the next start code but
@@ -469,7 +469,7 @@ unsafe internal partial class Module1 {
         if ((uint)((w + (int)@and + 1)) > (uint)by) {
           return false;
         }
-        @add = crh(h, (byte*)(y + (int)x), w);
+        @add = ReadBigEndian(h, (byte*)(y + (int)x), w);
         *(int*)((nint)h + 266748) = w + y + (int)x;
         *(int*)n = (int)@add;
       }
@@ -486,7 +486,7 @@ unsafe internal partial class Module1 {
     /// end pointer at offset 266740, so a start code in the last three bytes is never reported.
     /// Returns null when nothing is found or when the start is already past that limit.
     /// </summary>
-    internal static unsafe byte* crh(lr* h, byte* n) {
+    internal static unsafe byte* FindStartCode(lr* h, byte* n) {
       byte* w = n;
       uint x = (uint)(*(int*)((nint)h + 266740) - 4);
       if (!((nuint)(nint)n > x)) {
@@ -505,7 +505,7 @@ unsafe internal partial class Module1 {
     /// Reads a big-endian unsigned value from w bytes; a width of zero or less gives 0. A width
     /// above 4 drops the high bytes, because the multiply by 256 wraps in uint.
     /// </summary>
-    internal static unsafe uint crh(lr* h, byte* n, int w) {
+    internal static unsafe uint ReadBigEndian(lr* h, byte* n, int w) {
       int x;
       uint y;
       byte* @as = n;
@@ -525,79 +525,79 @@ unsafe internal partial class Module1 {
     /// present flag at 1668 is set. Each group is read only when its own one-bit flag is set. The
     /// reads must follow the bitstream order exactly, because every read advances the bit reader w.
     /// </summary>
-    internal static unsafe void crh(lr* h, ly* n, qd* w) {
+    internal static unsafe void ParseVuiParameters(lr* h, ly* n, qd* w) {
       if (*(byte*)((nint)n + 1668) != 0) {
         byte x, y, @as, by, @do, @if, @in, @is;
         uint on;
-        byte @or = (byte)(crh((lh*)w) ? 1 : 0);
+        byte @or = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1672) = @or;
         if (@or != 0) {
-          on = crh((lh*)w, 8);
+          on = ReadBits((lh*)w, 8);
           *(int*)((nint)n + 1676) = (int)on;
           // An aspect ratio code of 255 means an explicit width and height follow as two 16-bit
           // values.
           if (255u == on) {
-            *(int*)((nint)n + 1680) = (int)crh((lh*)w, 16);
-            *(int*)((nint)n + 1684) = (int)crh((lh*)w, 16);
+            *(int*)((nint)n + 1680) = (int)ReadBits((lh*)w, 16);
+            *(int*)((nint)n + 1684) = (int)ReadBits((lh*)w, 16);
           }
         }
-        @is = (byte)(crh((lh*)w) ? 1 : 0);
+        @is = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1688) = @is;
         if (@is != 0) {
-          *(bool*)((nint)n + 1689) = crh((lh*)w);
+          *(bool*)((nint)n + 1689) = ReadBit((lh*)w);
         }
-        @in = (byte)(crh((lh*)w) ? 1 : 0);
+        @in = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1690) = @in;
         if (@in != 0) {
-          *(int*)((nint)n + 1692) = (int)crh((lh*)w, 3);
-          *(bool*)((nint)n + 1696) = crh((lh*)w);
-          @if = (byte)(crh((lh*)w) ? 1 : 0);
+          *(int*)((nint)n + 1692) = (int)ReadBits((lh*)w, 3);
+          *(bool*)((nint)n + 1696) = ReadBit((lh*)w);
+          @if = (byte)(ReadBit((lh*)w) ? 1 : 0);
           *(byte*)((nint)n + 1697) = @if;
           if (@if != 0) {
-            *(int*)((nint)n + 1700) = (int)crh((lh*)w, 8);
-            *(int*)((nint)n + 1704) = (int)crh((lh*)w, 8);
-            *(int*)((nint)n + 1708) = (int)crh((lh*)w, 8);
+            *(int*)((nint)n + 1700) = (int)ReadBits((lh*)w, 8);
+            *(int*)((nint)n + 1704) = (int)ReadBits((lh*)w, 8);
+            *(int*)((nint)n + 1708) = (int)ReadBits((lh*)w, 8);
           }
         }
-        @do = (byte)(crh((lh*)w) ? 1 : 0);
+        @do = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1712) = @do;
         if (@do != 0) {
-          *(int*)((nint)n + 1716) = (int)crc(w);
-          *(int*)((nint)n + 1720) = (int)crc(w);
+          *(int*)((nint)n + 1716) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 1720) = (int)ReadExpGolombCode(w);
         }
-        by = (byte)(crh((lh*)w) ? 1 : 0);
+        by = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1724) = by;
         if (by != 0) {
-          *(int*)((nint)n + 1728) = (int)crh((lh*)w, 32);
-          *(int*)((nint)n + 1732) = (int)crh((lh*)w, 32);
-          *(bool*)((nint)n + 1736) = crh((lh*)w);
+          *(int*)((nint)n + 1728) = (int)ReadBits((lh*)w, 32);
+          *(int*)((nint)n + 1732) = (int)ReadBits((lh*)w, 32);
+          *(bool*)((nint)n + 1736) = ReadBit((lh*)w);
         }
-        @as = (byte)(crh((lh*)w) ? 1 : 0);
+        @as = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 1737) = @as;
         if (@as != 0) {
-          crh(h, (qz*)((nint)n + 1740), w);
+          ParseHrdParameters(h, (qz*)((nint)n + 1740), w);
         }
-        y = (byte)(crh((lh*)w) ? 1 : 0);
+        y = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 2152) = y;
         if (y != 0) {
-          crh(h, (qz*)((nint)n + 2156), w);
+          ParseHrdParameters(h, (qz*)((nint)n + 2156), w);
         }
         // The low delay flag exists only when either set of hypothetical reference decoder
         // parameters was present.
         if (*(byte*)((nint)n + 1737) != 0 || *(byte*)((nint)n + 2152) != 0) {
-          *(bool*)((nint)n + 2568) = crh((lh*)w);
+          *(bool*)((nint)n + 2568) = ReadBit((lh*)w);
         }
-        *(bool*)((nint)n + 2569) = crh((lh*)w);
-        x = (byte)(crh((lh*)w) ? 1 : 0);
+        *(bool*)((nint)n + 2569) = ReadBit((lh*)w);
+        x = (byte)(ReadBit((lh*)w) ? 1 : 0);
         *(byte*)((nint)n + 2570) = x;
         if (x != 0) {
-          *(bool*)((nint)n + 2571) = crh((lh*)w);
-          *(int*)((nint)n + 2572) = (int)crc(w);
-          *(int*)((nint)n + 2576) = (int)crc(w);
-          *(int*)((nint)n + 2584) = (int)crc(w);
-          *(int*)((nint)n + 2580) = (int)crc(w);
-          *(int*)((nint)n + 2588) = (int)crc(w);
-          *(int*)((nint)n + 2592) = (int)crc(w);
+          *(bool*)((nint)n + 2571) = ReadBit((lh*)w);
+          *(int*)((nint)n + 2572) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 2576) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 2584) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 2580) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 2588) = (int)ReadExpGolombCode(w);
+          *(int*)((nint)n + 2592) = (int)ReadExpGolombCode(w);
         }
       }
     }
@@ -606,7 +606,7 @@ unsafe internal partial class Module1 {
     /// buffer size limit divided by the bytes in one frame, capped at 16. Any missing or invalid
     /// input falls back to 16.
     /// </summary>
-    internal static unsafe int crh(lr* h) {
+    internal static unsafe int GetDpbSize(lr* h) {
       byte on;
       if (*(int*)((nint)h + 266776) >= 0) {
         on = 1;
@@ -757,7 +757,7 @@ unsafe internal partial class Module1 {
     /// its sequence header. Nothing is written when an index is out of range or a header was never
     /// received.
     /// </summary>
-    internal static unsafe void crh(lr* h, uint n, j* w, [MarshalAs(UnmanagedType.U1)] bool x) {
+    internal static unsafe void GetCropRectangle(lr* h, uint n, j* w, [MarshalAs(UnmanagedType.U1)] bool x) {
       if (256u > n) {
         ly* y;
         int @as, by;
@@ -818,7 +818,7 @@ unsafe internal partial class Module1 {
         }
       }
     }
-    internal static unsafe qv* crj(ml* h, qv* n) {
+    internal static unsafe qv* GetBegin(ml* h, qv* n) {
       mm* w = (mm*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
@@ -828,7 +828,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qv* crh(ml* h, qv* n) {
+    internal static unsafe qv* GetEnd(ml* h, qv* n) {
       mm* w = (mm*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
@@ -838,7 +838,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qx* crj(mn* h, qx* n) {
+    internal static unsafe qx* GetBegin(mn* h, qx* n) {
       mo* w = (mo*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
@@ -848,7 +848,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qx* crh(mn* h, qx* n) {
+    internal static unsafe qx* GetEnd(mn* h, qx* n) {
       mo* w = (mo*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
@@ -858,7 +858,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe az* crh(of* h) {
+    internal static unsafe az* GetFieldOrderCnts(of* h) {
       return ((az*)((nint)h + 16));
     }
     /// <summary>
@@ -867,7 +867,7 @@ unsafe internal partial class Module1 {
     /// going from previous 14 to 1 gives a step of 14-1=13, which is at least half, so the high
     /// part rises by 16 and the result is 17. A reset picture clears both previous values first.
     /// </summary>
-    internal static unsafe void crh(of* h, of.og* n, int w, int x, uint y) {
+    internal static unsafe void ComputePicOrderCnt(of* h, of.og* n, int w, int x, uint y) {
       if (*(byte*)n != 0) {
         *(int*)h = 0;
         *(int*)((nint)h + 4) = 0;

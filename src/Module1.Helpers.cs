@@ -14,7 +14,7 @@ internal partial class Module1
 	/// <summary>
 	/// Packed little-endian 24-bit samples into 4-byte slots at full 32-bit scale.
 	/// </summary>
-	internal static unsafe void crh(int destination, byte* source, int count)
+	internal static unsafe void Convert24BitSamples(int destination, byte* source, int count)
 	{
 		int* slot = (int*)destination;
 		for (int index = 0; index < count; index++, source += 3)
@@ -26,7 +26,7 @@ internal partial class Module1
 	/// <summary>
 	/// 16-bit samples into 4-byte slots: s becomes s &lt;&lt; 16.
 	/// </summary>
-	internal static unsafe void crb(int destination, void* source, int count, bool isFloat)
+	internal static unsafe void Convert16BitSamples(int destination, void* source, int count, bool isFloat)
 	{
 		for (int index = 0; index < count; index++)
 		{
@@ -37,7 +37,7 @@ internal partial class Module1
 	/// <summary>
 	/// Unsigned 8-bit samples into 4-byte slots: b becomes (b - 128) &lt;&lt; 24.
 	/// </summary>
-	internal static unsafe void crc(int destination, void* source, int count, bool isFloat)
+	internal static unsafe void Convert8BitSamples(int destination, void* source, int count, bool isFloat)
 	{
 		for (int index = 0; index < count; index++)
 		{
@@ -49,7 +49,7 @@ internal partial class Module1
 	/// 32-bit samples into 4-byte slots, kept as they are; with the converter flag they are IEEE
 	/// floats, scaled by 2^31 and clamped.
 	/// </summary>
-	internal static unsafe void crd(int destination, void* source, int count, bool isFloat)
+	internal static unsafe void Convert32BitSamples(int destination, void* source, int count, bool isFloat)
 	{
 		for (int index = 0; index < count; index++)
 		{
@@ -62,7 +62,7 @@ internal partial class Module1
 	/// u(1) of the bit reader: buffer at 4, byte length at 8, bit position at 12, most
 	/// significant bit first. Past the data it reads 0.
 	/// </summary>
-	internal static unsafe bool crh(lh* h)
+	internal static unsafe bool ReadBit(lh* h)
 	{
 		int position = *(int*)((byte*)h + 12);
 		*(int*)((byte*)h + 12) = position + 1;
@@ -77,12 +77,12 @@ internal partial class Module1
 	/// <summary>
 	/// u(n) for n up to 32.
 	/// </summary>
-	internal static unsafe uint crh(lh* h, int bits)
+	internal static unsafe uint ReadBits(lh* h, int bits)
 	{
 		uint value = 0;
 		for (int index = 0; index < bits; index++)
 		{
-			value = value << 1 | (crh(h) ? 1u : 0u);
+			value = value << 1 | (ReadBit(h) ? 1u : 0u);
 		}
 		return value;
 	}
@@ -90,14 +90,14 @@ internal partial class Module1
 	/// <summary>
 	/// ue(v): unsigned Exp-Golomb.
 	/// </summary>
-	internal static unsafe uint crc(qd* h)
+	internal static unsafe uint ReadExpGolombCode(qd* h)
 	{
 		int zeros = 0;
-		while (zeros < 32 && !crh((lh*)h))
+		while (zeros < 32 && !ReadBit((lh*)h))
 		{
 			zeros++;
 		}
-		return zeros == 32 ? uint.MaxValue : (1u << zeros) - 1 + crh((lh*)h, zeros);
+		return zeros == 32 ? uint.MaxValue : (1u << zeros) - 1 + ReadBits((lh*)h, zeros);
 	}
 
 	/// <summary>
@@ -105,30 +105,30 @@ internal partial class Module1
 	/// bit_rate_scale 4, cpb_size_scale 8, 12-byte entries from 12 (at most 32), then the four
 	/// delay and offset lengths at 396, 400, 404 and 408.
 	/// </summary>
-	internal static unsafe void crh(lr* h, qz* n, qd* w)
+	internal static unsafe void ParseHrdParameters(lr* h, qz* n, qd* w)
 	{
 		int* hrd = (int*)n;
-		uint count = crc(w);
+		uint count = ReadExpGolombCode(w);
 		hrd[0] = (int)count;
-		hrd[1] = (int)crh((lh*)w, 4);
-		hrd[2] = (int)crh((lh*)w, 4);
+		hrd[1] = (int)ReadBits((lh*)w, 4);
+		hrd[2] = (int)ReadBits((lh*)w, 4);
 		for (uint index = 0; index <= count && index < 32; index++)
 		{
 			int* entry = hrd + 3 + index * 3;
-			entry[0] = (int)crc(w);
-			entry[1] = (int)crc(w);
-			entry[2] = crh((lh*)w) ? 1 : 0;
+			entry[0] = (int)ReadExpGolombCode(w);
+			entry[1] = (int)ReadExpGolombCode(w);
+			entry[2] = ReadBit((lh*)w) ? 1 : 0;
 		}
 		for (int index = 99; index < 103; index++)
 		{
-			hrd[index] = (int)crh((lh*)w, 5);
+			hrd[index] = (int)ReadBits((lh*)w, 5);
 		}
 	}
 
 	/// <summary>
 	/// front() of the vector of 48-byte lw records.
 	/// </summary>
-	internal static unsafe lw* crj(mj* h)
+	internal static unsafe lw* Front(mj* h)
 	{
 		return (lw*)*(int*)((byte*)h + 12);
 	}
@@ -136,7 +136,7 @@ internal partial class Module1
 	/// <summary>
 	/// front() of the vector of 2660-byte mo records.
 	/// </summary>
-	internal static unsafe mo* crj(mn* h)
+	internal static unsafe mo* Front(mn* h)
 	{
 		return (mo*)*(int*)((byte*)h + 12);
 	}
@@ -146,14 +146,14 @@ internal partial class Module1
 	/// picture number is twice its frame number wrap (plus one for the same parity); a wrap below
 	/// 0 belongs to the previous frame-number cycle.
 	/// </summary>
-	internal static unsafe void crh(mh* h, int picNum, int frameNum, int maxFrameNum, ll structure)
+	internal static unsafe void ReleaseShortTermPicture(mh* h, int picNum, int frameNum, int maxFrameNum, ll structure)
 	{
 		int frameNumWrap = (ll)3 == structure ? picNum : picNum >> 1;
 		int number = frameNumWrap < 0 ? frameNumWrap + maxFrameNum : frameNumWrap;
-		byte entry = crh(h, (ushort)number);
+		byte entry = FindPicture(h, (ushort)number);
 		if (entry != 0x7f)
 		{
-			crh(h, (ph*)(entry * 0x20 + *(int*)h));
+			ReleasePicture(h, (ph*)(entry * 0x20 + *(int*)h));
 		}
 	}
 
@@ -162,7 +162,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void crj(mh* h)
 	{
-		crh(h);
+		ReleaseAllPictures(h);
 		*(int*)((byte*)h + 4) = 0;
 		*(int*)((byte*)h + 20) = 0;
 	}
@@ -170,10 +170,10 @@ internal partial class Module1
 	/// <summary>
 	/// The picture table's destructor: frees the ring's blocks and map and the entry array.
 	/// </summary>
-	internal static unsafe void cri(mh* h)
+	internal static unsafe void Destroy(mh* h)
 	{
 		pi* ring = (pi*)((byte*)h + 0x4c);
-		dax(ring);
+		Clear(ring);
 		FreeMemory(*(int*)((byte*)ring + 16));
 		*(int*)((byte*)ring + 16) = 0;
 		FreeMemory(*(int*)h);
@@ -185,7 +185,7 @@ internal partial class Module1
 	/// size 28; every block of the map is freed, those that pop_front left behind too, and the
 	/// map is kept.
 	/// </summary>
-	internal static unsafe void dax(pi* h)
+	internal static unsafe void Clear(pi* h)
 	{
 		int* map = (int*)*(int*)((byte*)h + 16);
 		for (int block = 0; block < *(int*)((byte*)h + 20); block++)
@@ -201,7 +201,7 @@ internal partial class Module1
 	/// The interlace tracker's constructor: zeroed, with w at 4, x at 8 and the NanoClock time y
 	/// at 16.
 	/// </summary>
-	internal static unsafe lm* crh(lm* h, int w, int x, long y)
+	internal static unsafe lm* Construct(lm* h, int w, int x, long y)
 	{
 		*h = default(lm);
 		*(int*)((byte*)h + 4) = w;
@@ -216,7 +216,7 @@ internal partial class Module1
 	/// INTERLACED when the format type n is FORMAT_VideoInfo2, the format that carries interlace
 	/// flags.
 	/// </summary>
-	internal static unsafe iy crj(Guid h, Guid n)
+	internal static unsafe iy GetInterlaceMode(Guid h, Guid n)
 	{
 		return n == formatVideoInfo2 ? iy.INTERLACED : 0;
 	}
@@ -224,7 +224,7 @@ internal partial class Module1
 	/// <summary>
 	/// True for a sequence header that codes fields (frame_mbs_only at 1648 clear).
 	/// </summary>
-	internal static unsafe bool crj(lm* h, ly* n)
+	internal static unsafe bool CodesFields(lm* h, ly* n)
 	{
 		return *((byte*)n + 1648) == 0;
 	}
@@ -233,7 +233,7 @@ internal partial class Module1
 	/// The source kind: 1 when the first string names an existing file, 0 (no manual setup)
 	/// otherwise.
 	/// </summary>
-	internal static unsafe lf crh(cy* x, cy* y)
+	internal static unsafe lf GetSourceKind(cy* x, cy* y)
 	{
 		return File.Exists(new string(GetCString(x))) ? (lf)1 : 0;
 	}

@@ -162,15 +162,15 @@ internal partial class Module1
 
         if (firstCount > 0)
         {
-            // A sampleSize of 3 means packed 3-byte input, read through crh in every overload
+            // A sampleSize of 3 means packed 3-byte input, read through Convert24BitSamples in every overload
             // whatever the pointer type. The second run therefore starts 3 bytes per sample in.
             if (sampleSize == 3)
             {
-                crh(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (byte*)samples, firstCount);
+                Convert24BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (byte*)samples, firstCount);
             }
             else
             {
-                crb(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert16BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 
@@ -178,12 +178,12 @@ internal partial class Module1
         {
             if (sampleSize == 3)
             {
-                crh(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
+                Convert24BitSamples(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
             }
             else
             {
                 // For 16-bit input, the second run starts 2 bytes per sample already written.
-                crb(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount * 2 + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert16BitSamples(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount * 2 + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 
@@ -225,11 +225,11 @@ internal partial class Module1
         {
             if (sampleSize == 3)
             {
-                crh(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), samples, firstCount);
+                Convert24BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), samples, firstCount);
             }
             else
             {
-                crc(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert8BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 
@@ -237,12 +237,12 @@ internal partial class Module1
         {
             if (sampleSize == 3)
             {
-                crh(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
+                Convert24BitSamples(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
             }
             else
             {
                 // For 8-bit input, the second run starts one byte per sample already written.
-                crc(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert8BitSamples(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 
@@ -284,11 +284,11 @@ internal partial class Module1
         {
             if (sampleSize == 3)
             {
-                crh(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (byte*)samples, firstCount);
+                Convert24BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (byte*)samples, firstCount);
             }
             else
             {
-                crd(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert32BitSamples(writeIndex * 4 + *(int*)((byte*)((byte*)deque + 4)), (void*)samples, firstCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 
@@ -296,12 +296,12 @@ internal partial class Module1
         {
             if (sampleSize == 3)
             {
-                crh(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
+                Convert24BitSamples(*(int*)((byte*)((byte*)deque + 4)), (byte*)(firstCount * 3 + (nint)samples), secondCount);
             }
             else
             {
                 // For 32-bit input, the second run starts four bytes per sample already written.
-                crd(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount * 4 + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
+                Convert32BitSamples(*(int*)((byte*)((byte*)deque + 4)), (void*)(firstCount * 4 + (nint)samples), secondCount, *(byte*)((byte*)((byte*)deque + 28)) != 0);
             }
         }
 

@@ -81,19 +81,19 @@ internal partial class Module1
 	{
 	}
 
-	internal static unsafe void crh(kv* h)
+	internal static unsafe void Destroy(kv* h)
 	{
 	}
 
-	internal static unsafe void crh(io* h)
+	internal static unsafe void Destroy(io* h)
 	{
 	}
 
-	internal static unsafe void crh(du* h)
+	internal static unsafe void Destroy(du* h)
 	{
 	}
 
-	internal static unsafe void crd(il* h)
+	internal static unsafe void Destroy(il* h)
 	{
 	}
 
@@ -106,9 +106,9 @@ internal partial class Module1
 	/// <summary>
 	/// Hands a sample to the DXVA decoder's picture table at helper (lm + 0x5c), a plain
 	/// stand-in: the sample and both times are ignored, and only the table's pending flag at
-	/// 0x6c is marked, which cri(lm*) clears.
+	/// 0x6c is marked, which Reset(lm*) clears.
 	/// </summary>
-	internal static unsafe void crh(int helper, jl* n, long w, bool x, long t)
+	internal static unsafe void SubmitPictureSample(int helper, jl* n, long w, bool x, long t)
 	{
 		*((byte*)helper + 0x6c) = 1;
 	}

@@ -106,27 +106,27 @@ internal partial class Module1
 
 	internal static unsafe void crh(pj* first, pj* mid, pj* last, qh pred)
 	{
-		Med3(first, mid, last, (left, right) => { qh order = pred; return crh(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { qh order = pred; return Compare(&order, left, right); });
 	}
 
 	internal static unsafe void crh(pj* first, pj* mid, pj* last, qi pred)
 	{
-		Med3(first, mid, last, (left, right) => { qi order = pred; return crh(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { qi order = pred; return Compare(&order, left, right); });
 	}
 
 	internal static unsafe void crh(pj* first, pj* mid, pj* last, qj pred)
 	{
-		Med3(first, mid, last, (left, right) => { qj order = pred; return crh(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { qj order = pred; return Compare(&order, left, right); });
 	}
 
 	internal static unsafe void crh(pj* first, pj* mid, pj* last, ql pred)
 	{
-		Med3(first, mid, last, crj);
+		Med3(first, mid, last, IsLongTermFrameIdxLess);
 	}
 
 	internal static unsafe void crh(pj* first, pj* mid, pj* last, qm pred)
 	{
-		Med3(first, mid, last, (left, right) => crh(left) < crh(right));
+		Med3(first, mid, last, (left, right) => GetPicOrderCnt(left) < GetPicOrderCnt(right));
 	}
 
 	/// <summary>The element at ring position position of the deque an iterator points into.</summary>
@@ -162,7 +162,7 @@ internal partial class Module1
 			return;
 		}
 		uint head = (uint)(position - begin) * 16;
-		crj(vector, Math.Max(size + count, capacity + capacity / 2));
+		Allocate(vector, Math.Max(size + count, capacity + capacity / 2));
 		pj* fresh = (pj*)*(int*)((byte*)vector + 12);
 		MoveMemory(fresh, head, begin, head);
 		pj* after = copy((pj*)((byte*)fresh + head));
@@ -277,7 +277,7 @@ internal partial class Module1
 	{
 		for (; first != last; first++)
 		{
-			cri((nt*)first);
+			Tidy((nt*)first);
 		}
 	}
 
@@ -289,7 +289,7 @@ internal partial class Module1
 	/// <summary>uz move assignment, done as the copy assignment.</summary>
 	internal static unsafe uz* MoveAssign(uz* destination, uz* source)
 	{
-		return crh(destination, source);
+		return Assign(destination, source);
 	}
 
 	/// <summary>uz::clear: the storage stays.</summary>
@@ -308,6 +308,6 @@ internal partial class Module1
 	internal static unsafe void Construct(uz* p, uz* value)
 	{
 		*p = default(uz);
-		crh(p, value);
+		Assign(p, value);
 	}
 }

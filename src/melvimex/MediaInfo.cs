@@ -7,7 +7,7 @@ namespace melvimex
 		/// </summary>
 		public static int GetGCD(int a, int b)
 		{
-			return (int)global::Module1.crj((uint)System.Math.Abs(a), (uint)System.Math.Abs(b));
+			return (int)global::Module1.GetGCD((uint)System.Math.Abs(a), (uint)System.Math.Abs(b));
 		}
 	}
 }

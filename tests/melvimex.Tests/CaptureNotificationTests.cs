@@ -52,7 +52,7 @@ public unsafe class CaptureNotificationTests
 			p => Module1.FreeGcRoot((fa*)p), p => Module1.FreeGcRoot((fb*)p),
 			p => Module1.FreeGcRoot((fc*)p), p => Module1.FreeGcRoot((jb*)p),
 			p => Module1.FreeHandle((ObjectHandle*)p), p => Module1.FreeHandle((ByteArrayHandle*)p),
-			p => Module1.FreeHandle((CallbackHandle*)p), p => Module1.crh((jc*)p), p => Module1.crh((jd*)p),
+			p => Module1.FreeHandle((CallbackHandle*)p), p => Module1.FreeGcRoot((jc*)p), p => Module1.FreeGcRoot((jd*)p),
 		};
 		foreach (var free in frees)
 		{

@@ -8,7 +8,7 @@ public unsafe class DecoderSetupTests
 {
 	static bool Setup(cy* source, bool? explicitValue, bool forceCpu, DXVAScheduleHelper helper)
 	{
-		return Module1.crh(null, null, null, source, (cy*)Module1.AllocateMemory(8), explicitValue, forceCpu, helper,
+		return Module1.SetupManualFilter(null, null, null, source, (cy*)Module1.AllocateMemory(8), explicitValue, forceCpu, helper,
 			false, false, false, false, out VideoStreamType video, out AudioStreamType audio);
 	}
 

@@ -7,8 +7,8 @@ public unsafe class EncoderSettingsTests
 	public void PresetsFillProfileRateControlAndTheExtensionChain()
 	{
 		byte* te = (byte*)Module1.AllocateMemory(720);
-		Module1.crh((te*)te, true, 4000);
-		Module1.crh((te*)te, 2000);
+		Module1.Initialize((te*)te, true, 4000);
+		Module1.SetMain31Vbr((te*)te, 2000);
 		Assert.Equal(77, *(short*)(te + 324));
 		Assert.Equal(31, *(short*)(te + 326));
 		Assert.Equal(2, *(short*)(te + 340));
@@ -20,7 +20,7 @@ public unsafe class EncoderSettingsTests
 		Assert.Equal(64, *(int*)(te + 628));
 
 		byte* tc = (byte*)Module1.AllocateMemory(720);
-		Module1.crh((tc*)tc, false, false, 8000000);
+		Module1.SetMainLevelCbr((tc*)tc, false, false, 8000000);
 		Assert.Equal(1, *(short*)(tc + 340));
 		Assert.Equal(6000, *(ushort*)(tc + 346));
 		Assert.Equal(6000, *(ushort*)(tc + 348));
@@ -32,12 +32,12 @@ public unsafe class EncoderSettingsTests
 		ti* ti = (ti*)Module1.AllocateMemory(452);
 		byte* abl = (byte*)Module1.AllocateMemory(68);
 		*(short*)((byte*)ti + 314) = 1;
-		Assert.Equal(0, Module1.crh(ti, (abl*)abl, 1918, 1100));
+		Assert.Equal(0, Module1.SetFrameSize(ti, (abl*)abl, 1918, 1100));
 		Assert.Equal(1920, *(ushort*)(abl + 36));
 		Assert.Equal(1104, *(ushort*)(abl + 38));
 		Assert.Equal(1100, *(ushort*)(abl + 46));
 		*(short*)((byte*)ti + 314) = 2;
-		Module1.crh(ti, (abl*)abl, 1918, 1100);
+		Module1.SetFrameSize(ti, (abl*)abl, 1918, 1100);
 		Assert.Equal(1120, *(ushort*)(abl + 38));
 	}
 
@@ -58,26 +58,26 @@ public unsafe class EncoderSettingsTests
 	public void AllocatorIsMadeOnceAndChecksTagAndFlag()
 	{
 		byte* abj = (byte*)Module1.AllocateMemory(208);
-		Assert.Equal(0, (int)Module1.crh((abj*)abj, (sp*)null));
+		Assert.Equal(0, (int)Module1.Init((abj*)abj, (sp*)null));
 		int first = *(int*)(abj + 200);
-		Module1.crh((abj*)abj, (sp*)null);
+		Module1.Init((abj*)abj, (sp*)null);
 		Assert.Equal(first, *(int*)(abj + 200));
 		aci* aci = (aci*)first;
 
 		void* mid;
 		byte* data;
-		Assert.Equal(0, (int)Module1.crh(aci, 100u, (ushort)0x40, &mid));
+		Assert.Equal(0, (int)Module1.AllocBuffer(aci, 100u, (ushort)0x40, &mid));
 		Assert.Equal(0x46465542, *(int*)mid);
-		Assert.Equal(0, (int)Module1.crh(aci, mid, &data));
+		Assert.Equal(0, (int)Module1.LockBuffer(aci, mid, &data));
 		Assert.True(data == (byte*)mid + 32);
-		Assert.Equal(0, (int)Module1.crj(aci, mid));
-		Assert.Equal(0, (int)Module1.crh(aci, mid));
+		Assert.Equal(0, (int)Module1.UnlockBuffer(aci, mid));
+		Assert.Equal(0, (int)Module1.FreeBuffer(aci, mid));
 
 		void* bad = Module1.AllocateMemory(64);
-		Assert.Equal(-6, (int)Module1.crh(aci, bad, &data));
-		Assert.Equal(-6, (int)Module1.crj(aci, bad));
-		Assert.Equal(-6, (int)Module1.crh(aci, bad));
-		Assert.Equal(-3, (int)Module1.crh(aci, 100u, (ushort)0x100, &mid));
+		Assert.Equal(-6, (int)Module1.LockBuffer(aci, bad, &data));
+		Assert.Equal(-6, (int)Module1.UnlockBuffer(aci, bad));
+		Assert.Equal(-6, (int)Module1.FreeBuffer(aci, bad));
+		Assert.Equal(-3, (int)Module1.AllocBuffer(aci, 100u, (ushort)0x100, &mid));
 	}
 
 	[Fact]
@@ -85,13 +85,13 @@ public unsafe class EncoderSettingsTests
 	{
 		byte* tu = (byte*)Module1.AllocateMemory(92);
 		abj* abj = (abj*)Module1.AllocateMemory(208);
-		Assert.Equal(-2, (int)Module1.crh((sq*)null, (tu*)null));
-		Assert.Equal(-3, (int)Module1.crh((sq*)null, (tu*)tu));
+		Assert.Equal(-2, (int)Module1.CheckRequestType((sq*)null, (tu*)null));
+		Assert.Equal(-3, (int)Module1.CheckRequestType((sq*)null, (tu*)tu));
 		*(ushort*)(tu + 84) = 0x100;
-		Assert.Equal(0, (int)Module1.crh((sq*)null, (tu*)tu));
-		Assert.Equal(-3, (int)Module1.crh(abj, (tu*)tu));
+		Assert.Equal(0, (int)Module1.CheckRequestType((sq*)null, (tu*)tu));
+		Assert.Equal(-3, (int)Module1.CheckRequestType(abj, (tu*)tu));
 		*(ushort*)(tu + 84) = 0x140;
-		Assert.Equal(0, (int)Module1.crh(abj, (tu*)tu));
+		Assert.Equal(0, (int)Module1.CheckRequestType(abj, (tu*)tu));
 	}
 
 	[Fact]
@@ -100,10 +100,10 @@ public unsafe class EncoderSettingsTests
 		Assert.Equal("IntelMSDKEncoder error: hr = -5", Assert.Throws<NormalError>(() => Module1.CheckIntelEncoderResult(-5)).Message);
 		Assert.Throws<NormalError>(() => Module1.CheckTypicalEncoderResult(-5));
 		Assert.Throws<NormalError>(() => Module1.CheckMcbdEncoderResult(-5));
-		Assert.Equal("error @ ProxyHelper: hr = -5\nctx", Assert.Throws<NormalError>(() => Module1.crh(-5, "ctx")).Message);
+		Assert.Equal("error @ ProxyHelper: hr = -5\nctx", Assert.Throws<NormalError>(() => Module1.CheckProxyHelperResult(-5, "ctx")).Message);
 		Module1.CheckIntelEncoderResult(1);
 		Module1.CheckTypicalEncoderResult(1);
 		Module1.CheckMcbdEncoderResult(1);
-		Module1.crh(1, "ctx");
+		Module1.CheckProxyHelperResult(1, "ctx");
 	}
 }

@@ -34,13 +34,13 @@ public unsafe class FrameOrderTests
 		pj* three = Entries(3);
 		int[] all = { 0, 1, 2 };
 		Set(three, all, 1, 3, 2);
-		Module1.crj(three, three + 1, three + 2, order);
+		Module1.Median(three, three + 1, three + 2, order);
 		Assert.Equal(new[] { 3, 2, 1 }, Frames(three, all));
 
 		pj* range = Entries(42);
 		int[] at = { 0, 5, 10, 15, 20, 25, 31, 36, 41 };
 		Set(range, at, 5, 1, 9, 2, 8, 4, 7, 3, 6);
-		Module1.crj(range, range + 20, range + 41, order);
+		Module1.Median(range, range + 20, range + 41, order);
 		Assert.Equal(new[] { 9, 6, 1, 8, 5, 2, 7, 4, 3 }, Frames(range, at));
 	}
 
@@ -49,10 +49,10 @@ public unsafe class FrameOrderTests
 	{
 		qh order = Wrap(10 | 16L << 32);
 		pj* wrapped = Entry(14, 1), plain = Entry(3, 1);
-		Assert.True(Module1.crh(&order, plain, wrapped));
-		Assert.False(Module1.crh(&order, wrapped, plain));
-		Assert.Equal(-2, Module1.crh(wrapped, 10, 16, (ll)3));
-		Assert.Equal(-3, Module1.crh(wrapped, 10, 16, (ll)1));
+		Assert.True(Module1.Compare(&order, plain, wrapped));
+		Assert.False(Module1.Compare(&order, wrapped, plain));
+		Assert.Equal(-2, Module1.GetPicNum(wrapped, 10, 16, (ll)3));
+		Assert.Equal(-3, Module1.GetPicNum(wrapped, 10, 16, (ll)1));
 	}
 
 	[Fact]
@@ -64,16 +64,16 @@ public unsafe class FrameOrderTests
 		for (int mode = 1; mode <= 3; mode++)
 		{
 			*((int*)&order + 2) = mode;
-			Assert.Equal(mode == 1, Module1.crh(&order, top, bottom));
-			Assert.Equal(mode == 2, Module1.crh(&order, bottom, top));
+			Assert.Equal(mode == 1, Module1.Compare(&order, top, bottom));
+			Assert.Equal(mode == 2, Module1.Compare(&order, bottom, top));
 		}
 		qj byCode = default;
 		*(int*)&byCode = 2;
-		Assert.True(Module1.crh(&byCode, top, bottom));
+		Assert.True(Module1.Compare(&byCode, top, bottom));
 		*(int*)&byCode = 3;
-		Assert.False(Module1.crh(&byCode, top, bottom));
-		Assert.Equal(13, Module1.crh(bottom, (ll)2));
-		Assert.Equal(6, Module1.crh(bottom, (ll)3));
+		Assert.False(Module1.Compare(&byCode, top, bottom));
+		Assert.Equal(13, Module1.GetLongTermPicNum(bottom, (ll)2));
+		Assert.Equal(6, Module1.GetLongTermPicNum(bottom, (ll)3));
 	}
 
 	[Fact]
@@ -91,7 +91,7 @@ public unsafe class FrameOrderTests
 			for (int kind = 0; kind < 4; kind++)
 			{
 				e[0] = kind << 24;
-				values[kind] = Module1.crh((pj*)e);
+				values[kind] = Module1.GetPicOrderCnt((pj*)e);
 			}
 		}
 		finally { Console.SetError(error); }
@@ -114,8 +114,8 @@ public unsafe class FrameOrderTests
 		table[0x18] = 0x81;
 		table[0x19] = 0xff;
 		table[0x1a] = 2;
-		Assert.Equal(1, Module1.crh((mh*)table, (ushort)21));
-		Assert.Equal(0x7f, Module1.crh((mh*)table, (ushort)22));
+		Assert.Equal(1, Module1.FindPicture((mh*)table, (ushort)21));
+		Assert.Equal(0x7f, Module1.FindPicture((mh*)table, (ushort)22));
 	}
 
 	[Fact]
@@ -128,7 +128,7 @@ public unsafe class FrameOrderTests
 		*(ushort*)(entry + 12) = 9;
 		Func<int[]> release = () =>
 		{
-			Module1.crh((mh*)table, (ph*)entry);
+			Module1.ReleasePicture((mh*)table, (ph*)entry);
 			return new[] { entry[4], entry[5], *(ushort*)(entry + 12), *(int*)(table + 20) };
 		};
 		Assert.Equal(new[] { 1, 0, 9, 1 }, release());
@@ -144,9 +144,9 @@ public unsafe class FrameOrderTests
 		var seen = new int[8];
 		for (int i = 0; i < 4; i++)
 		{
-			Module1.crj((pi*)r);
+			Module1.PopFront((pi*)r);
 			seen[2 * i] = r[6];
-			seen[2 * i + 1] = (int)Module1.crh((pi*)r);
+			seen[2 * i + 1] = (int)Module1.GetSize((pi*)r);
 		}
 		Assert.Equal(new[] { 0, 2, 1, 1, 0, 0, 0, 0 }, seen);
 	}
@@ -164,8 +164,8 @@ public unsafe class FrameOrderTests
 		ring[4] = (int)map;
 		ring[5] = 4;
 		ring[7] = 2;
-		Module1.crj((pi*)ring);
-		Module1.cri((mh*)table);
+		Module1.PopFront((pi*)ring);
+		Module1.Destroy((mh*)table);
 		foreach (int block in blocks)
 			Assert.Equal(0, Module1.FreeHeapBlock(Module1.GetProcessHeapHandle(), 0, block));
 	}
@@ -175,22 +175,22 @@ public unsafe class FrameOrderTests
 	{
 		Guid major = default, format = default;
 		*(Guid*)&format = new Guid("f72a76a0-eb0a-11d0-ace4-0000c0cc16ba");
-		Assert.True(Module1.crh(major, format, 1, 2, 3L) == null);
+		Assert.True(Module1.CreateInterlaceTracker(major, format, 1, 2, 3L) == null);
 		iz* other, made;
 		Module1.ayf = true;
 		try
 		{
-			other = Module1.crh(major, major, 1, 2, 3L);
-			made = Module1.crh(major, format, 1, 2, 3L);
+			other = Module1.CreateInterlaceTracker(major, major, 1, 2, 3L);
+			made = Module1.CreateInterlaceTracker(major, format, 1, 2, 3L);
 		}
 		finally { Module1.ayf = false; }
 		Assert.True(other == null && made != null);
 		byte* t = (byte*)made;
-		Module1.crh((lm*)t, iw.TwoField);
+		Module1.SetFieldMode((lm*)t, iw.TwoField);
 		Assert.Equal(new[] { 2, 1 }, new[] { *(int*)(t + 0x58), t[0x54] });
-		Module1.crh((lm*)t, iw.Alternately);
+		Module1.SetFieldMode((lm*)t, iw.Alternately);
 		Assert.Equal(new[] { 4, 1 }, new[] { *(int*)(t + 0x58), t[0x54] });
-		Module1.crh((lm*)t, iw.None);
+		Module1.SetFieldMode((lm*)t, iw.None);
 		Assert.Equal(new[] { 4, 0, 0 }, new[] { *(int*)(t + 0x58), t[0x54], *(int*)(t + 24) });
 	}
 }

@@ -67,7 +67,7 @@ public unsafe class NativeContainerTests
 	private static nt* Longs(uint capacity, int count, long first)
 	{
 		nt* v = (nt*)Module1.AllocateMemory(24);
-		Module1.crh(v, capacity);
+		Module1.Allocate(v, capacity);
 		long* begin = (long*)Field(v, 12);
 		for (int i = 0; i < count; i++)
 		{
@@ -90,7 +90,7 @@ public unsafe class NativeContainerTests
 		nt* source = Longs(3, 3, 10);
 		nt* target = Longs(capacity, count, 0);
 		int old = Field(target, 12);
-		Assert.Equal((long)target, (long)Module1.crh(target, source));
+		Assert.Equal((long)target, (long)Module1.Assign(target, source));
 		Assert.True(!reused || Field(target, 12) == old);
 		Assert.Equal(reused ? (int)capacity * 8 : 24, Field(target, 20) - Field(target, 12));
 		Assert.Equal(24, Field(target, 16) - Field(target, 12));

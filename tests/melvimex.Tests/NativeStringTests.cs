@@ -36,7 +36,7 @@ public unsafe class NativeStringTests
 		for (int code = 1; code <= 5; code++)
 		{
 			result[0] = code;
-			Assert.Equal(expected[code - 1], Module1.dah((er*)result));
+			Assert.Equal(expected[code - 1], Module1.GetMessage((er*)result));
 		}
 	}
 
@@ -46,17 +46,17 @@ public unsafe class NativeStringTests
 	{
 		dz* first = (dz*)Module1.AllocateMemory(4);
 		dz* second = (dz*)Module1.AllocateMemory(4);
-		Module1.crh(first, Wide("abc"));
+		Module1.ConstructBstr(first, Wide("abc"));
 		byte* data = (byte*)*(int*)first;
 		char* text = (char*)*(int*)data;
 		Assert.Equal(1, *(int*)(data + 8));
 		*(int*)(data + 8) = 2;
 		*(int*)second = (int)data;
-		Module1.crh(first);
+		Module1.Destroy(first);
 		Assert.Equal(0, *(int*)first);
 		Assert.Equal(1, *(int*)(data + 8));
 		Assert.Equal("abc", new string(text));
-		Module1.crh(second);
+		Module1.Destroy(second);
 		Assert.False(NativeHeap.Free(data));
 		Assert.False(NativeHeap.Free(text - 2));
 	}

@@ -34,7 +34,7 @@ public unsafe class RenderTimingTests
 
 		Assert.True(Module1.LockRender((ja*)r, false, 100000));
 		Assert.Equal((1, 100000L), (r[392], *(long*)(r + 512)));
-		Assert.True(Module1.cri((ja*)r));
+		Assert.True(Module1.IsBusy((ja*)r));
 		Assert.Equal(258u, TryLockElsewhere(mutex));
 
 		Module1.UnlockRender((ja*)r, false, 100000);
@@ -70,7 +70,7 @@ public unsafe class RenderTimingTests
 		byte* r = (byte*)Module1.AllocateMemory(592);
 		r[0x210] = 1;
 		*(long*)(r + 0x218) = NanoClock.Now - 31000000000L;
-		Assert.Throws<DShowTimeoutException>(() => Module1.cri((ja*)r));
+		Assert.Throws<DShowTimeoutException>(() => Module1.IsBusy((ja*)r));
 		Assert.Equal(0, r[0x210]);
 	}
 

@@ -96,7 +96,7 @@ public unsafe class VideoFormatTests
 		uint n, d;
 		foreach (var (rate, num, den) in new[] { (25.0, 25u, 1u), (29.97, 30000u, 1001u), (12.345, 123450u, 10000u) })
 		{
-			Assert.Equal(0, (int)Module1.crh(rate, &n, &d));
+			Assert.Equal(0, (int)Module1.ConvertFrameRate(rate, &n, &d));
 			Assert.Equal((num, den), (n, d));
 		}
 	}
