@@ -4,7 +4,7 @@ using melvimex;
 
     internal partial class Module1
     {
-        internal static unsafe PlanerYUVTextureSetYV GetTextureSet(jb* h)
+        internal static unsafe PlanerYUVTextureSetYV GetTextureSet(TextureSetRoot* h)
         {
             // The first 4 bytes hold a GCHandle stored as a 32-bit integer, so this only works in
             // a 32-bit process.
@@ -24,7 +24,7 @@ using melvimex;
         }
 
         [System.Diagnostics.DebuggerStepThrough]
-        internal static unsafe void FreeGcRoot(jd* h)
+        internal static unsafe void FreeGcRoot(ScheduleHelperRoot* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
@@ -32,14 +32,14 @@ using melvimex;
             *((int*) h) = 0;
         }
 
-        internal static unsafe DXVAScheduleHelper GetScheduleHelper(jd* h)
+        internal static unsafe DXVAScheduleHelper GetScheduleHelper(ScheduleHelperRoot* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
             return (DXVAScheduleHelper) handle.Target;
         }
 
-        internal static unsafe DXVAScheduleHelper dam(jd* h)
+        internal static unsafe DXVAScheduleHelper dam(ScheduleHelperRoot* h)
         {
             var nint = new IntPtr(*((int*) h));
             var handle = (GCHandle) nint;
@@ -52,11 +52,11 @@ using melvimex;
         /// passed to ComIssueError. The finally block frees the holder only if an exception skipped both
         /// branches.
         /// </summary>
-        internal static unsafe dz* ConstructBstr(dz* h, char* n)
+        internal static unsafe Bstr* ConstructBstr(Bstr* h, char* n)
         {
-            dz.ea* str = (dz.ea*) AllocateMemory(12u);
+            Bstr.Data* str = (Bstr.Data*) AllocateMemory(12u);
             var flag = false;
-            dz.ea* eaPtr2;
+            Bstr.Data* eaPtr2;
             try
             {
                 if (str != null)
@@ -93,12 +93,12 @@ using melvimex;
             return h;
         }
 
-        internal static unsafe void Destroy(dz* h)
+        internal static unsafe void Destroy(Bstr* h)
         {
             var hHandle = (uint) (*((int*) h));
             if (hHandle != 0)
             {
-                Release((dz.ea*) hHandle);
+                Release((Bstr.Data*) hHandle);
                 *((int*) h) = 0;
             }
         }
@@ -107,7 +107,7 @@ using melvimex;
         /// Releases one reference; the string and the object at +4 are freed only once the count
         /// returns 0.
         /// </summary>
-        internal static unsafe uint Release(dz.ea* h)
+        internal static unsafe uint Release(Bstr.Data* h)
         {
             var num = (uint) InterlockedDecrement((int*) ((byte*) h + 8));
             if ((num != 0) || (h == null))
@@ -129,7 +129,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool IsBusy(ja* h)
+        internal static unsafe bool IsBusy(VideoRenderer* h)
         {
             // A nonzero value at +0x70 always clears the busy flag before the timeout check.
             if (*((int*) ((byte*) h + 0x70)) != 0)
@@ -147,7 +147,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool IsInterlaced(ja* h)
+        internal static unsafe bool IsInterlaced(VideoRenderer* h)
         {
             // Mode 1 forces true and mode 2 forces false; any other mode falls back to the stored
             // flag at +0x221.
@@ -163,7 +163,7 @@ using melvimex;
             return (*((byte*) h + 0x221) != 0);
         }
 
-        internal static unsafe void crh(ja* h)
+        internal static unsafe void crh(VideoRenderer* h)
         {
             *((byte*) h + 0x248) = 1;
         }
@@ -180,7 +180,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool IsSuccess(er* h)
+        internal static unsafe bool IsSuccess(CreateFilterResult* h)
         {
             if (0 != *(((int*) h)))
             {
@@ -193,7 +193,7 @@ using melvimex;
         /// Codes 1 to 4 map to the load, lookup, class-object and instance failures. The last two
         /// include the HRESULT at +4, and any other code gives null.
         /// </summary>
-        internal static unsafe string GetMessage(er* h)
+        internal static unsafe string GetMessage(CreateFilterResult* h)
         {
             int num;
             switch ((*((int*) h) - 1))
@@ -229,7 +229,7 @@ using melvimex;
             }
         }
 
-        internal static unsafe void Destroy(kn* h)
+        internal static unsafe void Destroy(HGlobalHolder* h)
         {
             var nint = new IntPtr(*((int*) h));
             Marshal.FreeHGlobal(nint);
@@ -251,7 +251,7 @@ using melvimex;
             Destroy((kv*) h);
         }
 
-        internal static unsafe void Destroy(dl* h)
+        internal static unsafe void Destroy(CritSec* h)
         {
             DeleteCriticalSection((CriticalSection*) h);
         }
@@ -271,13 +271,13 @@ using melvimex;
             return 0;
         }
 
-        internal static unsafe void SetInterlaceMode(ja* h, ix n)
+        internal static unsafe void SetInterlaceMode(VideoRenderer* h, InterlaceMode n)
         {
             *((int*) ((byte*) h + 0x224)) = (int) n;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool SetupManualFilter(ho** h, ja** n, ir** w, cy* x, cy* y, bool? @as, [MarshalAs(UnmanagedType.U1)] bool by, DXVAScheduleHelper @do, [MarshalAs(UnmanagedType.U1)] bool @if, [MarshalAs(UnmanagedType.U1)] bool @in, [MarshalAs(UnmanagedType.U1)] bool @is, [MarshalAs(UnmanagedType.U1)] bool on, out VideoStreamType @or, out AudioStreamType rt)
+        internal static unsafe bool SetupManualFilter(ho** h, VideoRenderer** n, AudioRenderer** w, cy* x, cy* y, bool? @as, [MarshalAs(UnmanagedType.U1)] bool by, DXVAScheduleHelper @do, [MarshalAs(UnmanagedType.U1)] bool @if, [MarshalAs(UnmanagedType.U1)] bool @in, [MarshalAs(UnmanagedType.U1)] bool @is, [MarshalAs(UnmanagedType.U1)] bool on, out VideoStreamType @or, out AudioStreamType rt)
         {
             var add = false;
             @or = default(VideoStreamType);
@@ -358,25 +358,25 @@ using melvimex;
         {
         }
 
-        internal static unsafe void SetFieldMode(iz* h, iw n)
+        internal static unsafe void SetFieldMode(InterlaceTrackerBase* h, FieldMode n)
         {
             *((int*) ((byte*) h + 24)) = (int) n;
         }
 
-        internal static unsafe void crh(iz* h, byte* n, int w)
+        internal static unsafe void crh(InterlaceTrackerBase* h, byte* n, int w)
         {
         }
 
         /// <summary>
         /// Resets the attached object at +0x5c when there is one, then raises the flag at +0x120.
         /// </summary>
-        internal static unsafe void Reset(lm* h)
+        internal static unsafe void Reset(InterlaceTracker* h)
         {
-            mh* g;
+            DecodedPictureBuffer* g;
             var num = (uint) (*((int*) ((byte*) h + 0x5c)));
             if (num != 0)
             {
-                g = ((mh*) num);
+                g = ((DecodedPictureBuffer*) num);
                 crj(g);
                 *((byte*) g + 0x6c) = 0;
             }
@@ -388,21 +388,21 @@ using melvimex;
         /// interlaced flag at +0x54. Any other value trips the assertion and leaves +0x58
         /// unchanged.
         /// </summary>
-        internal static unsafe void SetFieldMode(lm* h, iw n)
+        internal static unsafe void SetFieldMode(InterlaceTracker* h, FieldMode n)
         {
             *((int*) ((byte*) h + 24)) = (int) n;
             switch (n)
             {
-                case iw.None:
+                case FieldMode.None:
                     *((byte*) h + 0x54) = 0;
                     return;
 
-                case iw.TwoField:
+                case FieldMode.TwoField:
                     *((int*) ((byte*) h + 0x58)) = 2;
                     *((byte*) h + 0x54) = 1;
                     return;
 
-                case iw.Alternately:
+                case FieldMode.Alternately:
                     *((int*) ((byte*) h + 0x58)) = 4;
                     *((byte*) h + 0x54) = 1;
                     return;
@@ -413,7 +413,7 @@ using melvimex;
         /// <summary>
         /// Runs cleanup and frees the memory only when bit 0 of n is set.
         /// </summary>
-        internal static unsafe void* Delete(mh* h, uint n)
+        internal static unsafe void* Delete(DecodedPictureBuffer* h, uint n)
         {
             Destroy(h);
             if ((n & 1) != 0)
@@ -424,7 +424,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool ForwardSample(lm* h, jl* n, long w, [MarshalAs(UnmanagedType.U1)] bool x)
+        internal static unsafe bool ForwardSample(InterlaceTracker* h, jl* n, long w, [MarshalAs(UnmanagedType.U1)] bool x)
         {
             if (*((int*) ((byte*) h + 0x5c)) == 0)
             {
@@ -437,7 +437,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool crh(lm* h, ly* n)
+        internal static unsafe bool crh(InterlaceTracker* h, SequenceParameterSet* n)
         {
             int num;
             if ((*((byte*) h + 0x121) == 0) && !CodesFields(h, n))
@@ -531,7 +531,7 @@ using melvimex;
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void Tidy(mp* h)
+        internal static unsafe void Tidy(DecRefPicMarkingVector* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -630,7 +630,7 @@ using melvimex;
             FreeMemory(n);
         }
 
-        internal static unsafe void DestroyRange(mp* h, mq* n, mq* w)
+        internal static unsafe void DestroyRange(DecRefPicMarkingVector* h, DecRefPicMarking* n, DecRefPicMarking* w)
         {
             md md;
             md md2;
@@ -638,7 +638,7 @@ using melvimex;
             DestroyRange(n, w, (nm*) ((byte*) h + 8), md2);
         }
 
-        internal static unsafe void Deallocate(nm* h, mq* n, uint w)
+        internal static unsafe void Deallocate(nm* h, DecRefPicMarking* n, uint w)
         {
             FreeMemory(n);
         }
@@ -700,7 +700,7 @@ using melvimex;
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe void Tidy(nt* h)
+        internal static unsafe void Tidy(MmcoVector* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -712,7 +712,7 @@ using melvimex;
             *((int*) ((byte*) h + 20)) = 0;
         }
 
-        internal static unsafe void Deallocate(nv* h, mq.mr* n, uint w)
+        internal static unsafe void Deallocate(MmcoAllocator* h, DecRefPicMarking.Mmco* n, uint w)
         {
             FreeMemory(n);
         }
@@ -721,7 +721,7 @@ using melvimex;
         /// An interlaced tracker is built only when ayf is set and the format is interlaced; the
         /// 0x128-byte block is freed if construction throws.
         /// </summary>
-        internal static unsafe iz* CreateInterlaceTracker(Guid h, Guid n, int w, int x, long y)
+        internal static unsafe InterlaceTrackerBase* CreateInterlaceTracker(Guid h, Guid n, int w, int x, long y)
         {
             if (!ayf)
             {
@@ -729,9 +729,9 @@ using melvimex;
             }
             if (iy.INTERLACED == GetInterlaceMode(h, n))
             {
-                var ptr = (lm*) AllocateMemory(0x128u);
+                var ptr = (InterlaceTracker*) AllocateMemory(0x128u);
                 var flag = false;
-                lm* lmPtr2;
+                InterlaceTracker* lmPtr2;
                 try
                 {
                     if (ptr != null)
@@ -752,12 +752,12 @@ using melvimex;
                         FreeMemory(ptr);
                     }
                 }
-                return (iz*) lmPtr2;
+                return (InterlaceTrackerBase*) lmPtr2;
             }
             return null;
         }
 
-        internal static unsafe void ReleasePicture(mh* h, ph* n)
+        internal static unsafe void ReleasePicture(DecodedPictureBuffer* h, DecodedPicture* n)
         {
             // If only the flag at +5 is set and +6 is clear, only that flag is cleared and the
             // entry stays in use; otherwise the whole entry is reset and the used count at +20
@@ -785,7 +785,7 @@ using melvimex;
         /// Releases each of the 16 slots at +0x18 and marks it 0xff (empty); the low 7 bits of a
         /// slot select a 32-byte entry in the array whose address is stored at +0.
         /// </summary>
-        internal static unsafe void ReleaseAllPictures(mh* h)
+        internal static unsafe void ReleaseAllPictures(DecodedPictureBuffer* h)
         {
             var pPtr = (byte*) h + 0x18;
             uint num = 0x10;
@@ -794,21 +794,21 @@ using melvimex;
                 var num3 = pPtr[0];
                 if (num3 != 0xff)
                 {
-                    ReleasePicture(h, (ph*) (((num3 & 0x7f) * 0x20) + *((int*) h)));
+                    ReleasePicture(h, (DecodedPicture*) (((num3 & 0x7f) * 0x20) + *((int*) h)));
                 }
                 pPtr[0] = 0xff;
                 pPtr++;
                 num--;
             }
             while (num > 0);
-            Clear((pi*) ((byte*) h + 0x4c));
+            Clear((ReferencePictureDeque*) ((byte*) h + 0x4c));
         }
 
         /// <summary>
         /// Searches the slot index table for a live entry with frame number n; 0x7f marks both an
         /// empty slot and "not found", so the search stops at the first empty slot.
         /// </summary>
-        internal static unsafe byte FindPicture(mh* h, ushort n)
+        internal static unsafe byte FindPicture(DecodedPictureBuffer* h, ushort n)
         {
             var num = 0;
             var num2 = *((int*) ((byte*) h + 4));
@@ -835,7 +835,7 @@ using melvimex;
             return 0x7f;
         }
 
-        internal static unsafe uint GetSize(pi* h)
+        internal static unsafe uint GetSize(ReferencePictureDeque* h)
         {
             return *((uint*) ((byte*) h + 0x1c));
         }
@@ -844,7 +844,7 @@ using melvimex;
         /// Moves the read index at +0x18 forward, wrapping to 0 at the capacity at +0x14, and drops
         /// the count at +0x1c; when the count reaches 0 the index is reset.
         /// </summary>
-        internal static unsafe void PopFront(pi* h)
+        internal static unsafe void PopFront(ReferencePictureDeque* h)
         {
             var hHandle = *((uint*) ((byte*) h + 0x1c));
             if (hHandle != 0)
@@ -880,7 +880,7 @@ using melvimex;
             FreeMemory((void*) *((int*) h));
         }
 
-        internal static unsafe int* Fill(pk* h, int* n, uint w, int* x)
+        internal static unsafe int* Fill(IntVector* h, int* n, uint w, int* x)
         {
             int* numPtr;
             var num = w;
@@ -898,7 +898,7 @@ using melvimex;
             return (int*) ((byte*) n + (int) (w * 4));
         }
 
-        internal static unsafe void Tidy(pl* h)
+        internal static unsafe void Tidy(ReferencePictureVector* h)
         {
             var hHandle = (uint) (*((int*) ((byte*) h + 12)));
             if (hHandle != 0)
@@ -910,17 +910,17 @@ using melvimex;
             *((int*) ((byte*) h + 20)) = 0;
         }
 
-        internal static unsafe void Deallocate(pm* h, pj* n, uint w)
+        internal static unsafe void Deallocate(ReferencePictureAllocator* h, ReferencePicture* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe void Deallocate(pr* h, int* n, uint w)
+        internal static unsafe void Deallocate(IntAllocator* h, int* n, uint w)
         {
             FreeMemory(n);
         }
 
-        internal static unsafe pj** Copy(pj** h, pj** n, pj** w, px* x)
+        internal static unsafe ReferencePicture** Copy(ReferencePicture** h, ReferencePicture** n, ReferencePicture** w, px* x)
         {
             var ptr = (uint) (int) (((byte*) n - (byte*) h) >> 2);
             var num = (int) ptr * 4;
@@ -929,10 +929,10 @@ using melvimex;
             {
                 MoveMemory((void*) w, (uint) num, (void*) h, (uint) num);
             }
-            return (pj**) num2;
+            return (ReferencePicture**) num2;
         }
 
-        internal static unsafe int* Copy(pk* h, int* n, int* w, int* x)
+        internal static unsafe int* Copy(IntVector* h, int* n, int* w, int* x)
         {
             var ptr = (uint) (int) (((byte*) w - (byte*) n) >> 2);
             var num = (int) ptr * 4;
@@ -956,7 +956,7 @@ using melvimex;
             return ptr2;
         }
 
-        internal static unsafe py* GetBegin(pl* h, py* n)
+        internal static unsafe py* GetBegin(ReferencePictureVector* h, py* n)
         {
             var pj = *((int*) ((byte*) h + 12));
             *((int*) n) = 0;
@@ -975,7 +975,7 @@ using melvimex;
         /// container is empty with capacity n.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool Allocate(pl* h, uint n)
+        internal static unsafe bool Allocate(ReferencePictureVector* h, uint n)
         {
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -988,14 +988,14 @@ using melvimex;
             {
                 ThrowLengthError();
             }
-            var ptr = (pj*) crh((pm*) ((byte*) h + 8), n);
+            var ptr = (ReferencePicture*) crh((ReferencePictureAllocator*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;
             *((int*) ((byte*) h + 0x10)) = (int) ptr;
             *((int*) ((byte*) h + 20)) = (int) ((byte*) ptr + ((int) n * 0x10));
             return true;
         }
 
-        internal static unsafe void Insert(pl* h, pg n, pa w, pa x)
+        internal static unsafe void Insert(ReferencePictureVector* h, pg n, pa w, pa x)
         {
             me me;
             me me2;
@@ -1019,16 +1019,16 @@ using melvimex;
             return h;
         }
 
-        internal static unsafe pj* UninitializedCopy(pl* h, pa n, pa w, pj* x)
+        internal static unsafe ReferencePicture* UninitializedCopy(ReferencePictureVector* h, pa n, pa w, ReferencePicture* x)
         {
-            return UninitializedCopy(n, w, x, (pm*) ((byte*) h + 8));
+            return UninitializedCopy(n, w, x, (ReferencePictureAllocator*) ((byte*) h + 8));
         }
 
-        internal static unsafe void ApplyRefPicMarking(mq* h, mh* n)
+        internal static unsafe void ApplyRefPicMarking(DecRefPicMarking* h, DecodedPictureBuffer* n)
         {
             int num;
             int* mqPtr;
-            mq.mr* mrPtr;
+            DecRefPicMarking.Mmco* mrPtr;
             int num2, num3;
             // In mode 3 the count at +0x18 is used directly; otherwise it is doubled plus one,
             // because each frame then counts as two fields.
@@ -1054,12 +1054,12 @@ using melvimex;
                     {
                         ThrowOutOfRange();
                     }
-                    mrPtr = (mq.mr*) ((num * 8) + *((int*) ((byte*) h + 12)));
+                    mrPtr = (DecRefPicMarking.Mmco*) ((num * 8) + *((int*) ((byte*) h + 12)));
                     // Only entries whose first word is 1 are forwarded, with their offset turned
                     // into a distance back from the newest position.
                     if (*((int*) mrPtr) == 1)
                     {
-                        ReleaseShortTermPicture(n, (num3 - *((int*) ((byte*) mrPtr + 4))) - 1, *mqPtr, *((int*) ((byte*) h + 0x1c)), (ll) (*((int*) ((byte*) h + 0x20))));
+                        ReleaseShortTermPicture(n, (num3 - *((int*) ((byte*) mrPtr + 4))) - 1, *mqPtr, *((int*) ((byte*) h + 0x1c)), (PictureStructure) (*((int*) ((byte*) h + 0x20))));
                     }
                     num++;
                 }
@@ -1071,7 +1071,7 @@ using melvimex;
         /// Same pattern for 8-byte elements, with 0x1fffffff as the overflow limit.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool Allocate(nt* h, uint n)
+        internal static unsafe bool Allocate(MmcoVector* h, uint n)
         {
             *((int*) ((byte*) h + 12)) = 0;
             *((int*) ((byte*) h + 0x10)) = 0;
@@ -1084,7 +1084,7 @@ using melvimex;
             {
                 ThrowLengthError();
             }
-            var ptr = (mq.mr*) crh((nv*) ((byte*) h + 8), n);
+            var ptr = (DecRefPicMarking.Mmco*) crh((MmcoAllocator*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;
             *((int*) ((byte*) h + 0x10)) = (int) ptr;
             *((int*) ((byte*) h + 20)) = (int) ((byte*) ptr + ((int) n * 8));
@@ -1092,7 +1092,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool IsExhausted(lh* h)
+        internal static unsafe bool IsExhausted(BitReader* h)
         {
             int num;
             // Reports exhaustion when the bit position at +12 has reached the byte count at +8
@@ -1108,12 +1108,12 @@ using melvimex;
             return (num != 0);
         }
 
-        internal static unsafe uint ReadUnsignedExpGolomb(qd* h)
+        internal static unsafe uint ReadUnsignedExpGolomb(RbspReader* h)
         {
             return ReadExpGolombCode(h);
         }
 
-        internal static unsafe int ReadSignedExpGolomb(qd* h)
+        internal static unsafe int ReadSignedExpGolomb(RbspReader* h)
         {
             int num2;
             uint num3 = ReadExpGolombCode(h);
@@ -1128,7 +1128,7 @@ using melvimex;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool NoMoreRbspData(qd* h)
+        internal static unsafe bool NoMoreRbspData(RbspReader* h)
         {
             byte* numPtr;
             int num, num2;
@@ -1205,7 +1205,7 @@ using melvimex;
             return n;
         }
 
-        internal static unsafe int GetBitPosition(lh* h)
+        internal static unsafe int GetBitPosition(BitReader* h)
         {
             return *((int*) ((byte*) h + 12));
         }
@@ -1216,7 +1216,7 @@ using melvimex;
         /// is doubled and the low bit is set when the field type at +3 matches x, so the two fields
         /// of one frame sort next to each other.
         /// </summary>
-        internal static unsafe int GetPicNum(pj* h, int n, int w, ll x)
+        internal static unsafe int GetPicNum(ReferencePicture* h, int n, int w, PictureStructure x)
         {
             int num;
             int num2 = *((ushort*) h);
@@ -1228,7 +1228,7 @@ using melvimex;
             {
                 num = num2;
             }
-            if ((((ll) 3) == x))
+            if ((((PictureStructure) 3) == x))
             {
                 return num;
             }
@@ -1241,26 +1241,26 @@ using melvimex;
         /// limit at +0, the wrap step at +4 and the mode at +8; true when n sorts after w.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool Compare(qi* h, pj* n, pj* w)
+        internal static unsafe bool Compare(PicNumOrder* h, ReferencePicture* n, ReferencePicture* w)
         {
-            ll rt;
+            PictureStructure rt;
             int num2;
             var num3 = *((int*) ((byte*) h + 8));
-            rt = (ll) num3;
+            rt = (PictureStructure) num3;
             num2 = *((ushort*) n);
             var lhs = *((int*) h);
             int lhs2 = num2 > lhs
                 ? num2 - *((int*) ((byte*) h + 4))
                 : num2;
-            int num7 = ((ll) 3) == rt
+            int num7 = ((PictureStructure) 3) == rt
                 ? lhs2
                 : ((lhs2 * 2) + ((*((byte*) n + 3) == (int) rt) ? 1 : 0));
-            var num4 = (ll) num3;
+            var num4 = (PictureStructure) num3;
             int num5 = *((ushort*) w);
             int num6 = num5 > lhs
                 ? num5 - *((int*) ((byte*) h + 4))
                 : num5;
-            int num8 = ((((ll) 3) == num4))
+            int num8 = ((((PictureStructure) 3) == num4))
                 ? num6
                 : ((num6 * 2) + ((*((byte*) w + 3) == (int) num4) ? 1 : 0));
             return ((num7 > num8));
@@ -1271,7 +1271,7 @@ using melvimex;
         /// w's.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool Compare(qh* h, pj* n, pj* w)
+        internal static unsafe bool Compare(FrameNumWrapOrder* h, ReferencePicture* n, ReferencePicture* w)
         {
             int num2;
             int num = *((ushort*) n);
@@ -1289,9 +1289,9 @@ using melvimex;
         /// <summary>
         /// Same doubling rule applied to the byte at +2 instead of the 16-bit value.
         /// </summary>
-        internal static unsafe int GetLongTermPicNum(pj* h, ll n)
+        internal static unsafe int GetLongTermPicNum(ReferencePicture* h, PictureStructure n)
         {
-            if ((((ll) 3) == n))
+            if ((((PictureStructure) 3) == n))
             {
                 return *((byte*) h + 2);
             }

@@ -30,7 +30,7 @@ internal partial class Module1
 		return (byte)(0u == WaitForSingleObject(*(int*)((IntPtr)h + 324), n) ? 1 : 0) != 0;
 	}
 
-	internal static unsafe sc CheckRequestType(sq* h, tu* n)
+	internal static unsafe sc CheckRequestType(BaseFrameAllocator* h, FrameAllocRequest* n)
 	{
 		if (!((IntPtr)0 != (IntPtr)n))
 		{
@@ -439,7 +439,7 @@ internal partial class Module1
 		return (byte*)result;
 	}
 
-	internal static unsafe void crh(sq.abn* h)
+	internal static unsafe void crh(BaseFrameAllocator.abn* h)
 	{
 		uint num = (uint)(*(int*)h);
 		if (num != 0)
@@ -459,12 +459,12 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe void Initialize(te* h, [MarshalAs(UnmanagedType.U1)] bool n, int w)
+	internal static unsafe void Initialize(H264EncoderSettings* h, [MarshalAs(UnmanagedType.U1)] bool n, int w)
 	{
 		// Stores the two linked entries inline at offsets 624 and 688; the list pointer at offset
 		// 392 points to the entry at 688, which in turn points to the entry at 624.
-		te* ptr = (te*)((IntPtr)h + 624);
-		te* ptr2 = (te*)((IntPtr)h + 688);
+		H264EncoderSettings* ptr = (H264EncoderSettings*)((IntPtr)h + 624);
+		H264EncoderSettings* ptr2 = (H264EncoderSettings*)((IntPtr)h + 688);
 		*(short*)((IntPtr)h + 336) = 1;
 		*(short*)((IntPtr)h + 340) = 1;
 		*(ushort*)((IntPtr)h + 346) = (ushort)w;
@@ -490,7 +490,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 3750;
 	}
 
-	internal static unsafe void SetBaseline30Cbr(te* h)
+	internal static unsafe void SetBaseline30Cbr(H264EncoderSettings* h)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 326) = 30;
@@ -501,7 +501,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void SetBaseline30Vbr(te* h, int n, int w)
+	internal static unsafe void SetBaseline30Vbr(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 326) = 30;
@@ -512,7 +512,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void SetMain31Vbr(te* h, int n, int w)
+	internal static unsafe void SetMain31Vbr(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -521,7 +521,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void crd(te* h, int n, int w)
+	internal static unsafe void crd(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -530,7 +530,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void SetHigh41Vbr(te* h, int n, int w)
+	internal static unsafe void SetHigh41Vbr(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 100;
 		*(short*)((IntPtr)h + 326) = 41;
@@ -539,7 +539,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void SetMainCbr(te* h, int n)
+	internal static unsafe void SetMainCbr(H264EncoderSettings* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 340) = 1;
@@ -549,7 +549,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 352) = 3;
 	}
 
-	internal static unsafe void SetMain21Cbr(te* h, int n)
+	internal static unsafe void SetMain21Cbr(H264EncoderSettings* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 21;
@@ -561,7 +561,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void SetMain31Vbr(te* h, int n)
+	internal static unsafe void SetMain31Vbr(H264EncoderSettings* h, int n)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -572,7 +572,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 344) = 0;
 	}
 
-	internal static unsafe void SetBaselineVbr(te* h)
+	internal static unsafe void SetBaselineVbr(H264EncoderSettings* h)
 	{
 		*(short*)((IntPtr)h + 324) = 66;
 		*(short*)((IntPtr)h + 334) = 1;
@@ -583,7 +583,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = 768;
 	}
 
-	internal static unsafe void SetMain31Gop60Vbr(te* h, int n, int w)
+	internal static unsafe void SetMain31Gop60Vbr(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 326) = 31;
@@ -593,7 +593,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void SetMainGop60Vbr(te* h, int n, int w)
+	internal static unsafe void SetMainGop60Vbr(H264EncoderSettings* h, int n, int w)
 	{
 		*(short*)((IntPtr)h + 324) = 77;
 		*(short*)((IntPtr)h + 332) = 60;
@@ -602,7 +602,7 @@ internal partial class Module1
 		*(short*)((IntPtr)h + 348) = (short)w;
 	}
 
-	internal static unsafe void SetMainLevelCbr(tc* h, [MarshalAs(UnmanagedType.U1)] bool n, [MarshalAs(UnmanagedType.U1)] bool w, int x)
+	internal static unsafe void SetMainLevelCbr(Mpeg2EncoderSettings* h, [MarshalAs(UnmanagedType.U1)] bool n, [MarshalAs(UnmanagedType.U1)] bool w, int x)
 	{
 		int num;
 		if (!w)
@@ -660,7 +660,7 @@ internal partial class Module1
 		*(ushort*)((IntPtr)h + 348) = num8;
 	}
 
-	internal static unsafe void SetHighLevelVbr(tc* h, byte* n, int w, [MarshalAs(UnmanagedType.U1)] bool x)
+	internal static unsafe void SetHighLevelVbr(Mpeg2EncoderSettings* h, byte* n, int w, [MarshalAs(UnmanagedType.U1)] bool x)
 	{
 		*(short*)((IntPtr)h + 324) = 64;
 		*(short*)((IntPtr)h + 326) = 4;
@@ -685,16 +685,16 @@ internal partial class Module1
 		// Two inline entries, at offsets 624 and 688, are chained through a pointer pair at 712.
 		// The entry at 688 also holds the caller's buffer n and its length w, so n has to stay
 		// valid for as long as h is in use.
-		tc* ptr2 = (tc*)((IntPtr)h + 624);
+		Mpeg2EncoderSettings* ptr2 = (Mpeg2EncoderSettings*)((IntPtr)h + 624);
 		*(int*)ptr2 = 1347372099;
 		*(int*)((IntPtr)h + 628) = 64;
 		*(short*)((IntPtr)h + 646) = 16;
-		tc* ptr3 = (tc*)((IntPtr)h + 688);
+		Mpeg2EncoderSettings* ptr3 = (Mpeg2EncoderSettings*)((IntPtr)h + 688);
 		*(int*)ptr3 = 1347637059;
 		*(int*)((IntPtr)h + 692) = 24;
 		*(int*)((IntPtr)h + 696) = (int)n;
 		*(short*)((IntPtr)h + 704) = (short)w;
-		tc* ptr4 = (tc*)((IntPtr)h + 712);
+		Mpeg2EncoderSettings* ptr4 = (Mpeg2EncoderSettings*)((IntPtr)h + 712);
 		*(int*)ptr4 = (int)ptr2;
 		*(int*)((IntPtr)h + 716) = (int)ptr3;
 		*(int*)((IntPtr)h + 392) = (int)ptr4;
@@ -735,7 +735,7 @@ internal partial class Module1
 		return -2147467263;
 	}
 
-	internal static unsafe int GetNextFrameTimes(tq* h, long* n, long* w)
+	internal static unsafe int GetNextFrameTimes(FrameClock* h, long* n, long* w)
 	{
 		if (n != null && w != null)
 		{
@@ -770,7 +770,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe int SetFrameSize(ti* h, abl* n, ushort w, ushort x)
+	internal static unsafe int SetFrameSize(ti* h, FrameInfo* n, ushort w, ushort x)
 	{
 		if (n == null)
 		{
@@ -947,7 +947,7 @@ internal partial class Module1
 		return num3;
 	}
 
-	internal static unsafe sc Init(abj* h, sp* n)
+	internal static unsafe sc Init(SysMemFrameAllocator* h, AllocatorParams* n)
 	{
 		// Succeeds only when n is null. The 40-byte allocator is created at most once and kept at
 		// offset 200.
@@ -957,8 +957,8 @@ internal partial class Module1
 		}
 		if (*(int*)((IntPtr)h + 200) == 0)
 		{
-			aci* ptr = (aci*)AllocateMemory(40u);
-			aci* ptr2;
+			SysMemBufferAllocator* ptr = (SysMemBufferAllocator*)AllocateMemory(40u);
+			SysMemBufferAllocator* ptr2;
 			bool flag = false;
 			try
 			{
@@ -990,12 +990,12 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc GetFrameHandle(abj* h, void* n, void** w)
+	internal static unsafe sc GetFrameHandle(SysMemFrameAllocator* h, void* n, void** w)
 	{
 		return (sc)(-3);
 	}
 
-	internal static unsafe sc CheckRequestType(abj* h, tu* n)
+	internal static unsafe sc CheckRequestType(SysMemFrameAllocator* h, FrameAllocRequest* n)
 	{
 		sc result;
 		if (!((IntPtr)0 != (IntPtr)n))
@@ -1026,7 +1026,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe sc AllocBuffer(aci* h, uint n, ushort w, void** x)
+	internal static unsafe sc AllocBuffer(SysMemBufferAllocator* h, uint n, ushort w, void** x)
 	{
 		if (x != null)
 		{
@@ -1050,7 +1050,7 @@ internal partial class Module1
 		return (sc)(-2);
 	}
 
-	internal static unsafe sc LockBuffer(aci* h, void* n, byte** w)
+	internal static unsafe sc LockBuffer(SysMemBufferAllocator* h, void* n, byte** w)
 	{
 		if (w == null)
 		{
@@ -1068,7 +1068,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc UnlockBuffer(aci* h, void* n)
+	internal static unsafe sc UnlockBuffer(SysMemBufferAllocator* h, void* n)
 	{
 		if (n == null || 1179014466 != *(int*)n)
 		{
@@ -1077,7 +1077,7 @@ internal partial class Module1
 		return (sc)0;
 	}
 
-	internal static unsafe sc FreeBuffer(aci* h, void* n)
+	internal static unsafe sc FreeBuffer(SysMemBufferAllocator* h, void* n)
 	{
 		if (n == null || 1179014466 != *(int*)n)
 		{

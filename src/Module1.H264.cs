@@ -7,21 +7,21 @@ unsafe internal partial class Module1 {
     /// unless the mode is 3, where only the byte at 2 counts.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool Compare(qj* h, pj* n, pj* w) {
+    internal static unsafe bool Compare(LongTermPicNumOrder* h, ReferencePicture* n, ReferencePicture* w) {
       int x;
       int y = *(int*)h;
       int @as, by;
-      ll @do;
-      ll @if = (ll)y;
+      PictureStructure @do;
+      PictureStructure @if = (PictureStructure)y;
       uint @in;
-      if ((ll)3 == @if) {
+      if ((PictureStructure)3 == @if) {
         @in = *(byte*)((nint)n + 2);
       } else {
         by = *(byte*)((nint)n + 3) == (int)@if ? 1 : 0;
         @in = *(byte*)((nint)n + 2) * 2u + (uint)by;
       }
-      @do = (ll)y;
-      if ((ll)3 == @do) {
+      @do = (PictureStructure)y;
+      if ((PictureStructure)3 == @do) {
         x = *(byte*)((nint)w + 2);
       } else {
         @as = *(byte*)((nint)w + 3) == (int)@do ? 1 : 0;
@@ -30,14 +30,14 @@ unsafe internal partial class Module1 {
       return (byte)((int)@in < x ? 1 : 0) != 0;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsLongTermFrameIdxLess(pj* h, pj* n) {
+    internal static unsafe bool IsLongTermFrameIdxLess(ReferencePicture* h, ReferencePicture* n) {
       return (byte)((uint)(*(byte*)((nint)h + 2)) < (uint)(*(byte*)((nint)n + 2)) ? 1 : 0) != 0;
     }
     /// <summary>
     /// Returns the value at 8, the value at 12, or the smaller of both, chosen by the kind byte at
     /// 3; any other kind asserts and gives 0.
     /// </summary>
-    internal static unsafe int GetPicOrderCnt(pj* h) {
+    internal static unsafe int GetPicOrderCnt(ReferencePicture* h) {
       int n = *(byte*)((nint)h + 3);
       switch (n) {
         case 1: {
@@ -63,7 +63,7 @@ unsafe internal partial class Module1 {
       return 0;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSamePicture(pj* h, pj* n) {
+    internal static unsafe bool IsSamePicture(ReferencePicture* h, ReferencePicture* n) {
       int w;
       if (*(ushort*)h == *(ushort*)n && *(byte*)((nint)h + 3) == *(byte*)((nint)n + 3)) {
         w = 1;
@@ -72,8 +72,8 @@ unsafe internal partial class Module1 {
       }
       return (byte)w != 0;
     }
-    internal static unsafe py* GetEnd(pl* h, py* n) {
-      pj* w = (pj*)(*(int*)((nint)h + 16));
+    internal static unsafe py* GetEnd(ReferencePictureVector* h, py* n) {
+      ReferencePicture* w = (ReferencePicture*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
         ThrowOutOfRange();
@@ -82,15 +82,15 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe pj* ElementAt(pl* h, uint n) {
+    internal static unsafe ReferencePicture* ElementAt(ReferencePictureVector* h, uint n) {
       // Index check: the list holds elements of 16 bytes each between its start at 12 and its end
       // at 16.
       if (n >= (uint)(*(int*)((nint)h + 16) - *(int*)((nint)h + 12) >> 4)) {
         ThrowOutOfRange();
       }
-      return (pj*)((int)((n * 16u)) + *(int*)((nint)h + 12));
+      return (ReferencePicture*)((int)((n * 16u)) + *(int*)((nint)h + 12));
     }
-    internal static unsafe pb* GetBegin(pi* h, pb* n) {
+    internal static unsafe ReferencePictureDequeIterator* GetBegin(ReferencePictureDeque* h, ReferencePictureDequeIterator* n) {
       uint w;
       uint x = (uint)(*(int*)((nint)h + 24));
       w = x;
@@ -102,7 +102,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe pb* GetEnd(pi* h, pb* n) {
+    internal static unsafe ReferencePictureDequeIterator* GetEnd(ReferencePictureDeque* h, ReferencePictureDequeIterator* n) {
       uint w;
       uint x = (uint)(*(int*)((nint)h + 24));
       w = (uint)(*(int*)((nint)h + 28)) + x;
@@ -128,8 +128,8 @@ unsafe internal partial class Module1 {
       }
       return (byte)((byte)(*(int*)((nint)h + 4) == *(int*)((nint)n + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
     }
-    internal static unsafe qr* GetEnd(mp* h, qr* n) {
-      mq* w = (mq*)(*(int*)((nint)h + 16));
+    internal static unsafe DecRefPicMarkingVectorIterator* GetEnd(DecRefPicMarkingVector* h, DecRefPicMarkingVectorIterator* n) {
+      DecRefPicMarking* w = (DecRefPicMarking*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
         ThrowOutOfRange();
@@ -138,8 +138,8 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qr* GetBegin(mp* h, qr* n) {
-      mq* w = (mq*)(*(int*)((nint)h + 12));
+    internal static unsafe DecRefPicMarkingVectorIterator* GetBegin(DecRefPicMarkingVector* h, DecRefPicMarkingVectorIterator* n) {
+      DecRefPicMarking* w = (DecRefPicMarking*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
         ThrowOutOfRange();
@@ -148,8 +148,8 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qb* GetBegin(nt* h, qb* n) {
-      mq.mr* w = (mq.mr*)(*(int*)((nint)h + 12));
+    internal static unsafe MmcoVectorIterator* GetBegin(MmcoVector* h, MmcoVectorIterator* n) {
+      DecRefPicMarking.Mmco* w = (DecRefPicMarking.Mmco*)(*(int*)((nint)h + 12));
       *(int*)n = 0;
       if (!((nuint)(nint)w <= (uint)(*(int*)((nint)h + 16)))) {
         ThrowOutOfRange();
@@ -158,8 +158,8 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe qb* GetEnd(nt* h, qb* n) {
-      mq.mr* w = (mq.mr*)(*(int*)((nint)h + 16));
+    internal static unsafe MmcoVectorIterator* GetEnd(MmcoVector* h, MmcoVectorIterator* n) {
+      DecRefPicMarking.Mmco* w = (DecRefPicMarking.Mmco*)(*(int*)((nint)h + 16));
       *(int*)n = 0;
       if (!((uint)(*(int*)((nint)h + 12)) <= (nuint)(nint)w)) {
         ThrowOutOfRange();
@@ -173,10 +173,10 @@ unsafe internal partial class Module1 {
     /// contents fit within the used part or the capacity, and otherwise frees the storage and
     /// allocates anew. Self-assignment does nothing.
     /// </summary>
-    internal static unsafe nt* Assign(nt* h, nt* n) {
+    internal static unsafe MmcoVector* Assign(MmcoVector* h, MmcoVector* n) {
       if ((nint)h != (nint)n) {
         int w, x;
-        mq.mr* y;
+        DecRefPicMarking.Mmco* y;
         int @as, by, @do, @if;
         int @in = *(int*)((nint)n + 16);
         @if = *(int*)((nint)n + 12);
@@ -187,7 +187,7 @@ unsafe internal partial class Module1 {
           w = *(int*)((nint)h + 12);
           @do = *(int*)((nint)h + 16) - w >> 3;
           if ((uint)x <= (uint)@do) {
-            Copy(@if, (mq.mr*)@in, w);
+            Copy(@if, (DecRefPicMarking.Mmco*)@in, w);
             *(int*)((nint)h + 16) = ((*(int*)((nint)n + 16) - *(int*)((nint)n + 12) >> 3) * 8) + *(int*)((nint)h + 12);
           } else {
             if (w == 0) {
@@ -197,7 +197,7 @@ unsafe internal partial class Module1 {
             }
             if ((uint)x <= (uint)by) {
               @as = *(int*)((nint)n + 12);
-              y = (mq.mr*)((@do * 8) + @as);
+              y = (DecRefPicMarking.Mmco*)((@do * 8) + @as);
               Copy(@as, y, w);
               *(int*)((nint)h + 16) = Copy(h, y, *(int*)((nint)n + 16), *(int*)((nint)h + 16));
             } else {
@@ -214,13 +214,13 @@ unsafe internal partial class Module1 {
       }
       return h;
     }
-    internal static unsafe void Insert(pl* h, pg n, pb w, pb x) {
+    internal static unsafe void Insert(ReferencePictureVector* h, pg n, ReferencePictureDequeIterator w, ReferencePictureDequeIterator x) {
       me y;
       Insert(h, n, w, x, y);
     }
-    internal static unsafe void Median(pj* h, pj* n, pj* w, qh x) {
+    internal static unsafe void Median(ReferencePicture* h, ReferencePicture* n, ReferencePicture* w, FrameNumWrapOrder x) {
       int y;
-      pj* @as;
+      ReferencePicture* @as;
       int by;
       uint @do;
       // Beyond 40 elements the pivot is a median of nine: three medians of three, spaced one
@@ -230,18 +230,18 @@ unsafe internal partial class Module1 {
         @do = (uint)((@if + 1) / 8);
         by = (int)(@do * 32);
         y = (int)(@do * 16);
-        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
-        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
-        @as = (pj*)((nint)w - y);
-        crh((pj*)((nint)w - by), @as, w, x);
-        crh((pj*)((nint)h + y), n, @as, x);
+        crh(h, (ReferencePicture*)((nint)h + y), (ReferencePicture*)(by + (nint)h), x);
+        crh((ReferencePicture*)((nint)n - y), n, (ReferencePicture*)(y + (nint)n), x);
+        @as = (ReferencePicture*)((nint)w - y);
+        crh((ReferencePicture*)((nint)w - by), @as, w, x);
+        crh((ReferencePicture*)((nint)h + y), n, @as, x);
       } else {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void Median(pj* h, pj* n, pj* w, qi x) {
+    internal static unsafe void Median(ReferencePicture* h, ReferencePicture* n, ReferencePicture* w, PicNumOrder x) {
       int y;
-      pj* @as;
+      ReferencePicture* @as;
       int by;
       uint @do;
       int @if = (int)(((nint)w - (nint)h >> 4));
@@ -249,18 +249,18 @@ unsafe internal partial class Module1 {
         @do = (uint)((@if + 1) / 8);
         by = (int)(@do * 32);
         y = (int)(@do * 16);
-        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
-        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
-        @as = (pj*)((nint)w - y);
-        crh((pj*)((nint)w - by), @as, w, x);
-        crh((pj*)((nint)h + y), n, @as, x);
+        crh(h, (ReferencePicture*)((nint)h + y), (ReferencePicture*)(by + (nint)h), x);
+        crh((ReferencePicture*)((nint)n - y), n, (ReferencePicture*)(y + (nint)n), x);
+        @as = (ReferencePicture*)((nint)w - y);
+        crh((ReferencePicture*)((nint)w - by), @as, w, x);
+        crh((ReferencePicture*)((nint)h + y), n, @as, x);
       } else {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void Median(pj* h, pj* n, pj* w, qj x) {
+    internal static unsafe void Median(ReferencePicture* h, ReferencePicture* n, ReferencePicture* w, LongTermPicNumOrder x) {
       int y;
-      pj* @as;
+      ReferencePicture* @as;
       int by;
       uint @do;
       int @if = (int)(((nint)w - (nint)h >> 4));
@@ -268,18 +268,18 @@ unsafe internal partial class Module1 {
         @do = (uint)((@if + 1) / 8);
         by = (int)(@do * 32);
         y = (int)(@do * 16);
-        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
-        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
-        @as = (pj*)((nint)w - y);
-        crh((pj*)((nint)w - by), @as, w, x);
-        crh((pj*)((nint)h + y), n, @as, x);
+        crh(h, (ReferencePicture*)((nint)h + y), (ReferencePicture*)(by + (nint)h), x);
+        crh((ReferencePicture*)((nint)n - y), n, (ReferencePicture*)(y + (nint)n), x);
+        @as = (ReferencePicture*)((nint)w - y);
+        crh((ReferencePicture*)((nint)w - by), @as, w, x);
+        crh((ReferencePicture*)((nint)h + y), n, @as, x);
       } else {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void Median(pj* h, pj* n, pj* w, ql x) {
+    internal static unsafe void Median(ReferencePicture* h, ReferencePicture* n, ReferencePicture* w, LongTermFrameIdxOrder x) {
       int y;
-      pj* @as;
+      ReferencePicture* @as;
       int by;
       uint @do;
       int @if = (int)(((nint)w - (nint)h >> 4));
@@ -287,18 +287,18 @@ unsafe internal partial class Module1 {
         @do = (uint)((@if + 1) / 8);
         by = (int)(@do * 32);
         y = (int)(@do * 16);
-        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
-        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
-        @as = (pj*)((nint)w - y);
-        crh((pj*)((nint)w - by), @as, w, x);
-        crh((pj*)((nint)h + y), n, @as, x);
+        crh(h, (ReferencePicture*)((nint)h + y), (ReferencePicture*)(by + (nint)h), x);
+        crh((ReferencePicture*)((nint)n - y), n, (ReferencePicture*)(y + (nint)n), x);
+        @as = (ReferencePicture*)((nint)w - y);
+        crh((ReferencePicture*)((nint)w - by), @as, w, x);
+        crh((ReferencePicture*)((nint)h + y), n, @as, x);
       } else {
         crh(h, n, w, x);
       }
     }
-    internal static unsafe void Median(pj* h, pj* n, pj* w, qm x) {
+    internal static unsafe void Median(ReferencePicture* h, ReferencePicture* n, ReferencePicture* w, PicOrderCntOrder x) {
       int y;
-      pj* @as;
+      ReferencePicture* @as;
       int by;
       uint @do;
       int @if = (int)(((nint)w - (nint)h >> 4));
@@ -306,11 +306,11 @@ unsafe internal partial class Module1 {
         @do = (uint)((@if + 1) / 8);
         by = (int)(@do * 32);
         y = (int)(@do * 16);
-        crh(h, (pj*)((nint)h + y), (pj*)(by + (nint)h), x);
-        crh((pj*)((nint)n - y), n, (pj*)(y + (nint)n), x);
-        @as = (pj*)((nint)w - y);
-        crh((pj*)((nint)w - by), @as, w, x);
-        crh((pj*)((nint)h + y), n, @as, x);
+        crh(h, (ReferencePicture*)((nint)h + y), (ReferencePicture*)(by + (nint)h), x);
+        crh((ReferencePicture*)((nint)n - y), n, (ReferencePicture*)(y + (nint)n), x);
+        @as = (ReferencePicture*)((nint)w - y);
+        crh((ReferencePicture*)((nint)w - by), @as, w, x);
+        crh((ReferencePicture*)((nint)h + y), n, @as, x);
       } else {
         crh(h, n, w, x);
       }
@@ -319,12 +319,12 @@ unsafe internal partial class Module1 {
     /// Moves elements of 36 bytes each backward from the end so that overlapping ranges copy
     /// correctly, and returns the new start of the destination.
     /// </summary>
-    internal static unsafe mq* CopyBackward(mq* h, mq* n, mq* w, me x, md y, bk @as) {
+    internal static unsafe DecRefPicMarking* CopyBackward(DecRefPicMarking* h, DecRefPicMarking* n, DecRefPicMarking* w, me x, md y, RangeCheckedIteratorTag @as) {
       if ((nint)h != (nint)n) {
         do {
-          n = (mq*)((nint)n - 36);
-          w = (mq*)((nint)w - 36);
-          Assign((nt*)w, (nt*)n);
+          n = (DecRefPicMarking*)((nint)n - 36);
+          w = (DecRefPicMarking*)((nint)w - 36);
+          Assign((MmcoVector*)w, (MmcoVector*)n);
           *(int*)((nint)w + 24) = *(int*)((nint)n + 24);
           *(int*)((nint)w + 28) = *(int*)((nint)n + 28);
           *(int*)((nint)w + 32) = *(int*)((nint)n + 32);
@@ -332,10 +332,10 @@ unsafe internal partial class Module1 {
       }
       return w;
     }
-    internal static unsafe pj* UninitializedCopy(pl* h, pb n, pb w, pj* x) {
-      return UninitializedCopy(n, w, x, (pm*)((nint)h + 8));
+    internal static unsafe ReferencePicture* UninitializedCopy(ReferencePictureVector* h, ReferencePictureDequeIterator n, ReferencePictureDequeIterator w, ReferencePicture* x) {
+      return UninitializedCopy(n, w, x, (ReferencePictureAllocator*)((nint)h + 8));
     }
-    internal static unsafe void crh(lr.lu* h, oa* n) {
+    internal static unsafe void crh(H264Parser.lu* h, oa* n) {
       lw* w;
       mj* x;
       int y = *(int*)((nint)h + 8);
@@ -350,7 +350,7 @@ unsafe internal partial class Module1 {
         *(int*)((nint)n + 24) = *(int*)((nint)w + 8);
       }
     }
-    internal static unsafe void crh(lr.lv* h, oa* n) {
+    internal static unsafe void crh(H264Parser.lv* h, oa* n) {
       mo* w;
       mn* x;
       int y = *(int*)((nint)h + 12);
@@ -376,21 +376,21 @@ unsafe internal partial class Module1 {
     /// length prefix whose width is held at 266768.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool NextNalUnit(lr* h) {
-      lr* n;
+    internal static unsafe bool NextNalUnit(H264Parser* h) {
+      H264Parser* n;
       int w;
       uint x;
       int y;
       uint @as;
       int by;
-      lr* @do;
+      H264Parser* @do;
       uint @if;
       byte* @in, @is;
       int on;
       uint @or;
       byte* rt;
       if (*(byte*)((nint)h + 266764) == 0) {
-        @do = (lr*)((nint)h + 266756);
+        @do = (H264Parser*)((nint)h + 266756);
         // On the first call neither the current unit nor the next start code is known, so the
         // first start code is searched from the buffer start at 266736.
         if (*(int*)((nint)h + 266748) == 0 && *(int*)@do == 0) {
@@ -415,10 +415,10 @@ unsafe internal partial class Module1 {
         // stops three bytes before the next unit's payload, which excludes the next start code but
         // leaves any zero byte before it in the length.
         if (@is == null) {
-          n = (lr*)((nint)h + 266752);
+          n = (H264Parser*)((nint)h + 266752);
           *(int*)n = *(int*)((nint)h + 266740) - (int)x;
         } else {
-          n = (lr*)((nint)h + 266752);
+          n = (H264Parser*)((nint)h + 266752);
           *(int*)n = (int)((nint)@is - (int)x - 3);
         }
         if (*(int*)n <= 0) {
@@ -444,7 +444,7 @@ unsafe internal partial class Module1 {
             @if = (uint)((@if - 1u));
           } while (@if > 0u);
         }
-        n = (lr*)((nint)h + 266752);
+        n = (H264Parser*)((nint)h + 266752);
         *(int*)n = (int)@as;
         if ((int)@as <= 0) {
           return false;
@@ -458,7 +458,7 @@ unsafe internal partial class Module1 {
         *(int*)((nint)h + 266748) = w + on;
       } else {
         w = *(int*)((nint)h + 266768);
-        n = (lr*)((nint)h + 266752);
+        n = (H264Parser*)((nint)h + 266752);
         y = *(int*)n;
         *(int*)((nint)h + 266760) = *(int*)((nint)h + 266760) + (w + y);
         uint @add;
@@ -486,7 +486,7 @@ unsafe internal partial class Module1 {
     /// end pointer at offset 266740, so a start code in the last three bytes is never reported.
     /// Returns null when nothing is found or when the start is already past that limit.
     /// </summary>
-    internal static unsafe byte* FindStartCode(lr* h, byte* n) {
+    internal static unsafe byte* FindStartCode(H264Parser* h, byte* n) {
       byte* w = n;
       uint x = (uint)(*(int*)((nint)h + 266740) - 4);
       if (!((nuint)(nint)n > x)) {
@@ -505,7 +505,7 @@ unsafe internal partial class Module1 {
     /// Reads a big-endian unsigned value from w bytes; a width of zero or less gives 0. A width
     /// above 4 drops the high bytes, because the multiply by 256 wraps in uint.
     /// </summary>
-    internal static unsafe uint ReadBigEndian(lr* h, byte* n, int w) {
+    internal static unsafe uint ReadBigEndian(H264Parser* h, byte* n, int w) {
       int x;
       uint y;
       byte* @as = n;
@@ -525,59 +525,59 @@ unsafe internal partial class Module1 {
     /// present flag at 1668 is set. Each group is read only when its own one-bit flag is set. The
     /// reads must follow the bitstream order exactly, because every read advances the bit reader w.
     /// </summary>
-    internal static unsafe void ParseVuiParameters(lr* h, ly* n, qd* w) {
+    internal static unsafe void ParseVuiParameters(H264Parser* h, SequenceParameterSet* n, RbspReader* w) {
       if (*(byte*)((nint)n + 1668) != 0) {
         byte x, y, @as, by, @do, @if, @in, @is;
         uint on;
-        byte @or = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        byte @or = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1672) = @or;
         if (@or != 0) {
-          on = ReadBits((lh*)w, 8);
+          on = ReadBits((BitReader*)w, 8);
           *(int*)((nint)n + 1676) = (int)on;
           // An aspect ratio code of 255 means an explicit width and height follow as two 16-bit
           // values.
           if (255u == on) {
-            *(int*)((nint)n + 1680) = (int)ReadBits((lh*)w, 16);
-            *(int*)((nint)n + 1684) = (int)ReadBits((lh*)w, 16);
+            *(int*)((nint)n + 1680) = (int)ReadBits((BitReader*)w, 16);
+            *(int*)((nint)n + 1684) = (int)ReadBits((BitReader*)w, 16);
           }
         }
-        @is = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        @is = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1688) = @is;
         if (@is != 0) {
-          *(bool*)((nint)n + 1689) = ReadBit((lh*)w);
+          *(bool*)((nint)n + 1689) = ReadBit((BitReader*)w);
         }
-        @in = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        @in = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1690) = @in;
         if (@in != 0) {
-          *(int*)((nint)n + 1692) = (int)ReadBits((lh*)w, 3);
-          *(bool*)((nint)n + 1696) = ReadBit((lh*)w);
-          @if = (byte)(ReadBit((lh*)w) ? 1 : 0);
+          *(int*)((nint)n + 1692) = (int)ReadBits((BitReader*)w, 3);
+          *(bool*)((nint)n + 1696) = ReadBit((BitReader*)w);
+          @if = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
           *(byte*)((nint)n + 1697) = @if;
           if (@if != 0) {
-            *(int*)((nint)n + 1700) = (int)ReadBits((lh*)w, 8);
-            *(int*)((nint)n + 1704) = (int)ReadBits((lh*)w, 8);
-            *(int*)((nint)n + 1708) = (int)ReadBits((lh*)w, 8);
+            *(int*)((nint)n + 1700) = (int)ReadBits((BitReader*)w, 8);
+            *(int*)((nint)n + 1704) = (int)ReadBits((BitReader*)w, 8);
+            *(int*)((nint)n + 1708) = (int)ReadBits((BitReader*)w, 8);
           }
         }
-        @do = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        @do = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1712) = @do;
         if (@do != 0) {
           *(int*)((nint)n + 1716) = (int)ReadExpGolombCode(w);
           *(int*)((nint)n + 1720) = (int)ReadExpGolombCode(w);
         }
-        by = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        by = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1724) = by;
         if (by != 0) {
-          *(int*)((nint)n + 1728) = (int)ReadBits((lh*)w, 32);
-          *(int*)((nint)n + 1732) = (int)ReadBits((lh*)w, 32);
-          *(bool*)((nint)n + 1736) = ReadBit((lh*)w);
+          *(int*)((nint)n + 1728) = (int)ReadBits((BitReader*)w, 32);
+          *(int*)((nint)n + 1732) = (int)ReadBits((BitReader*)w, 32);
+          *(bool*)((nint)n + 1736) = ReadBit((BitReader*)w);
         }
-        @as = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        @as = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 1737) = @as;
         if (@as != 0) {
           ParseHrdParameters(h, (qz*)((nint)n + 1740), w);
         }
-        y = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        y = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 2152) = y;
         if (y != 0) {
           ParseHrdParameters(h, (qz*)((nint)n + 2156), w);
@@ -585,13 +585,13 @@ unsafe internal partial class Module1 {
         // The low delay flag exists only when either set of hypothetical reference decoder
         // parameters was present.
         if (*(byte*)((nint)n + 1737) != 0 || *(byte*)((nint)n + 2152) != 0) {
-          *(bool*)((nint)n + 2568) = ReadBit((lh*)w);
+          *(bool*)((nint)n + 2568) = ReadBit((BitReader*)w);
         }
-        *(bool*)((nint)n + 2569) = ReadBit((lh*)w);
-        x = (byte)(ReadBit((lh*)w) ? 1 : 0);
+        *(bool*)((nint)n + 2569) = ReadBit((BitReader*)w);
+        x = (byte)(ReadBit((BitReader*)w) ? 1 : 0);
         *(byte*)((nint)n + 2570) = x;
         if (x != 0) {
-          *(bool*)((nint)n + 2571) = ReadBit((lh*)w);
+          *(bool*)((nint)n + 2571) = ReadBit((BitReader*)w);
           *(int*)((nint)n + 2572) = (int)ReadExpGolombCode(w);
           *(int*)((nint)n + 2576) = (int)ReadExpGolombCode(w);
           *(int*)((nint)n + 2584) = (int)ReadExpGolombCode(w);
@@ -606,7 +606,7 @@ unsafe internal partial class Module1 {
     /// buffer size limit divided by the bytes in one frame, capped at 16. Any missing or invalid
     /// input falls back to 16.
     /// </summary>
-    internal static unsafe int GetDpbSize(lr* h) {
+    internal static unsafe int GetDpbSize(H264Parser* h) {
       byte on;
       if (*(int*)((nint)h + 266776) >= 0) {
         on = 1;
@@ -614,7 +614,7 @@ unsafe internal partial class Module1 {
         on = 0;
       }
       int n;
-      ly* w;
+      SequenceParameterSet* w;
       int x, y, @as;
       uint by;
       int @do, @if, @in;
@@ -624,7 +624,7 @@ unsafe internal partial class Module1 {
       if (@do < 0 || @do >= 32) {
         return 16;
       }
-      w = (ly*)((@do * 2600) + (nint)h);
+      w = (SequenceParameterSet*)((@do * 2600) + (nint)h);
       if (*(byte*)w == 0) {
         melvimex.Debug.Print("cannot calc DPB size, no sps recived.");
         return 16;
@@ -757,9 +757,9 @@ unsafe internal partial class Module1 {
     /// its sequence header. Nothing is written when an index is out of range or a header was never
     /// received.
     /// </summary>
-    internal static unsafe void GetCropRectangle(lr* h, uint n, j* w, [MarshalAs(UnmanagedType.U1)] bool x) {
+    internal static unsafe void GetCropRectangle(H264Parser* h, uint n, CropRectangle* w, [MarshalAs(UnmanagedType.U1)] bool x) {
       if (256u > n) {
-        ly* y;
+        SequenceParameterSet* y;
         int @as, by;
         uint @do;
         int @if;
@@ -768,7 +768,7 @@ unsafe internal partial class Module1 {
         if (*(byte*)@is != 0) {
           @in = (uint)(*(int*)((nint)@is + 8));
           if (32u > @in) {
-            y = (ly*)((int)((@in * 2600u)) + (nint)h);
+            y = (SequenceParameterSet*)((int)((@in * 2600u)) + (nint)h);
             if (*(byte*)y != 0) {
               *(int*)((nint)w + 4) = 0;
               *(int*)w = 0;
@@ -858,7 +858,7 @@ unsafe internal partial class Module1 {
       *(int*)((nint)n + 4) = (int)w;
       return n;
     }
-    internal static unsafe az* GetFieldOrderCnts(of* h) {
+    internal static unsafe az* GetFieldOrderCnts(PicOrderCntState* h) {
       return ((az*)((nint)h + 16));
     }
     /// <summary>
@@ -867,7 +867,7 @@ unsafe internal partial class Module1 {
     /// going from previous 14 to 1 gives a step of 14-1=13, which is at least half, so the high
     /// part rises by 16 and the result is 17. A reset picture clears both previous values first.
     /// </summary>
-    internal static unsafe void ComputePicOrderCnt(of* h, of.og* n, int w, int x, uint y) {
+    internal static unsafe void ComputePicOrderCnt(PicOrderCntState* h, PicOrderCntState.PictureFlags* n, int w, int x, uint y) {
       if (*(byte*)n != 0) {
         *(int*)h = 0;
         *(int*)((nint)h + 4) = 0;

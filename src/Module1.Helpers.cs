@@ -62,7 +62,7 @@ internal partial class Module1
 	/// u(1) of the bit reader: buffer at 4, byte length at 8, bit position at 12, most
 	/// significant bit first. Past the data it reads 0.
 	/// </summary>
-	internal static unsafe bool ReadBit(lh* h)
+	internal static unsafe bool ReadBit(BitReader* h)
 	{
 		int position = *(int*)((byte*)h + 12);
 		*(int*)((byte*)h + 12) = position + 1;
@@ -77,7 +77,7 @@ internal partial class Module1
 	/// <summary>
 	/// u(n) for n up to 32.
 	/// </summary>
-	internal static unsafe uint ReadBits(lh* h, int bits)
+	internal static unsafe uint ReadBits(BitReader* h, int bits)
 	{
 		uint value = 0;
 		for (int index = 0; index < bits; index++)
@@ -90,14 +90,14 @@ internal partial class Module1
 	/// <summary>
 	/// ue(v): unsigned Exp-Golomb.
 	/// </summary>
-	internal static unsafe uint ReadExpGolombCode(qd* h)
+	internal static unsafe uint ReadExpGolombCode(RbspReader* h)
 	{
 		int zeros = 0;
-		while (zeros < 32 && !ReadBit((lh*)h))
+		while (zeros < 32 && !ReadBit((BitReader*)h))
 		{
 			zeros++;
 		}
-		return zeros == 32 ? uint.MaxValue : (1u << zeros) - 1 + ReadBits((lh*)h, zeros);
+		return zeros == 32 ? uint.MaxValue : (1u << zeros) - 1 + ReadBits((BitReader*)h, zeros);
 	}
 
 	/// <summary>
@@ -105,23 +105,23 @@ internal partial class Module1
 	/// bit_rate_scale 4, cpb_size_scale 8, 12-byte entries from 12 (at most 32), then the four
 	/// delay and offset lengths at 396, 400, 404 and 408.
 	/// </summary>
-	internal static unsafe void ParseHrdParameters(lr* h, qz* n, qd* w)
+	internal static unsafe void ParseHrdParameters(H264Parser* h, qz* n, RbspReader* w)
 	{
 		int* hrd = (int*)n;
 		uint count = ReadExpGolombCode(w);
 		hrd[0] = (int)count;
-		hrd[1] = (int)ReadBits((lh*)w, 4);
-		hrd[2] = (int)ReadBits((lh*)w, 4);
+		hrd[1] = (int)ReadBits((BitReader*)w, 4);
+		hrd[2] = (int)ReadBits((BitReader*)w, 4);
 		for (uint index = 0; index <= count && index < 32; index++)
 		{
 			int* entry = hrd + 3 + index * 3;
 			entry[0] = (int)ReadExpGolombCode(w);
 			entry[1] = (int)ReadExpGolombCode(w);
-			entry[2] = ReadBit((lh*)w) ? 1 : 0;
+			entry[2] = ReadBit((BitReader*)w) ? 1 : 0;
 		}
 		for (int index = 99; index < 103; index++)
 		{
-			hrd[index] = (int)ReadBits((lh*)w, 5);
+			hrd[index] = (int)ReadBits((BitReader*)w, 5);
 		}
 	}
 
@@ -146,21 +146,21 @@ internal partial class Module1
 	/// picture number is twice its frame number wrap (plus one for the same parity); a wrap below
 	/// 0 belongs to the previous frame-number cycle.
 	/// </summary>
-	internal static unsafe void ReleaseShortTermPicture(mh* h, int picNum, int frameNum, int maxFrameNum, ll structure)
+	internal static unsafe void ReleaseShortTermPicture(DecodedPictureBuffer* h, int picNum, int frameNum, int maxFrameNum, PictureStructure structure)
 	{
-		int frameNumWrap = (ll)3 == structure ? picNum : picNum >> 1;
+		int frameNumWrap = (PictureStructure)3 == structure ? picNum : picNum >> 1;
 		int number = frameNumWrap < 0 ? frameNumWrap + maxFrameNum : frameNumWrap;
 		byte entry = FindPicture(h, (ushort)number);
 		if (entry != 0x7f)
 		{
-			ReleasePicture(h, (ph*)(entry * 0x20 + *(int*)h));
+			ReleasePicture(h, (DecodedPicture*)(entry * 0x20 + *(int*)h));
 		}
 	}
 
 	/// <summary>
 	/// Releases every picture slot and zeroes the slot and used counts.
 	/// </summary>
-	internal static unsafe void crj(mh* h)
+	internal static unsafe void crj(DecodedPictureBuffer* h)
 	{
 		ReleaseAllPictures(h);
 		*(int*)((byte*)h + 4) = 0;
@@ -170,9 +170,9 @@ internal partial class Module1
 	/// <summary>
 	/// The picture table's destructor: frees the ring's blocks and map and the entry array.
 	/// </summary>
-	internal static unsafe void Destroy(mh* h)
+	internal static unsafe void Destroy(DecodedPictureBuffer* h)
 	{
-		pi* ring = (pi*)((byte*)h + 0x4c);
+		ReferencePictureDeque* ring = (ReferencePictureDeque*)((byte*)h + 0x4c);
 		Clear(ring);
 		FreeMemory(*(int*)((byte*)ring + 16));
 		*(int*)((byte*)ring + 16) = 0;
@@ -181,11 +181,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// deque&lt;pj&gt;::clear: one 16-byte element a block, map at 16, map size 20, offset 24,
+	/// deque&lt;ReferencePicture&gt;::clear: one 16-byte element a block, map at 16, map size 20, offset 24,
 	/// size 28; every block of the map is freed, those that pop_front left behind too, and the
 	/// map is kept.
 	/// </summary>
-	internal static unsafe void Clear(pi* h)
+	internal static unsafe void Clear(ReferencePictureDeque* h)
 	{
 		int* map = (int*)*(int*)((byte*)h + 16);
 		for (int block = 0; block < *(int*)((byte*)h + 20); block++)
@@ -201,9 +201,9 @@ internal partial class Module1
 	/// The interlace tracker's constructor: zeroed, with w at 4, x at 8 and the NanoClock time y
 	/// at 16.
 	/// </summary>
-	internal static unsafe lm* Construct(lm* h, int w, int x, long y)
+	internal static unsafe InterlaceTracker* Construct(InterlaceTracker* h, int w, int x, long y)
 	{
-		*h = default(lm);
+		*h = default(InterlaceTracker);
 		*(int*)((byte*)h + 4) = w;
 		*(int*)((byte*)h + 8) = x;
 		*(long*)((byte*)h + 16) = y;
@@ -224,7 +224,7 @@ internal partial class Module1
 	/// <summary>
 	/// True for a sequence header that codes fields (frame_mbs_only at 1648 clear).
 	/// </summary>
-	internal static unsafe bool CodesFields(lm* h, ly* n)
+	internal static unsafe bool CodesFields(InterlaceTracker* h, SequenceParameterSet* n)
 	{
 		return *((byte*)n + 1648) == 0;
 	}

@@ -388,7 +388,7 @@ internal partial class Module1
         return adjusted;
     }
 
-    internal static unsafe void Destruct(er* holder)
+    internal static unsafe void Destruct(CreateFilterResult* holder)
     {
         Destroy((cy*)((byte*)((byte*)holder + 8)));
     }
@@ -403,7 +403,7 @@ internal partial class Module1
 
     internal static unsafe void Destruct(ez* holder)
     {
-        DestroyRendererBase((dw*)holder);
+        DestroyRendererBase((RendererBase*)holder);
     }
 
     internal static unsafe int AcceptMediaType(el* filter, dj* mediaType)
@@ -517,12 +517,12 @@ internal partial class Module1
     /// Enters the lock at 224 without leaving it, so the caller must release it, as
     /// ResetAudioBuffer does with LeaveCriticalSection.
     /// </summary>
-    internal static unsafe void EnterAudioLock(ir* renderer)
+    internal static unsafe void EnterAudioLock(AudioRenderer* renderer)
     {
         EnterCriticalSection((CriticalSection*)((byte*)((byte*)renderer + 224)));
     }
 
-    internal static unsafe void OnAudioSample(ir* renderer, dx* sample)
+    internal static unsafe void OnAudioSample(AudioRenderer* renderer, dx* sample)
     {
     }
 
@@ -530,7 +530,7 @@ internal partial class Module1
     /// Takes the lock at 224, clears flags 343 and 344, and empties the ring at 404 if there is
     /// one. The storage and capacity stay, and the result is always 0.
     /// </summary>
-    internal static unsafe int ResetAudioBuffer(ir* renderer)
+    internal static unsafe int ResetAudioBuffer(AudioRenderer* renderer)
     {
         melvimex.AudioDeque* deque;
         uint dequeAddress;
@@ -555,7 +555,7 @@ internal partial class Module1
     /// <summary>
     /// A null sample returns 0 without calling SetEvent.
     /// </summary>
-    internal static unsafe int ForwardAudioSample(ir* renderer, dx* sample)
+    internal static unsafe int ForwardAudioSample(AudioRenderer* renderer, dx* sample)
     {
         if (sample == null)
         {
@@ -569,24 +569,24 @@ internal partial class Module1
     /// <summary>
     /// Clears flag 408 before delegating.
     /// </summary>
-    internal static unsafe int CallBaseAfterReset(ir* renderer)
+    internal static unsafe int CallBaseAfterReset(AudioRenderer* renderer)
     {
         *(sbyte*)((byte*)((byte*)renderer + 408)) = 0;
-        return crb((dw*)renderer);
+        return crb((RendererBase*)renderer);
     }
 
     /// <summary>
     /// Stores the lock pointer in the first 4 bytes so ReleaseAutoLock can find it. Each acquire
     /// needs exactly one release.
     /// </summary>
-    internal static unsafe dm* AcquireAutoLock(dm* autoLock, dl* lockObject)
+    internal static unsafe AutoLock* AcquireAutoLock(AutoLock* autoLock, CritSec* lockObject)
     {
         *(int*)autoLock = (int)lockObject;
         EnterCriticalSection((CriticalSection*)lockObject);
         return autoLock;
     }
 
-    internal static unsafe void ReleaseAutoLock(dm* autoLock)
+    internal static unsafe void ReleaseAutoLock(AutoLock* autoLock)
     {
         LeaveCriticalSection((CriticalSection*)*(int*)autoLock);
     }
@@ -596,7 +596,7 @@ internal partial class Module1
     /// at 52, biHeight at 56, biBitCount at 62. The visible size comes from rcTarget if any of its
     /// fields is nonzero, otherwise from rcSource, otherwise from the bitmap size.
     /// </summary>
-    internal static unsafe void ParseVideoInfoHeader(ja* renderer, hx* header)
+    internal static unsafe void ParseVideoInfoHeader(VideoRenderer* renderer, hx* header)
     {
         int* width;
         int* height;
@@ -677,7 +677,7 @@ internal partial class Module1
     /// bitmap header from 72 (width 76, height 80, bit count 86). Unlike ParseVideoInfoHeader, the
     /// aspect ratio comes from the header and not from the frame size.
     /// </summary>
-    internal static unsafe void ParseVideoInfoHeader2(ja* renderer, hw* header)
+    internal static unsafe void ParseVideoInfoHeader2(VideoRenderer* renderer, hw* header)
     {
         int* width;
         int* height;
@@ -793,16 +793,16 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void OnVideoSample(ja* renderer, dx* sample)
+    internal static unsafe void OnVideoSample(VideoRenderer* renderer, dx* sample)
     {
     }
 
-    internal static unsafe int GetVideoResultA(ja* renderer)
+    internal static unsafe int GetVideoResultA(VideoRenderer* renderer)
     {
         return 0;
     }
 
-    internal static unsafe int GetVideoResultB(ja* renderer)
+    internal static unsafe int GetVideoResultB(VideoRenderer* renderer)
     {
         return 0;
     }
@@ -811,7 +811,7 @@ internal partial class Module1
     /// A sample is due when it is no more than 50000 ahead of currentTime, the same margin
     /// LockRender uses.
     /// </summary>
-    internal static unsafe bool IsSampleDue(ja* renderer, long sampleTime, long currentTime)
+    internal static unsafe bool IsSampleDue(VideoRenderer* renderer, long sampleTime, long currentTime)
     {
         if (sampleTime <= currentTime + 50000L)
         {
@@ -825,7 +825,7 @@ internal partial class Module1
     /// Records the sample time, mode flags and a NanoClock start time. An immediate sample skips
     /// the wait and also stores its time at 520.
     /// </summary>
-    internal static unsafe bool LockRender(ja* renderer, bool immediate, long sampleTime)
+    internal static unsafe bool LockRender(VideoRenderer* renderer, bool immediate, long sampleTime)
     {
         if (!immediate)
         {
@@ -869,7 +869,7 @@ internal partial class Module1
     /// If 392 is set, calls ReleaseMutex on the handle at 388. When that returns 0, the handle goes
     /// to CloseHandle and is replaced by CreateMutex(0, 0, 0). Flag 392 clears either way.
     /// </summary>
-    internal static unsafe void UnlockRender(ja* renderer, bool immediate, long sampleTime)
+    internal static unsafe void UnlockRender(VideoRenderer* renderer, bool immediate, long sampleTime)
     {
         if (*(byte*)((byte*)((byte*)renderer + 392)) != 0)
         {
@@ -895,23 +895,23 @@ internal partial class Module1
         *(sbyte*)((byte*)((byte*)renderer + 544)) = 0;
     }
 
-    internal static unsafe int InvokeBaseFirst(ja* renderer)
+    internal static unsafe int InvokeBaseFirst(VideoRenderer* renderer)
     {
-        return csw((dw*)renderer);
+        return csw((RendererBase*)renderer);
     }
 
-    internal static unsafe int InvokeBaseSecond(ja* renderer)
+    internal static unsafe int InvokeBaseSecond(VideoRenderer* renderer)
     {
-        return csv((dw*)renderer);
+        return csv((RendererBase*)renderer);
     }
 
-    internal static unsafe int InvokeBaseWithTime(ja* renderer, long time)
+    internal static unsafe int InvokeBaseWithTime(VideoRenderer* renderer, long time)
     {
-        return crh((dw*)renderer, time);
+        return crh((RendererBase*)renderer, time);
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute]
-    internal static unsafe void FreeGcRoot(jb* root)
+    internal static unsafe void FreeGcRoot(TextureSetRoot* root)
     {
         System.IntPtr handlePointer;
         handlePointer = new System.IntPtr(*(int*)root);

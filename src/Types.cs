@@ -84,29 +84,29 @@ internal struct abb { internal struct abc { } }
 internal struct abd { internal struct abe { } }
 internal struct abf { }
 internal struct abg { }
-internal struct abj { }
-[StructLayout(LayoutKind.Sequential, Size = 68)] internal struct abl { }
+internal struct SysMemFrameAllocator { }
+[StructLayout(LayoutKind.Sequential, Size = 68)] internal struct FrameInfo { }
 internal struct abz { }
 internal struct acc { }
 internal struct acd { }
-[StructLayout(LayoutKind.Sequential, Size = 40)] internal struct aci { }
+[StructLayout(LayoutKind.Sequential, Size = 40)] internal struct SysMemBufferAllocator { }
 internal struct az { }
-internal struct bk { }
+internal struct RangeCheckedIteratorTag { }
 internal struct dc { }
 [StructLayout(LayoutKind.Sequential, Size = 72)] internal struct dj { }
-internal struct dl { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dm { }
+internal struct CritSec { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct AutoLock { }
 internal struct dp { }
 internal struct dt { }
 internal struct du { }
-internal struct dw { }
+internal struct RendererBase { }
 internal struct dx { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dz { internal struct ea { } }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct Bstr { internal struct Data { } }
 internal struct ej { }
 internal struct el { }
 internal struct em { }
 internal struct en { }
-internal struct er { }
+internal struct CreateFilterResult { }
 internal struct ez { }
 internal struct fa { }
 internal struct fb { }
@@ -128,31 +128,31 @@ internal struct ic { }
 internal struct il { }
 internal struct io { }
 [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct CriticalSection { }
-internal struct ir { }
-internal struct iz { }
-internal struct j { }
-internal struct ja { }
-internal struct jb { }
+internal struct AudioRenderer { }
+internal struct InterlaceTrackerBase { }
+internal struct CropRectangle { }
+internal struct VideoRenderer { }
+internal struct TextureSetRoot { }
 internal struct jc { }
-internal struct jd { }
+internal struct ScheduleHelperRoot { }
 internal struct jl { }
 internal struct ju { }
 internal struct jv { }
 internal struct km { }
-internal struct kn { }
+internal struct HGlobalHolder { }
 internal struct ku { }
 internal struct kv { }
 internal struct lc { }
-internal struct lh { }
-[StructLayout(LayoutKind.Sequential, Size = 296)] internal struct lm { }
-internal struct lr { internal struct lu { } internal struct lv { } }
+internal struct BitReader { }
+[StructLayout(LayoutKind.Sequential, Size = 296)] internal struct InterlaceTracker { }
+internal struct H264Parser { internal struct lu { } internal struct lv { } }
 [StructLayout(LayoutKind.Sequential, Size = 48)] internal struct lw { }
 [StructLayout(LayoutKind.Sequential, Size = 712)] internal struct lx { }
-[StructLayout(LayoutKind.Sequential, Size = 2600)] internal struct ly { }
+[StructLayout(LayoutKind.Sequential, Size = 2600)] internal struct SequenceParameterSet { }
 [StructLayout(LayoutKind.Sequential, Size = 10)] internal struct lz { }
 internal struct md { }
 internal struct me { }
-internal struct mh { }
+internal struct DecodedPictureBuffer { }
 internal struct mi { }
 internal struct mj { }
 internal struct mk { }
@@ -160,8 +160,8 @@ internal struct ml { }
 [StructLayout(LayoutKind.Sequential, Size = 864)] internal struct mm { }
 internal struct mn { }
 [StructLayout(LayoutKind.Sequential, Size = 2660)] internal struct mo { }
-internal struct mp { }
-[StructLayout(LayoutKind.Sequential, Size = 36)] internal struct mq { internal struct mr { } }
+internal struct DecRefPicMarkingVector { }
+[StructLayout(LayoutKind.Sequential, Size = 36)] internal struct DecRefPicMarking { internal struct Mmco { } }
 internal struct ms { }
 internal struct mv { }
 internal struct mw { }
@@ -176,52 +176,52 @@ internal struct nm { }
 internal struct np { }
 internal struct nq { }
 internal struct nr { }
-internal struct nt { }
+internal struct MmcoVector { }
 internal struct nu { }
-internal struct nv { }
+internal struct MmcoAllocator { }
 internal struct oa { }
-internal struct of { internal struct og { } }
+internal struct PicOrderCntState { internal struct PictureFlags { } }
 [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pa { }
-[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pb { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ReferencePictureDequeIterator { }
 [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct pg { }
-[StructLayout(LayoutKind.Sequential, Size = 32)] internal struct ph { }
-internal struct pi { }
-[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct pj { }
-internal struct pk { }
-internal struct pl { }
-internal struct pm { }
+[StructLayout(LayoutKind.Sequential, Size = 32)] internal struct DecodedPicture { }
+internal struct ReferencePictureDeque { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ReferencePicture { }
+internal struct IntVector { }
+internal struct ReferencePictureVector { }
+internal struct ReferencePictureAllocator { }
 internal struct pq { }
-internal struct pr { }
+internal struct IntAllocator { }
 internal struct pu { }
 internal struct pv { }
 internal struct px { }
 internal struct py { }
 internal struct pz { }
-internal struct qb { }
-internal struct qd { }
-[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct qh { }
-[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct qi { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct qj { }
-internal struct ql { }
-internal struct qm { }
-internal struct qr { }
+internal struct MmcoVectorIterator { }
+internal struct RbspReader { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct FrameNumWrapOrder { }
+[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct PicNumOrder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct LongTermPicNumOrder { }
+internal struct LongTermFrameIdxOrder { }
+internal struct PicOrderCntOrder { }
+internal struct DecRefPicMarkingVectorIterator { }
 internal struct qv { }
 internal struct qx { }
 [StructLayout(LayoutKind.Sequential, Size = 412)] internal struct qz { }
 internal struct sg { }
 internal struct si { }
 internal struct sk { }
-internal struct sp { }
-internal struct sq { internal struct abn { } }
+internal struct AllocatorParams { }
+internal struct BaseFrameAllocator { internal struct abn { } }
 internal struct st { }
-internal struct tc { }
-internal struct te { }
+internal struct Mpeg2EncoderSettings { }
+internal struct H264EncoderSettings { }
 internal struct tg { }
 internal struct ti { }
 internal struct tl { }
 internal struct tm { }
-internal struct tq { }
-[StructLayout(LayoutKind.Sequential, Size = 92)] internal struct tu { }
+internal struct FrameClock { }
+[StructLayout(LayoutKind.Sequential, Size = 92)] internal struct FrameAllocRequest { }
 internal struct uc { internal struct ud { } }
 [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct uz { }
 internal struct yn { internal struct yo { } }
@@ -236,9 +236,9 @@ internal struct zr { }
 internal enum PinEvent { }
 internal enum PropertyQuery { }
 internal enum cx { }
-internal enum iw { None, TwoField, Alternately }
-internal enum ix { }
+internal enum FieldMode { None, TwoField, Alternately }
+internal enum InterlaceMode { }
 internal enum iy { INTERLACED = 1 }
 internal enum lf { }
-internal enum ll { }
+internal enum PictureStructure { }
 internal enum sc { }

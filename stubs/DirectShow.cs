@@ -5,26 +5,26 @@
 // fails (there is no DXVA device), the CPU setup succeeds for a known source kind.
 internal partial class Module1
 {
-	internal static unsafe void DestroyRendererBase(dw* renderer)
+	internal static unsafe void DestroyRendererBase(RendererBase* renderer)
 	{
 	}
 
-	internal static unsafe int crb(dw* renderer)
-	{
-		return 0;
-	}
-
-	internal static unsafe int csw(dw* renderer)
+	internal static unsafe int crb(RendererBase* renderer)
 	{
 		return 0;
 	}
 
-	internal static unsafe int csv(dw* renderer)
+	internal static unsafe int csw(RendererBase* renderer)
 	{
 		return 0;
 	}
 
-	internal static unsafe int crh(dw* renderer, long time)
+	internal static unsafe int csv(RendererBase* renderer)
+	{
+		return 0;
+	}
+
+	internal static unsafe int crh(RendererBase* renderer, long time)
 	{
 		return 0;
 	}
@@ -104,9 +104,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Hands a sample to the DXVA decoder's picture table at helper (lm + 0x5c), a plain
+	/// Hands a sample to the DXVA decoder's picture table at helper (InterlaceTracker + 0x5c), a plain
 	/// stand-in: the sample and both times are ignored, and only the table's pending flag at
-	/// 0x6c is marked, which Reset(lm*) clears.
+	/// 0x6c is marked, which Reset(InterlaceTracker*) clears.
 	/// </summary>
 	internal static unsafe void SubmitPictureSample(int helper, jl* n, long w, bool x, long t)
 	{
@@ -114,7 +114,7 @@ internal partial class Module1
 	}
 
 	/// <summary>DXVA graph setup: there is no DXVA device here.</summary>
-	internal static unsafe bool SetupDxvaGraph(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	internal static unsafe bool SetupDxvaGraph(ho** graph, VideoRenderer** video, AudioRenderer** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
 	{
 		videoType = default(melvimex.VideoStreamType);
 		audioType = default(melvimex.AudioStreamType);
@@ -122,7 +122,7 @@ internal partial class Module1
 	}
 
 	/// <summary>CPU graph setup: succeeds for a known source kind with the default stream types.</summary>
-	internal static unsafe bool SetupCpuGraph(ho** graph, ja** video, ir** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, bool c, bool e, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
+	internal static unsafe bool SetupCpuGraph(ho** graph, VideoRenderer** video, AudioRenderer** audio, cy* source, lf kind, bool a, bool b, melvimex.DXVAScheduleHelper helper, bool c, bool e, out melvimex.VideoStreamType videoType, out melvimex.AudioStreamType audioType)
 	{
 		videoType = default(melvimex.VideoStreamType);
 		audioType = default(melvimex.AudioStreamType);

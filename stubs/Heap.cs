@@ -128,13 +128,13 @@ internal partial class Module1
 		return (byte*)AllocateOrThrow(count);
 	}
 
-	internal static unsafe pj* crh(pm* allocator, uint count)
+	internal static unsafe ReferencePicture* crh(ReferencePictureAllocator* allocator, uint count)
 	{
-		return (pj*)AllocateOrThrow(count * 16UL);
+		return (ReferencePicture*)AllocateOrThrow(count * 16UL);
 	}
 
-	internal static unsafe mq.mr* crh(nv* allocator, uint count)
+	internal static unsafe DecRefPicMarking.Mmco* crh(MmcoAllocator* allocator, uint count)
 	{
-		return (mq.mr*)AllocateOrThrow(count * 8UL);
+		return (DecRefPicMarking.Mmco*)AllocateOrThrow(count * 8UL);
 	}
 }

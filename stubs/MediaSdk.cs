@@ -13,9 +13,9 @@ internal partial class Module1
 	}
 
 	/// <summary>The system-memory buffer allocator's constructor.</summary>
-	internal static unsafe aci* Construct(aci* allocator)
+	internal static unsafe SysMemBufferAllocator* Construct(SysMemBufferAllocator* allocator)
 	{
-		*allocator = default(aci);
+		*allocator = default(SysMemBufferAllocator);
 		return allocator;
 	}
 

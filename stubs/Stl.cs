@@ -6,9 +6,9 @@ using System;
 
 internal partial class Module1
 {
-	private unsafe delegate bool PjOrder(pj* left, pj* right);
+	private unsafe delegate bool PjOrder(ReferencePicture* left, ReferencePicture* right);
 
-	private unsafe delegate pj* PjRangeCopy(pj* destination);
+	private unsafe delegate ReferencePicture* PjRangeCopy(ReferencePicture* destination);
 
 	/// <summary>std::out_of_range: a checked subscript or iterator failed. Never returns.</summary>
 	internal static void ThrowOutOfRange()
@@ -80,15 +80,15 @@ internal partial class Module1
 		return *(int*)text == 0 ? emptyText : (char*)*(int*)text;
 	}
 
-	private static unsafe void Swap(pj* left, pj* right)
+	private static unsafe void Swap(ReferencePicture* left, ReferencePicture* right)
 	{
-		pj value = *left;
+		ReferencePicture value = *left;
 		*left = *right;
 		*right = value;
 	}
 
 	/// <summary>std::_Med3: orders first, mid and last in place by pred.</summary>
-	private static unsafe void Med3(pj* first, pj* mid, pj* last, PjOrder pred)
+	private static unsafe void Med3(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, PjOrder pred)
 	{
 		if (pred(mid, first))
 		{
@@ -104,55 +104,55 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void crh(pj* first, pj* mid, pj* last, qh pred)
+	internal static unsafe void crh(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, FrameNumWrapOrder pred)
 	{
-		Med3(first, mid, last, (left, right) => { qh order = pred; return Compare(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { FrameNumWrapOrder order = pred; return Compare(&order, left, right); });
 	}
 
-	internal static unsafe void crh(pj* first, pj* mid, pj* last, qi pred)
+	internal static unsafe void crh(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, PicNumOrder pred)
 	{
-		Med3(first, mid, last, (left, right) => { qi order = pred; return Compare(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { PicNumOrder order = pred; return Compare(&order, left, right); });
 	}
 
-	internal static unsafe void crh(pj* first, pj* mid, pj* last, qj pred)
+	internal static unsafe void crh(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, LongTermPicNumOrder pred)
 	{
-		Med3(first, mid, last, (left, right) => { qj order = pred; return Compare(&order, left, right); });
+		Med3(first, mid, last, (left, right) => { LongTermPicNumOrder order = pred; return Compare(&order, left, right); });
 	}
 
-	internal static unsafe void crh(pj* first, pj* mid, pj* last, ql pred)
+	internal static unsafe void crh(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, LongTermFrameIdxOrder pred)
 	{
 		Med3(first, mid, last, IsLongTermFrameIdxLess);
 	}
 
-	internal static unsafe void crh(pj* first, pj* mid, pj* last, qm pred)
+	internal static unsafe void crh(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, PicOrderCntOrder pred)
 	{
 		Med3(first, mid, last, (left, right) => GetPicOrderCnt(left) < GetPicOrderCnt(right));
 	}
 
 	/// <summary>The element at ring position position of the deque an iterator points into.</summary>
-	private static unsafe pj* DequeElement(pb* iterator, int position)
+	private static unsafe ReferencePicture* DequeElement(ReferencePictureDequeIterator* iterator, int position)
 	{
 		byte* deque = (byte*)*(int*)*(int*)iterator;
 		int block = position % *(int*)(deque + 20);
-		return (pj*)*(int*)(*(int*)(deque + 16) + block * 4);
+		return (ReferencePicture*)*(int*)(*(int*)(deque + 16) + block * 4);
 	}
 
 	/// <summary>
-	/// vector&lt;pj&gt;::_Insert of count elements before where: the tail moves up in place when
+	/// vector&lt;ReferencePicture&gt;::_Insert of count elements before where: the tail moves up in place when
 	/// the capacity holds them, otherwise the elements move to new storage; copy writes the new
 	/// elements at the address it is given.
 	/// </summary>
-	private static unsafe void InsertRange(pl* vector, pg where, uint count, PjRangeCopy copy)
+	private static unsafe void InsertRange(ReferencePictureVector* vector, pg where, uint count, PjRangeCopy copy)
 	{
 		if (count == 0)
 		{
 			return;
 		}
-		pj* begin = (pj*)*(int*)((byte*)vector + 12);
-		pj* end = (pj*)*(int*)((byte*)vector + 16);
-		pj* position = (pj*)*(int*)((byte*)&where + 4);
+		ReferencePicture* begin = (ReferencePicture*)*(int*)((byte*)vector + 12);
+		ReferencePicture* end = (ReferencePicture*)*(int*)((byte*)vector + 16);
+		ReferencePicture* position = (ReferencePicture*)*(int*)((byte*)&where + 4);
 		uint size = (uint)(end - begin);
-		uint capacity = (uint)((pj*)*(int*)((byte*)vector + 20) - begin);
+		uint capacity = (uint)((ReferencePicture*)*(int*)((byte*)vector + 20) - begin);
 		uint tail = (uint)(end - position) * 16;
 		if (size + count <= capacity)
 		{
@@ -163,30 +163,30 @@ internal partial class Module1
 		}
 		uint head = (uint)(position - begin) * 16;
 		Allocate(vector, Math.Max(size + count, capacity + capacity / 2));
-		pj* fresh = (pj*)*(int*)((byte*)vector + 12);
+		ReferencePicture* fresh = (ReferencePicture*)*(int*)((byte*)vector + 12);
 		MoveMemory(fresh, head, begin, head);
-		pj* after = copy((pj*)((byte*)fresh + head));
+		ReferencePicture* after = copy((ReferencePicture*)((byte*)fresh + head));
 		MoveMemory(after, tail, position, tail);
 		*(int*)((byte*)vector + 16) = (int)(fresh + size + count);
 		FreeMemory(begin);
 	}
 
-	internal static unsafe void Insert(pl* vector, pg where, pb first, pb last, me tag)
+	internal static unsafe void Insert(ReferencePictureVector* vector, pg where, ReferencePictureDequeIterator first, ReferencePictureDequeIterator last, me tag)
 	{
-		pb from = first, to = last;
+		ReferencePictureDequeIterator from = first, to = last;
 		int count = *(int*)((byte*)&to + 4) - *(int*)((byte*)&from + 4);
-		InsertRange(vector, where, (uint)count, destination => UninitializedCopy(first, last, destination, (pm*)((byte*)vector + 8)));
+		InsertRange(vector, where, (uint)count, destination => UninitializedCopy(first, last, destination, (ReferencePictureAllocator*)((byte*)vector + 8)));
 	}
 
-	internal static unsafe void Insert(pl* vector, pg where, pa first, pa last, me tag)
+	internal static unsafe void Insert(ReferencePictureVector* vector, pg where, pa first, pa last, me tag)
 	{
 		pa from = first, to = last;
-		uint count = (uint)((pj*)*(int*)((byte*)&to + 4) - (pj*)*(int*)((byte*)&from + 4));
-		InsertRange(vector, where, count, destination => UninitializedCopy(first, last, destination, (pm*)((byte*)vector + 8)));
+		uint count = (uint)((ReferencePicture*)*(int*)((byte*)&to + 4) - (ReferencePicture*)*(int*)((byte*)&from + 4));
+		InsertRange(vector, where, count, destination => UninitializedCopy(first, last, destination, (ReferencePictureAllocator*)((byte*)vector + 8)));
 	}
 
 	/// <summary>std::_Uninitialized_copy from deque positions [first, last).</summary>
-	internal static unsafe pj* UninitializedCopy(pb first, pb last, pj* destination, pm* allocator)
+	internal static unsafe ReferencePicture* UninitializedCopy(ReferencePictureDequeIterator first, ReferencePictureDequeIterator last, ReferencePicture* destination, ReferencePictureAllocator* allocator)
 	{
 		for (int position = *(int*)((byte*)&first + 4); position != *(int*)((byte*)&last + 4); position++)
 		{
@@ -196,12 +196,12 @@ internal partial class Module1
 	}
 
 	/// <summary>std::_Uninitialized_copy from vector elements [first, last).</summary>
-	internal static unsafe pj* UninitializedCopy(pa first, pa last, pj* destination, pm* allocator)
+	internal static unsafe ReferencePicture* UninitializedCopy(pa first, pa last, ReferencePicture* destination, ReferencePictureAllocator* allocator)
 	{
-		pj* from = (pj*)*(int*)((byte*)&first + 4);
+		ReferencePicture* from = (ReferencePicture*)*(int*)((byte*)&first + 4);
 		uint bytes = (uint)((byte*)*(int*)((byte*)&last + 4) - (byte*)from);
 		MoveMemory(destination, bytes, from, bytes);
-		return (pj*)((byte*)destination + bytes);
+		return (ReferencePicture*)((byte*)destination + bytes);
 	}
 
 	internal static unsafe void ReverseRange(ByteVector* vector, byte* first, byte* last, RandomAccessTag tag)
@@ -209,8 +209,8 @@ internal partial class Module1
 		ReverseBytes(vector, first, last);
 	}
 
-	/// <summary>vector&lt;mq.mr&gt;::clear: the storage stays.</summary>
-	internal static unsafe void Clear(nt* vector)
+	/// <summary>vector&lt;DecRefPicMarking.Mmco&gt;::clear: the storage stays.</summary>
+	internal static unsafe void Clear(MmcoVector* vector)
 	{
 		*(int*)((byte*)vector + 16) = *(int*)((byte*)vector + 12);
 	}
@@ -223,17 +223,17 @@ internal partial class Module1
 		return (int)(destination + bytes);
 	}
 
-	internal static unsafe void Copy(int first, mq.mr* last, int destination)
+	internal static unsafe void Copy(int first, DecRefPicMarking.Mmco* last, int destination)
 	{
 		CopyBytes(first, (long)last, destination);
 	}
 
-	internal static unsafe int Copy(nt* vector, mq.mr* first, int last, int destination)
+	internal static unsafe int Copy(MmcoVector* vector, DecRefPicMarking.Mmco* first, int last, int destination)
 	{
 		return CopyBytes((long)first, last, destination);
 	}
 
-	internal static unsafe int Copy(nt* vector, int first, int last, int destination)
+	internal static unsafe int Copy(MmcoVector* vector, int first, int last, int destination)
 	{
 		return CopyBytes(first, last, destination);
 	}
@@ -272,18 +272,18 @@ internal partial class Module1
 		DestroyRange((uz*)first, (uz*)last, allocator, tag);
 	}
 
-	/// <summary>std::_Destroy_range over mq records: each tidies its nt vector.</summary>
-	internal static unsafe void DestroyRange(mq* first, mq* last, nm* allocator, md tag)
+	/// <summary>std::_Destroy_range over DecRefPicMarking records: each tidies its MmcoVector.</summary>
+	internal static unsafe void DestroyRange(DecRefPicMarking* first, DecRefPicMarking* last, nm* allocator, md tag)
 	{
 		for (; first != last; first++)
 		{
-			Tidy((nt*)first);
+			Tidy((MmcoVector*)first);
 		}
 	}
 
 	internal static unsafe void DestroyRange(uint first, int last, nm* allocator, md tag)
 	{
-		DestroyRange((mq*)first, (mq*)last, allocator, tag);
+		DestroyRange((DecRefPicMarking*)first, (DecRefPicMarking*)last, allocator, tag);
 	}
 
 	/// <summary>uz move assignment, done as the copy assignment.</summary>

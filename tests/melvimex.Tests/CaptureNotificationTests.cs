@@ -50,9 +50,9 @@ public unsafe class CaptureNotificationTests
 		var frees = new Action<IntPtr>[]
 		{
 			p => Module1.FreeGcRoot((fa*)p), p => Module1.FreeGcRoot((fb*)p),
-			p => Module1.FreeGcRoot((fc*)p), p => Module1.FreeGcRoot((jb*)p),
+			p => Module1.FreeGcRoot((fc*)p), p => Module1.FreeGcRoot((TextureSetRoot*)p),
 			p => Module1.FreeHandle((ObjectHandle*)p), p => Module1.FreeHandle((ByteArrayHandle*)p),
-			p => Module1.FreeHandle((CallbackHandle*)p), p => Module1.FreeGcRoot((jc*)p), p => Module1.FreeGcRoot((jd*)p),
+			p => Module1.FreeHandle((CallbackHandle*)p), p => Module1.FreeGcRoot((jc*)p), p => Module1.FreeGcRoot((ScheduleHelperRoot*)p),
 		};
 		foreach (var free in frees)
 		{

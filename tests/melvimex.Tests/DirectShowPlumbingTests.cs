@@ -78,9 +78,9 @@ public unsafe class DirectShowPlumbingTests
 		byte* renderer = (byte*)Module1.AllocateMemory(409);
 		int handle = NativeHandles.Open(new ManualResetEvent(false));
 		*(int*)(renderer + 84) = handle;
-		Assert.Equal(0, Module1.ForwardAudioSample((ir*)renderer, null));
+		Assert.Equal(0, Module1.ForwardAudioSample((AudioRenderer*)renderer, null));
 		Assert.NotEqual(0u, Module1.WaitForSingleObject(handle, 0u));
-		Assert.Equal(1, Module1.ForwardAudioSample((ir*)renderer, (dx*)Module1.AllocateMemory(4)));
+		Assert.Equal(1, Module1.ForwardAudioSample((AudioRenderer*)renderer, (dx*)Module1.AllocateMemory(4)));
 		Assert.Equal(0u, Module1.WaitForSingleObject(handle, 0u));
 	}
 }

@@ -7,8 +7,8 @@ public unsafe class EncoderSettingsTests
 	public void PresetsFillProfileRateControlAndTheExtensionChain()
 	{
 		byte* te = (byte*)Module1.AllocateMemory(720);
-		Module1.Initialize((te*)te, true, 4000);
-		Module1.SetMain31Vbr((te*)te, 2000);
+		Module1.Initialize((H264EncoderSettings*)te, true, 4000);
+		Module1.SetMain31Vbr((H264EncoderSettings*)te, 2000);
 		Assert.Equal(77, *(short*)(te + 324));
 		Assert.Equal(31, *(short*)(te + 326));
 		Assert.Equal(2, *(short*)(te + 340));
@@ -20,7 +20,7 @@ public unsafe class EncoderSettingsTests
 		Assert.Equal(64, *(int*)(te + 628));
 
 		byte* tc = (byte*)Module1.AllocateMemory(720);
-		Module1.SetMainLevelCbr((tc*)tc, false, false, 8000000);
+		Module1.SetMainLevelCbr((Mpeg2EncoderSettings*)tc, false, false, 8000000);
 		Assert.Equal(1, *(short*)(tc + 340));
 		Assert.Equal(6000, *(ushort*)(tc + 346));
 		Assert.Equal(6000, *(ushort*)(tc + 348));
@@ -32,12 +32,12 @@ public unsafe class EncoderSettingsTests
 		ti* ti = (ti*)Module1.AllocateMemory(452);
 		byte* abl = (byte*)Module1.AllocateMemory(68);
 		*(short*)((byte*)ti + 314) = 1;
-		Assert.Equal(0, Module1.SetFrameSize(ti, (abl*)abl, 1918, 1100));
+		Assert.Equal(0, Module1.SetFrameSize(ti, (FrameInfo*)abl, 1918, 1100));
 		Assert.Equal(1920, *(ushort*)(abl + 36));
 		Assert.Equal(1104, *(ushort*)(abl + 38));
 		Assert.Equal(1100, *(ushort*)(abl + 46));
 		*(short*)((byte*)ti + 314) = 2;
-		Module1.SetFrameSize(ti, (abl*)abl, 1918, 1100);
+		Module1.SetFrameSize(ti, (FrameInfo*)abl, 1918, 1100);
 		Assert.Equal(1120, *(ushort*)(abl + 38));
 	}
 
@@ -58,11 +58,11 @@ public unsafe class EncoderSettingsTests
 	public void AllocatorIsMadeOnceAndChecksTagAndFlag()
 	{
 		byte* abj = (byte*)Module1.AllocateMemory(208);
-		Assert.Equal(0, (int)Module1.Init((abj*)abj, (sp*)null));
+		Assert.Equal(0, (int)Module1.Init((SysMemFrameAllocator*)abj, (AllocatorParams*)null));
 		int first = *(int*)(abj + 200);
-		Module1.Init((abj*)abj, (sp*)null);
+		Module1.Init((SysMemFrameAllocator*)abj, (AllocatorParams*)null);
 		Assert.Equal(first, *(int*)(abj + 200));
-		aci* aci = (aci*)first;
+		SysMemBufferAllocator* aci = (SysMemBufferAllocator*)first;
 
 		void* mid;
 		byte* data;
@@ -84,14 +84,14 @@ public unsafe class EncoderSettingsTests
 	public void RequestsNeedAMemoryTypeAndTheAllocatorFlag0x40()
 	{
 		byte* tu = (byte*)Module1.AllocateMemory(92);
-		abj* abj = (abj*)Module1.AllocateMemory(208);
-		Assert.Equal(-2, (int)Module1.CheckRequestType((sq*)null, (tu*)null));
-		Assert.Equal(-3, (int)Module1.CheckRequestType((sq*)null, (tu*)tu));
+		SysMemFrameAllocator* abj = (SysMemFrameAllocator*)Module1.AllocateMemory(208);
+		Assert.Equal(-2, (int)Module1.CheckRequestType((BaseFrameAllocator*)null, (FrameAllocRequest*)null));
+		Assert.Equal(-3, (int)Module1.CheckRequestType((BaseFrameAllocator*)null, (FrameAllocRequest*)tu));
 		*(ushort*)(tu + 84) = 0x100;
-		Assert.Equal(0, (int)Module1.CheckRequestType((sq*)null, (tu*)tu));
-		Assert.Equal(-3, (int)Module1.CheckRequestType(abj, (tu*)tu));
+		Assert.Equal(0, (int)Module1.CheckRequestType((BaseFrameAllocator*)null, (FrameAllocRequest*)tu));
+		Assert.Equal(-3, (int)Module1.CheckRequestType(abj, (FrameAllocRequest*)tu));
 		*(ushort*)(tu + 84) = 0x140;
-		Assert.Equal(0, (int)Module1.CheckRequestType(abj, (tu*)tu));
+		Assert.Equal(0, (int)Module1.CheckRequestType(abj, (FrameAllocRequest*)tu));
 	}
 
 	[Fact]

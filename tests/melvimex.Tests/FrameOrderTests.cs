@@ -4,25 +4,25 @@ using Xunit;
 [Collection("ayf")]
 public unsafe class FrameOrderTests
 {
-	static pj* Entries(int count) => (pj*)Module1.AllocateMemory((uint)count * 16);
+	static ReferencePicture* Entries(int count) => (ReferencePicture*)Module1.AllocateMemory((uint)count * 16);
 
-	static pj* Entry(int frame, int kind, int code = 0)
+	static ReferencePicture* Entry(int frame, int kind, int code = 0)
 	{
-		pj* e = Entries(1);
+		ReferencePicture* e = Entries(1);
 		*(int*)e = frame | code << 16 | kind << 24;
 		return e;
 	}
 
-	static void Set(pj* a, int[] at, params int[] frames)
+	static void Set(ReferencePicture* a, int[] at, params int[] frames)
 	{
 		for (int i = 0; i < at.Length; i++) *(ushort*)(a + at[i]) = (ushort)frames[i];
 	}
 
-	static int[] Frames(pj* a, int[] at) => Array.ConvertAll(at, i => (int)*(ushort*)(a + i));
+	static int[] Frames(ReferencePicture* a, int[] at) => Array.ConvertAll(at, i => (int)*(ushort*)(a + i));
 
-	static qh Wrap(long limitAndStep)
+	static FrameNumWrapOrder Wrap(long limitAndStep)
 	{
-		qh order = default;
+		FrameNumWrapOrder order = default;
 		*(long*)&order = limitAndStep;
 		return order;
 	}
@@ -30,14 +30,14 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void MedianOfThreeAndOfNineLeaveThePivotInTheMiddle()
 	{
-		qh order = Wrap(1000);
-		pj* three = Entries(3);
+		FrameNumWrapOrder order = Wrap(1000);
+		ReferencePicture* three = Entries(3);
 		int[] all = { 0, 1, 2 };
 		Set(three, all, 1, 3, 2);
 		Module1.Median(three, three + 1, three + 2, order);
 		Assert.Equal(new[] { 3, 2, 1 }, Frames(three, all));
 
-		pj* range = Entries(42);
+		ReferencePicture* range = Entries(42);
 		int[] at = { 0, 5, 10, 15, 20, 25, 31, 36, 41 };
 		Set(range, at, 5, 1, 9, 2, 8, 4, 7, 3, 6);
 		Module1.Median(range, range + 20, range + 41, order);
@@ -47,19 +47,19 @@ public unsafe class FrameOrderTests
 	[Fact]
 	public void WrappedFrameNumbersSortAfter()
 	{
-		qh order = Wrap(10 | 16L << 32);
-		pj* wrapped = Entry(14, 1), plain = Entry(3, 1);
+		FrameNumWrapOrder order = Wrap(10 | 16L << 32);
+		ReferencePicture* wrapped = Entry(14, 1), plain = Entry(3, 1);
 		Assert.True(Module1.Compare(&order, plain, wrapped));
 		Assert.False(Module1.Compare(&order, wrapped, plain));
-		Assert.Equal(-2, Module1.GetPicNum(wrapped, 10, 16, (ll)3));
-		Assert.Equal(-3, Module1.GetPicNum(wrapped, 10, 16, (ll)1));
+		Assert.Equal(-2, Module1.GetPicNum(wrapped, 10, 16, (PictureStructure)3));
+		Assert.Equal(-3, Module1.GetPicNum(wrapped, 10, 16, (PictureStructure)1));
 	}
 
 	[Fact]
 	public void FieldBitCountsInModesOneAndTwoButNotThree()
 	{
-		pj* top = Entry(4, 1, 6), bottom = Entry(4, 2, 6);
-		qi order = default;
+		ReferencePicture* top = Entry(4, 1, 6), bottom = Entry(4, 2, 6);
+		PicNumOrder order = default;
 		*(int*)&order = 100;
 		for (int mode = 1; mode <= 3; mode++)
 		{
@@ -67,13 +67,13 @@ public unsafe class FrameOrderTests
 			Assert.Equal(mode == 1, Module1.Compare(&order, top, bottom));
 			Assert.Equal(mode == 2, Module1.Compare(&order, bottom, top));
 		}
-		qj byCode = default;
+		LongTermPicNumOrder byCode = default;
 		*(int*)&byCode = 2;
 		Assert.True(Module1.Compare(&byCode, top, bottom));
 		*(int*)&byCode = 3;
 		Assert.False(Module1.Compare(&byCode, top, bottom));
-		Assert.Equal(13, Module1.GetLongTermPicNum(bottom, (ll)2));
-		Assert.Equal(6, Module1.GetLongTermPicNum(bottom, (ll)3));
+		Assert.Equal(13, Module1.GetLongTermPicNum(bottom, (PictureStructure)2));
+		Assert.Equal(6, Module1.GetLongTermPicNum(bottom, (PictureStructure)3));
 	}
 
 	[Fact]
@@ -91,7 +91,7 @@ public unsafe class FrameOrderTests
 			for (int kind = 0; kind < 4; kind++)
 			{
 				e[0] = kind << 24;
-				values[kind] = Module1.GetPicOrderCnt((pj*)e);
+				values[kind] = Module1.GetPicOrderCnt((ReferencePicture*)e);
 			}
 		}
 		finally { Console.SetError(error); }
@@ -114,8 +114,8 @@ public unsafe class FrameOrderTests
 		table[0x18] = 0x81;
 		table[0x19] = 0xff;
 		table[0x1a] = 2;
-		Assert.Equal(1, Module1.FindPicture((mh*)table, (ushort)21));
-		Assert.Equal(0x7f, Module1.FindPicture((mh*)table, (ushort)22));
+		Assert.Equal(1, Module1.FindPicture((DecodedPictureBuffer*)table, (ushort)21));
+		Assert.Equal(0x7f, Module1.FindPicture((DecodedPictureBuffer*)table, (ushort)22));
 	}
 
 	[Fact]
@@ -128,7 +128,7 @@ public unsafe class FrameOrderTests
 		*(ushort*)(entry + 12) = 9;
 		Func<int[]> release = () =>
 		{
-			Module1.ReleasePicture((mh*)table, (ph*)entry);
+			Module1.ReleasePicture((DecodedPictureBuffer*)table, (DecodedPicture*)entry);
 			return new[] { entry[4], entry[5], *(ushort*)(entry + 12), *(int*)(table + 20) };
 		};
 		Assert.Equal(new[] { 1, 0, 9, 1 }, release());
@@ -144,9 +144,9 @@ public unsafe class FrameOrderTests
 		var seen = new int[8];
 		for (int i = 0; i < 4; i++)
 		{
-			Module1.PopFront((pi*)r);
+			Module1.PopFront((ReferencePictureDeque*)r);
 			seen[2 * i] = r[6];
-			seen[2 * i + 1] = (int)Module1.GetSize((pi*)r);
+			seen[2 * i + 1] = (int)Module1.GetSize((ReferencePictureDeque*)r);
 		}
 		Assert.Equal(new[] { 0, 2, 1, 1, 0, 0, 0, 0 }, seen);
 	}
@@ -164,8 +164,8 @@ public unsafe class FrameOrderTests
 		ring[4] = (int)map;
 		ring[5] = 4;
 		ring[7] = 2;
-		Module1.PopFront((pi*)ring);
-		Module1.Destroy((mh*)table);
+		Module1.PopFront((ReferencePictureDeque*)ring);
+		Module1.Destroy((DecodedPictureBuffer*)table);
 		foreach (int block in blocks)
 			Assert.Equal(0, Module1.FreeHeapBlock(Module1.GetProcessHeapHandle(), 0, block));
 	}
@@ -176,7 +176,7 @@ public unsafe class FrameOrderTests
 		Guid major = default, format = default;
 		*(Guid*)&format = new Guid("f72a76a0-eb0a-11d0-ace4-0000c0cc16ba");
 		Assert.True(Module1.CreateInterlaceTracker(major, format, 1, 2, 3L) == null);
-		iz* other, made;
+		InterlaceTrackerBase* other, made;
 		Module1.ayf = true;
 		try
 		{
@@ -186,11 +186,11 @@ public unsafe class FrameOrderTests
 		finally { Module1.ayf = false; }
 		Assert.True(other == null && made != null);
 		byte* t = (byte*)made;
-		Module1.SetFieldMode((lm*)t, iw.TwoField);
+		Module1.SetFieldMode((InterlaceTracker*)t, FieldMode.TwoField);
 		Assert.Equal(new[] { 2, 1 }, new[] { *(int*)(t + 0x58), t[0x54] });
-		Module1.SetFieldMode((lm*)t, iw.Alternately);
+		Module1.SetFieldMode((InterlaceTracker*)t, FieldMode.Alternately);
 		Assert.Equal(new[] { 4, 1 }, new[] { *(int*)(t + 0x58), t[0x54] });
-		Module1.SetFieldMode((lm*)t, iw.None);
+		Module1.SetFieldMode((InterlaceTracker*)t, FieldMode.None);
 		Assert.Equal(new[] { 4, 0, 0 }, new[] { *(int*)(t + 0x58), t[0x54], *(int*)(t + 24) });
 	}
 }

@@ -28,7 +28,7 @@ public unsafe class H264ParsingTests
 	static int[] Units(byte* h)
 	{
 		var lengths = new System.Collections.Generic.List<int>();
-		while (Module1.NextNalUnit((lr*)h)) lengths.Add(*(int*)(h + 266752));
+		while (Module1.NextNalUnit((H264Parser*)h)) lengths.Add(*(int*)(h + 266752));
 		return lengths.ToArray();
 	}
 
@@ -60,7 +60,7 @@ public unsafe class H264ParsingTests
 		*(int*)(r + 8) = bits.Length / 8 + 1;
 		byte* h = (byte*)Module1.AllocateMemory(266780);
 		h[1668] = 1;
-		Module1.ParseVuiParameters((lr*)h, (ly*)h, (qd*)r);
+		Module1.ParseVuiParameters((H264Parser*)h, (SequenceParameterSet*)h, (RbspReader*)r);
 
 		Assert.Equal(bits.Length, *(int*)(r + 12));
 		Assert.Equal(new[] { 255, 4, 3 }, new[] { *(int*)(h + 1676), *(int*)(h + 1680), *(int*)(h + 1684) });
@@ -77,13 +77,13 @@ public unsafe class H264ParsingTests
 	public void DpbSizeFollowsLevelHeaderAndVuiLimit()
 	{
 		byte* h = (byte*)Module1.AllocateMemory(266780);
-		Assert.Equal(16, Module1.GetDpbSize((lr*)h));
+		Assert.Equal(16, Module1.GetDpbSize((H264Parser*)h));
 		Sps(h);
-		Assert.Equal(4, Module1.GetDpbSize((lr*)h));
+		Assert.Equal(4, Module1.GetDpbSize((H264Parser*)h));
 		h[1668] = 1;
 		h[2570] = 1;
 		*(int*)(h + 2592) = 5;
-		Assert.Equal(16, Module1.GetDpbSize((lr*)h));
+		Assert.Equal(16, Module1.GetDpbSize((H264Parser*)h));
 	}
 
 	[Fact]
@@ -92,7 +92,7 @@ public unsafe class H264ParsingTests
 		byte* h = Sps((byte*)Module1.AllocateMemory(266780));
 		h[83200] = 1;
 		int* crop = (int*)Module1.AllocateMemory(16);
-		Module1.GetCropRectangle((lr*)h, 0u, (j*)crop, false);
+		Module1.GetCropRectangle((H264Parser*)h, 0u, (CropRectangle*)crop, false);
 		Assert.Equal(new[] { 0, 0, 1920, 1080 }, new[] { crop[0], crop[1], crop[2], crop[3] });
 	}
 
@@ -101,7 +101,7 @@ public unsafe class H264ParsingTests
 	{
 		byte* poc = (byte*)Module1.AllocateMemory(24);
 		*(int*)(poc + 4) = 14;
-		Module1.ComputePicOrderCnt((of*)poc, (of.og*)Module1.AllocateMemory(4), 1, 0, 0u);
+		Module1.ComputePicOrderCnt((PicOrderCntState*)poc, (PicOrderCntState.PictureFlags*)Module1.AllocateMemory(4), 1, 0, 0u);
 		Assert.Equal(17, *(int*)(poc + 16));
 	}
 }

@@ -64,9 +64,9 @@ public unsafe class NativeContainerTests
 		Assert.Equal(new long[] { 1, 2, 1, 2, 3, 4, 5 }, Read<short>(p, 7));
 	}
 
-	private static nt* Longs(uint capacity, int count, long first)
+	private static MmcoVector* Longs(uint capacity, int count, long first)
 	{
-		nt* v = (nt*)Module1.AllocateMemory(24);
+		MmcoVector* v = (MmcoVector*)Module1.AllocateMemory(24);
 		Module1.Allocate(v, capacity);
 		long* begin = (long*)Field(v, 12);
 		for (int i = 0; i < count; i++)
@@ -87,8 +87,8 @@ public unsafe class NativeContainerTests
 
 	private static void Assign(uint capacity, int count, bool reused)
 	{
-		nt* source = Longs(3, 3, 10);
-		nt* target = Longs(capacity, count, 0);
+		MmcoVector* source = Longs(3, 3, 10);
+		MmcoVector* target = Longs(capacity, count, 0);
 		int old = Field(target, 12);
 		Assert.Equal((long)target, (long)Module1.Assign(target, source));
 		Assert.True(!reused || Field(target, 12) == old);

@@ -36,7 +36,7 @@ public unsafe class NativeStringTests
 		for (int code = 1; code <= 5; code++)
 		{
 			result[0] = code;
-			Assert.Equal(expected[code - 1], Module1.GetMessage((er*)result));
+			Assert.Equal(expected[code - 1], Module1.GetMessage((CreateFilterResult*)result));
 		}
 	}
 
@@ -44,8 +44,8 @@ public unsafe class NativeStringTests
 	[Fact]
 	public void TheBstrHolderIsFreedOnlyWhenItsCountReachesZero()
 	{
-		dz* first = (dz*)Module1.AllocateMemory(4);
-		dz* second = (dz*)Module1.AllocateMemory(4);
+		Bstr* first = (Bstr*)Module1.AllocateMemory(4);
+		Bstr* second = (Bstr*)Module1.AllocateMemory(4);
 		Module1.ConstructBstr(first, Wide("abc"));
 		byte* data = (byte*)*(int*)first;
 		char* text = (char*)*(int*)data;

@@ -32,12 +32,12 @@ public unsafe class RenderTimingTests
 		*(int*)(r + 388) = mutex;
 		*(int*)(r + 352) = NativeHandles.Open(done);
 
-		Assert.True(Module1.LockRender((ja*)r, false, 100000));
+		Assert.True(Module1.LockRender((VideoRenderer*)r, false, 100000));
 		Assert.Equal((1, 100000L), (r[392], *(long*)(r + 512)));
-		Assert.True(Module1.IsBusy((ja*)r));
+		Assert.True(Module1.IsBusy((VideoRenderer*)r));
 		Assert.Equal(258u, TryLockElsewhere(mutex));
 
-		Module1.UnlockRender((ja*)r, false, 100000);
+		Module1.UnlockRender((VideoRenderer*)r, false, 100000);
 		Assert.Equal(0, r[392]);
 		Assert.Equal(mutex, *(int*)(r + 388));
 		Assert.Equal(0u, TryLockElsewhere(mutex));
@@ -49,9 +49,9 @@ public unsafe class RenderTimingTests
 	{
 		byte* r = (byte*)Module1.AllocateMemory(592);
 		*(long*)(r + 576) = 1000;
-		Assert.False(Module1.LockRender((ja*)r, false, 51000));
+		Assert.False(Module1.LockRender((VideoRenderer*)r, false, 51000));
 		*(int*)(r + 112) = 1;
-		Assert.True(Module1.LockRender((ja*)r, false, 51001));
+		Assert.True(Module1.LockRender((VideoRenderer*)r, false, 51001));
 		Assert.Equal((0, 0, 0L), (r[392], r[528], *(long*)(r + 512)));
 	}
 
@@ -59,7 +59,7 @@ public unsafe class RenderTimingTests
 	public void ImmediateSampleStoresItsTimeWithoutWaiting()
 	{
 		byte* r = (byte*)Module1.AllocateMemory(592);
-		Assert.True(Module1.LockRender((ja*)r, true, 777));
+		Assert.True(Module1.LockRender((VideoRenderer*)r, true, 777));
 		Assert.Equal((777L, 777L), (*(long*)(r + 520), *(long*)(r + 512)));
 		Assert.Equal((1, 1, 0), (r[529], r[530], r[392]));
 	}
@@ -70,7 +70,7 @@ public unsafe class RenderTimingTests
 		byte* r = (byte*)Module1.AllocateMemory(592);
 		r[0x210] = 1;
 		*(long*)(r + 0x218) = NanoClock.Now - 31000000000L;
-		Assert.Throws<DShowTimeoutException>(() => Module1.IsBusy((ja*)r));
+		Assert.Throws<DShowTimeoutException>(() => Module1.IsBusy((VideoRenderer*)r));
 		Assert.Equal(0, r[0x210]);
 	}
 
@@ -80,9 +80,9 @@ public unsafe class RenderTimingTests
 		byte* r = (byte*)Module1.AllocateMemory(592);
 		int mutex = Module1.CreateMutex(0, 0, 0);
 		*(int*)(r + 388) = mutex;
-		Assert.True(Module1.LockRender((ja*)r, false, 100000));
+		Assert.True(Module1.LockRender((VideoRenderer*)r, false, 100000));
 
-		OnOtherThread(() => Module1.UnlockRender((ja*)r, false, 100000));
+		OnOtherThread(() => Module1.UnlockRender((VideoRenderer*)r, false, 100000));
 		int fresh = *(int*)(r + 388);
 		Assert.NotEqual(mutex, fresh);
 		Assert.Null(NativeHandles.Get(mutex));

@@ -101,12 +101,12 @@ public unsafe class TimestampTests
 		byte* clock = (byte*)Module1.AllocateMemory(16);
 		*(double*)clock = 25.0;
 		long start, stop;
-		Assert.Equal(0, Module1.GetNextFrameTimes((tq*)clock, &start, &stop));
+		Assert.Equal(0, Module1.GetNextFrameTimes((FrameClock*)clock, &start, &stop));
 		Assert.Equal((0L, 400000L), (start, stop));
-		Module1.GetNextFrameTimes((tq*)clock, &start, &stop);
+		Module1.GetNextFrameTimes((FrameClock*)clock, &start, &stop);
 		Assert.Equal((400000L, 800000L), (start, stop));
 		*(double*)clock = 0;
-		Assert.Equal(-2147467259, Module1.GetNextFrameTimes((tq*)clock, &start, &stop));
-		Assert.Equal(-2147467261, Module1.GetNextFrameTimes((tq*)clock, null, &stop));
+		Assert.Equal(-2147467259, Module1.GetNextFrameTimes((FrameClock*)clock, &start, &stop));
+		Assert.Equal(-2147467261, Module1.GetNextFrameTimes((FrameClock*)clock, null, &stop));
 	}
 }

@@ -25,14 +25,14 @@ public unsafe class VideoFormatTests
 		*(int*)(p + 60) = aspectY;
 		*(int*)(p + 76) = width;
 		*(int*)(p + 80) = height;
-		Module1.ParseVideoInfoHeader2((ja*)r, (hw*)p);
+		Module1.ParseVideoInfoHeader2((VideoRenderer*)r, (hw*)p);
 		return r;
 	}
 
 	static byte* Parse(hx* header)
 	{
 		byte* r = (byte*)Module1.AllocateMemory(592);
-		Module1.ParseVideoInfoHeader((ja*)r, header);
+		Module1.ParseVideoInfoHeader((VideoRenderer*)r, header);
 		return r;
 	}
 
