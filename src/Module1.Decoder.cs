@@ -377,7 +377,7 @@ using melvimex;
             if (num != 0)
             {
                 g = ((DecodedPictureBuffer*) num);
-                crj(g);
+                Clear(g);
                 *((byte*) g + 0x6c) = 0;
             }
             *((byte*) h + 0x120) = 1;
@@ -988,7 +988,7 @@ using melvimex;
             {
                 ThrowLengthError();
             }
-            var ptr = (ReferencePicture*) crh((ReferencePictureAllocator*) ((byte*) h + 8), n);
+            var ptr = (ReferencePicture*) Allocate((ReferencePictureAllocator*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;
             *((int*) ((byte*) h + 0x10)) = (int) ptr;
             *((int*) ((byte*) h + 20)) = (int) ((byte*) ptr + ((int) n * 0x10));
@@ -1084,7 +1084,7 @@ using melvimex;
             {
                 ThrowLengthError();
             }
-            var ptr = (DecRefPicMarking.Mmco*) crh((MmcoAllocator*) ((byte*) h + 8), n);
+            var ptr = (DecRefPicMarking.Mmco*) Allocate((MmcoAllocator*) ((byte*) h + 8), n);
             *((int*) ((byte*) h + 12)) = (int) ptr;
             *((int*) ((byte*) h + 0x10)) = (int) ptr;
             *((int*) ((byte*) h + 20)) = (int) ((byte*) ptr + ((int) n * 8));

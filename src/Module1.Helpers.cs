@@ -160,7 +160,7 @@ internal partial class Module1
 	/// <summary>
 	/// Releases every picture slot and zeroes the slot and used counts.
 	/// </summary>
-	internal static unsafe void crj(DecodedPictureBuffer* h)
+	internal static unsafe void Clear(DecodedPictureBuffer* h)
 	{
 		ReleaseAllPictures(h);
 		*(int*)((byte*)h + 4) = 0;

@@ -128,12 +128,12 @@ internal partial class Module1
 		return (byte*)AllocateOrThrow(count);
 	}
 
-	internal static unsafe ReferencePicture* crh(ReferencePictureAllocator* allocator, uint count)
+	internal static unsafe ReferencePicture* Allocate(ReferencePictureAllocator* allocator, uint count)
 	{
 		return (ReferencePicture*)AllocateOrThrow(count * 16UL);
 	}
 
-	internal static unsafe DecRefPicMarking.Mmco* crh(MmcoAllocator* allocator, uint count)
+	internal static unsafe DecRefPicMarking.Mmco* Allocate(MmcoAllocator* allocator, uint count)
 	{
 		return (DecRefPicMarking.Mmco*)AllocateOrThrow(count * 8UL);
 	}
