@@ -104,9 +104,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Hands a sample to the DXVA decoder's picture table at helper (InterlaceTracker + 0x5c), a plain
-	/// stand-in: the sample and both times are ignored, and only the table's pending flag at
-	/// 0x6c is marked, which Reset(InterlaceTracker*) clears.
+	/// Hands a sample to the DXVA decoder's picture table at helper (InterlaceTracker + 0x5c), a
+	/// plain stand-in: the sample and both times are ignored, and only the table's pending flag
+	/// at 0x6c is marked, which Reset(InterlaceTracker*) clears.
 	/// </summary>
 	internal static unsafe void SubmitPictureSample(int helper, jl* n, long w, bool x, long t)
 	{

@@ -6,9 +6,9 @@ using System;
 
 internal partial class Module1
 {
-	private unsafe delegate bool PjOrder(ReferencePicture* left, ReferencePicture* right);
+	private unsafe delegate bool ReferencePictureOrder(ReferencePicture* left, ReferencePicture* right);
 
-	private unsafe delegate ReferencePicture* PjRangeCopy(ReferencePicture* destination);
+	private unsafe delegate ReferencePicture* ReferencePictureRangeCopy(ReferencePicture* destination);
 
 	/// <summary>std::out_of_range: a checked subscript or iterator failed. Never returns.</summary>
 	internal static void ThrowOutOfRange()
@@ -88,7 +88,7 @@ internal partial class Module1
 	}
 
 	/// <summary>std::_Med3: orders first, mid and last in place by pred.</summary>
-	private static unsafe void Med3(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, PjOrder pred)
+	private static unsafe void Med3(ReferencePicture* first, ReferencePicture* mid, ReferencePicture* last, ReferencePictureOrder pred)
 	{
 		if (pred(mid, first))
 		{
@@ -142,7 +142,7 @@ internal partial class Module1
 	/// the capacity holds them, otherwise the elements move to new storage; copy writes the new
 	/// elements at the address it is given.
 	/// </summary>
-	private static unsafe void InsertRange(ReferencePictureVector* vector, pg where, uint count, PjRangeCopy copy)
+	private static unsafe void InsertRange(ReferencePictureVector* vector, pg where, uint count, ReferencePictureRangeCopy copy)
 	{
 		if (count == 0)
 		{
